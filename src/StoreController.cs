@@ -1,0 +1,19 @@
+using UnityEngine;
+
+public class StoreController : MonoBehaviour
+{
+    [SerializeField] GameObject storeRoot;
+
+    protected void Awake()
+    {
+        // Passing true includes inactive children, so items on hidden store pages are subscribed
+        // as well.
+        IAPStoreItem[] items = storeRoot.GetComponentsInChildren<IAPStoreItem>(true);
+        var list = new System.Collections.Generic.List<IAPStoreItem>(items);
+
+        foreach(IAPStoreItem item in list)
+        {
+            item.Subscribe();
+        }
+    }
+}
