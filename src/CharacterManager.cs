@@ -231,7 +231,7 @@ public class CharacterManager : SaveableSingleton<CharacterManager>
         {
             // The highest unlocked level minus one is the level that was just completed. For
             // example, if level 8 is now unlocked, a costume with LevelUnlocked 7 is returned.
-            if (costumes[i].CostumeUnlockType == CostumeData.UnlockType.LevelCompletion &&
+            if (costumes[i].CostumeUnlockType == CostumeData.UnlockType.CompleteLevel &&
                 costumes[i].LevelUnlocked == SaveableSingleton<LevelManager>.Instance.HighestUnlockedLevel.LevelNumber - 1)
             {
                 return costumes[i];
@@ -241,7 +241,7 @@ public class CharacterManager : SaveableSingleton<CharacterManager>
             // Finishing the last level unlocks no further level, so the level-number test above
             // can never match the final level. This branch checks the last level's completed or
             // skipped flag directly. Only the first matching costume is returned.
-            if (costumes[i].CostumeUnlockType == CostumeData.UnlockType.LevelCompletion && costumes[i].LevelUnlocked == levels.Count)
+            if (costumes[i].CostumeUnlockType == CostumeData.UnlockType.CompleteLevel && costumes[i].LevelUnlocked == levels.Count)
             {
                 if (levels[levels.Count - 1].IsComplete || levels[levels.Count - 1].IsSkipped)
                 {
@@ -286,7 +286,7 @@ public class CharacterManager : SaveableSingleton<CharacterManager>
         {
             if (!unlockedCostumeItems.Contains(costumes[i]))
             {
-                if (costumes[i].CostumeUnlockType == CostumeData.UnlockType.LevelCompletion)
+                if (costumes[i].CostumeUnlockType == CostumeData.UnlockType.CompleteLevel)
                 {
                     // A LevelUnlocked of 0 means the costume is available from the start.
                     if (costumes[i].LevelUnlocked == 0)

@@ -50,7 +50,7 @@ public class CostumeUnlockedModal : UIModal
 	/// </summary>
 	/// <param name="newCostume">Costume that has been saved in the SaveableSingleton...</param>
 	/// <param name="onClose">Action to add on Closing</param>
-	public void Load(CostumeData newCostume, System.Action onClose)
+	public void Load(CostumeData newCostume, System.Action onClose = null)
 	{
 		// Stored so WearItNow can equip the costume after the modal is open.
 		unlockedCostume = newCostume;

@@ -115,7 +115,7 @@ public class HammerPower : Power
         // no duplicates.
         for (int i = 0; i < tilesToHammer.Count; i++)
         {
-            tilesToHammer[i].Explode();
+            tilesToHammer[i].Explode(true);
             tilesToHammer[i].UseTile();
         }
             
@@ -125,7 +125,7 @@ public class HammerPower : Power
         yield return new WaitForSeconds(SaveableSingleton<GameManager>.Instance.Game.VanishAnimationTime);
 
         // The grid is collapsed only after the vanish animation has finished.
-        MonoSingleton<GridManager>.Instance.CollapseGrid();
+        MonoSingleton<GridManager>.Instance.CollapseGrid(false, true);
 
         MonoSingleton<UIManager>.Instance.InGameScreen.CanvasGroup.interactable = true;
 

@@ -47,7 +47,7 @@ public class LoginScreen : UIScreen
         // the Facebook session.
         if (SaveableSingleton<TutorialManager>.Instance != null
             && !SaveableSingleton<TutorialManager>.Instance.IsTutorialDisabled
-            && SaveableSingleton<TutorialManager>.Instance.LoginScreenStep == TutorialManager.LoginScreenTutorialSteps.OwlbertIntro)
+            && SaveableSingleton<TutorialManager>.Instance.LoginScreenStep == TutorialLoginScreen.Step1)
         {
             StartCoroutine(CR_WaitForOwlbert());
         }
@@ -197,7 +197,7 @@ public class LoginScreen : UIScreen
         // lands on level select.
         if (SaveableSingleton<TutorialManager>.Instance != null
             && !SaveableSingleton<TutorialManager>.Instance.IsTutorialDisabled
-            && SaveableSingleton<TutorialManager>.Instance.FirstLevelStep == TutorialManager.FirstLevelTutorialSteps.Start) 
+            && SaveableSingleton<TutorialManager>.Instance.FirstLevelStep == TutorialFirstLevel.Step1) 
         {
             SaveableSingleton<TutorialManager>.Instance.NextLoginScreenStep();
             // New users get the coin reward and must close the success modal before the first

@@ -834,7 +834,7 @@ public class Tile : MonoBehaviour
         Vanish();
         
         if (isInfinite)
-         GridManager.Instance.CollapseGrid();
+         GridManager.Instance.CollapseGrid(false, false);
 
         yield return new WaitWhile(ps.IsAlive);
 
