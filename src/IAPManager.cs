@@ -1,0 +1,109 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using UnityEngine.Purchasing.Extension;
+
+// Buys the catalog's products through Unity IAP and tells the store items how each purchase went.
+public class IAPManager : MivoNor.Utils.MonoSingleton<IAPManager>, IDetailedStoreListener {
+	public static event Action<string> OnPurchaseAttempted;
+	public static event Action<Product> OnIAPPurchaseSucceeded;
+	public static event Action<Product> OnIAPPurchaseFailed;
+
+	// Coin packs go here too, their value the coins they give; ids must match the store items' iapIDs.
+	[SerializeField] private List<ProductData> products = new List<ProductData> {
+		new ProductData("SkipLevel", ProductType.Consumable, 0),
+		new ProductData("NoAds", ProductType.NonConsumable, 0),
+		new ProductData("FreeAds", ProductType.NonConsumable, 0)
+	};
+
+	private IStoreController controller;
+	private IExtensionProvider extensions;
+
+	public bool IsInitialized { get { return controller != null && extensions != null; } }
+
+	protected override void Init() {
+		base.Init();
+		ConfigurationBuilder builder = ConfigurationBuilder.Instance(StandardPurchasingModule.Instance());
+		foreach (ProductData p in products) {
+			if (!string.IsNullOrEmpty(p.id)) {
+				builder.AddProduct(p.id, p.type);
+			}
+		}
+		UnityPurchasing.Initialize(this, builder);
+	}
+
+	public void OnInitialized(IStoreController controller, IExtensionProvider extensions) {
+		this.controller = controller;
+		this.extensions = extensions;
+		Debug.Log("[IAPManager] Store initialised with " + controller.products.all.Length + " products");
+	}
+
+	public void BuyProductID(string productId) {
+		if (OnPurchaseAttempted != null) {
+			OnPurchaseAttempted(productId);
+		}
+		Product product = IsInitialized ? controller.products.WithID(productId) : null;
+		if (product == null || !product.availableToPurchase) {
+			Debug.LogWarning("[IAPManager] Cannot buy " + productId + ": " + (IsInitialized ? "product not available" : "store not initialised"));
+			RaiseFailed(product);
+			return;
+		}
+		Debug.Log("[IAPManager] Buying " + productId);
+		controller.InitiatePurchase(product);
+	}
+
+	public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs purchaseEvent) {
+		Debug.Log("[IAPManager] Purchase succeeded: " + purchaseEvent.purchasedProduct.definition.id);
+		if (OnIAPPurchaseSucceeded != null) {
+			OnIAPPurchaseSucceeded(purchaseEvent.purchasedProduct);
+		}
+		return PurchaseProcessingResult.Complete;
+	}
+
+	public void OnPurchaseFailed(Product product, PurchaseFailureDescription failureDescription) {
+		Debug.Log("[IAPManager] Purchase failed: " + failureDescription.productId + ", " + failureDescription.reason + " (" + failureDescription.message + ")");
+		RaiseFailed(product);
+	}
+
+	private void RaiseFailed(Product product) {
+		if (OnIAPPurchaseFailed != null) {
+			OnIAPPurchaseFailed(product);
+		}
+	}
+
+	// Never null: an id missing from the catalog gives a product worth nothing.
+	public ProductData GetProductData(string productId) {
+		ProductData data = products.Find(p => p.id == productId);
+		if (data == null) {
+			Debug.LogWarning("[IAPManager] No product data for " + productId);
+			data = new ProductData(productId, ProductType.Consumable, 0);
+		}
+		return data;
+	}
+
+	// For example "$0.99 USD"; "-" while the price is not known.
+	public string GetProductLocalizedPriceWithCode(string productId) {
+		Product product = IsInitialized ? controller.products.WithID(productId) : null;
+		if (product == null || product.metadata == null) {
+			return "-";
+		}
+		return product.metadata.localizedPriceString + " " + product.metadata.isoCurrencyCode;
+	}
+
+	public void RestorePurchases(Action<bool> onComplete) {
+		if (!IsInitialized) {
+			Debug.LogWarning("[IAPManager] Cannot restore: store not initialised");
+			if (onComplete != null) {
+				onComplete(false);
+			}
+			return;
+		}
+		extensions.GetExtension<IAppleExtensions>().RestoreTransactions(success => {
+			Debug.Log("[IAPManager] Restore finished: " + (success ? "success" : "failed"));
+			if (onComplete != null) {
+				onComplete(success);
+			}
+		});
+	}
+}

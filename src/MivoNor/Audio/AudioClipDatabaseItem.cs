@@ -1,0 +1,8 @@
+using System;
+
+namespace MivoNor.Audio {
+	// An entry of an AudioClipDatabase.
+	[Serializable]
+	public class AudioClipDatabaseItem {
+	}
+}

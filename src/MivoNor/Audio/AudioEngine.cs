@@ -1,0 +1,135 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Audio;
+
+namespace MivoNor.Audio {
+	// Owns the mixer groups and the saved sfx/music switches, and plays one-shot sound effects.
+	public class AudioEngine : SaveableSingleton<AudioEngine> {
+		private const float MUTED_DB = -80f;
+		private const float UNMUTED_DB = 0f;
+		private const string SFX_KEY = "SFX";
+		private const string MUSIC_KEY = "MUS";
+
+		[Header("Mixer")]
+		[SerializeField] private AudioMixer mixer;
+		[SerializeField] private AudioMixerGroup sfxGroup;
+		[SerializeField] private AudioMixerGroup musicGroup;
+		[SerializeField] private AudioMixerGroup ambienceGroup;
+
+		[Header("Exposed Volume Params")]
+		[SerializeField] private string sfxVolumeParam = "Sfx_Group_Volume";
+		[SerializeField] private string musicVolumeParam = "Music_Group_Volume";
+		[SerializeField] private string ambienceVolumeParam = "Ambience_Group_Volume";
+
+		[Header("One Shots")]
+		[SerializeField] private int maxOneShotSources = 8;
+
+		private readonly List<AudioSource> oneShotSources = new List<AudioSource>();
+		private int nextOneShot;
+		private bool sfxEnabled = true;
+		private bool musicEnabled = true;
+		private bool hasStarted;
+
+		public bool SfxEnabled {
+			get { return sfxEnabled; }
+			set { sfxEnabled = value; }
+		}
+
+		public bool MusicEnabled {
+			get { return musicEnabled; }
+			set { musicEnabled = value; }
+		}
+
+		// The mixer takes values from Start on, so the first Load (in Awake) is applied here; later loads at once.
+		protected void Start() {
+			hasStarted = true;
+			ApplySwitches();
+		}
+
+		private void ApplySwitches() {
+			SetGroupMuted(SoundType.Sfx, !sfxEnabled);
+			SetGroupMuted(SoundType.Music, !musicEnabled);
+			SetGroupMuted(SoundType.Ambience, !musicEnabled);
+		}
+
+		public void MuteAudioGroup(SoundType type) {
+			SetGroupMuted(type, true);
+		}
+
+		public void UnmuteAudioGroup(SoundType type) {
+			SetGroupMuted(type, false);
+		}
+
+		private void SetGroupMuted(SoundType type, bool muted) {
+			if (mixer != null) {
+				mixer.SetFloat(GetVolumeParam(type), muted ? MUTED_DB : UNMUTED_DB);
+			}
+		}
+
+		private string GetVolumeParam(SoundType type) {
+			switch (type) {
+				case SoundType.Music: return musicVolumeParam;
+				case SoundType.Ambience: return ambienceVolumeParam;
+				default: return sfxVolumeParam;
+			}
+		}
+
+		public AudioMixerGroup GetMixerGroup(SoundType type) {
+			switch (type) {
+				case SoundType.Music: return musicGroup;
+				case SoundType.Ambience: return ambienceGroup;
+				default: return sfxGroup;
+			}
+		}
+
+		// Plays a clip once on the Sfx group, on a free pooled source or else the next one in turn.
+		public void Play(AudioClip clip) {
+			if (clip == null) {
+				return;
+			}
+			AudioSource source = GetOneShotSource();
+			source.Stop();
+			source.clip = clip;
+			source.Play();
+		}
+
+		private AudioSource GetOneShotSource() {
+			foreach (AudioSource s in oneShotSources) {
+				if (!s.isPlaying) {
+					return s;
+				}
+			}
+			if (oneShotSources.Count < Mathf.Max(1, maxOneShotSources)) {
+				AudioSource created = gameObject.AddComponent<AudioSource>();
+				created.playOnAwake = false;
+				created.outputAudioMixerGroup = sfxGroup;
+				oneShotSources.Add(created);
+				return created;
+			}
+			AudioSource oldest = oneShotSources[nextOneShot % oneShotSources.Count];
+			nextOneShot = (nextOneShot + 1) % oneShotSources.Count;
+			return oldest;
+		}
+
+		public override Dictionary<string, string> Save() {
+			return new Dictionary<string, string> {
+				{ SFX_KEY, sfxEnabled ? "1" : "0" },
+				{ MUSIC_KEY, musicEnabled ? "1" : "0" }
+			};
+		}
+
+		public override void Load(Dictionary<string, string> data) {
+			sfxEnabled = ReadBool(data, SFX_KEY);
+			musicEnabled = ReadBool(data, MUSIC_KEY);
+			if (hasStarted) {
+				ApplySwitches();
+			}
+		}
+
+		// Both switches are on with no save yet or a missing key.
+		private static bool ReadBool(Dictionary<string, string> data, string key) {
+			string value;
+			return data == null || !data.TryGetValue(key, out value) || value != "0";
+		}
+	}
+}

@@ -1,0 +1,97 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace MivoNor.Audio {
+	// Plays one of its clips through an AudioSource routed to the mixer group of its sound type.
+	public class SoundHelper : MonoBehaviour {
+		public event Action OnPlay;
+
+		[Header("Source")]
+		[SerializeField] protected AudioSource customSource;
+		[SerializeField] protected SoundType soundType = SoundType.Sfx;
+
+		[Header("Clips")]
+		[SerializeField] protected List<AudioClip> clips = new List<AudioClip>();
+
+		protected SoundInstance currentSound;
+		private int lastClipIndex = -1;
+
+		public AudioSource AudioSource {
+			get {
+				SetUpSource();
+				return currentSound.AudioSource;
+			}
+		}
+
+		protected virtual void Awake() {
+			SetUpSource();
+		}
+
+		protected virtual void Update() {
+		}
+
+		// Also called from Play and AudioSource, so a helper whose object never woke up still plays,
+		// and a source made before the AudioEngine woke up is routed once it has.
+		private void SetUpSource() {
+			if (customSource == null) {
+				customSource = GetComponent<AudioSource>();
+				if (customSource == null) {
+					customSource = gameObject.AddComponent<AudioSource>();
+				}
+				customSource.playOnAwake = false;
+			}
+			if (customSource.outputAudioMixerGroup == null && AudioEngine.Instance != null) {
+				customSource.outputAudioMixerGroup = AudioEngine.Instance.GetMixerGroup(soundType);
+			}
+			if (currentSound == null || currentSound.AudioSource != customSource) {
+				currentSound = new SoundInstance(customSource);
+			}
+		}
+
+		public virtual void Play() {
+			SetUpSource();
+			AudioClip clip = NextClip();
+			if (clip != null) {
+				customSource.clip = clip;
+			}
+			// Listeners run before the source starts, so a pitch or volume they set applies to this play.
+			if (OnPlay != null) {
+				OnPlay();
+			}
+			customSource.Play();
+		}
+
+		public virtual void Stop() {
+			if (customSource != null) {
+				customSource.Stop();
+			}
+		}
+
+		public void SetPitch(float pitch) {
+			AudioSource.pitch = pitch;
+		}
+
+		public void SetVolume(float volume) {
+			AudioSource.volume = volume;
+		}
+
+		// A random clip, never the same one twice in a row when there are several.
+		private AudioClip NextClip() {
+			if (clips == null || clips.Count == 0) {
+				return null;
+			}
+			int index = 0;
+			if (clips.Count > 1 && lastClipIndex < 0) {
+				index = UnityEngine.Random.Range(0, clips.Count);
+			} else if (clips.Count > 1) {
+				index = UnityEngine.Random.Range(0, clips.Count - 1);
+				if (index >= lastClipIndex) {
+					index++;
+				}
+			}
+			lastClipIndex = index;
+			return clips[index];
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace MivoNor.Audio {
+	public enum SoundType {
+		Sfx,
+		Music,
+		Ambience
+	}
+}

@@ -1,0 +1,7 @@
+using System;
+
+namespace MivoNor.Utils {
+	// Marks a serialized field as shown but not editable in the inspector; it changes nothing at run time.
+	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false)]
+	public class ReadOnlyAttribute : Attribute { }
+}

@@ -1,0 +1,156 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+using UnityEngine;
+
+namespace MivoNor.Utils {
+	/// Keeps the whole save as one JSON file, save.json in the persistent data folder:
+	/// {UUID: {key: value}} for every saveable plus the metadata under "MetaData". The file is read
+	/// the first time anything asks for it, so a saveable that wakes before this manager still finds
+	/// its data.
+	public class SaveManager : MonoSingleton<SaveManager> {
+		public const string FileName = "save.json";
+		public const string MetaDataKey = "MetaData";
+
+		// Raised after each Save with the JSON just written.
+		public static event Action<string> OnSave;
+
+		static Dictionary<string, Dictionary<string, string>> data;
+		static MetaData metaData;
+		static string loadedPath;
+		static readonly List<ISaveable> saveables = new List<ISaveable>();
+
+		public bool IsLoadComplete { get; private set; }
+
+		public MetaData MetaData {
+			get {
+				EnsureLoaded();
+				return metaData;
+			}
+		}
+
+		static string FilePath { get { return Path.Combine(Application.persistentDataPath, FileName); } }
+
+		protected override void Init() {
+			EnsureLoaded();
+			IsLoadComplete = true;
+		}
+
+		// Collects every live saveable's data, stamps the time, writes the file and raises OnSave.
+		public void Save() {
+			EnsureLoaded();
+			foreach (ISaveable saveable in LiveSaveables()) {
+				try {
+					Dictionary<string, string> saved = saveable.Save();
+					if (saved != null) {
+						data[saveable.UUID] = new Dictionary<string, string>(saved);
+					}
+				} catch (Exception e) {
+					Debug.LogError("[SaveManager]::Could not save " + saveable.UUID + ": " + e);
+				}
+			}
+			metaData.SaveTime = DateTime.Now;
+			string json = WriteFile();
+			if (OnSave != null) { OnSave(json); }
+		}
+
+		// Forgets all saved data, in memory and on disk. Load afterwards gives every saveable null.
+		public void ClearData() {
+			EnsureLoaded();
+			data = new Dictionary<string, Dictionary<string, string>>();
+			metaData = new MetaData();
+			try {
+				if (File.Exists(loadedPath)) { File.Delete(loadedPath); }
+			} catch (Exception e) {
+				Debug.LogError("[SaveManager]::Could not delete " + loadedPath + ": " + e.Message);
+			}
+		}
+
+		// Gives every live saveable its saved data, or null when there is none.
+		public void Load() {
+			EnsureLoaded();
+			foreach (ISaveable saveable in LiveSaveables()) {
+				saveable.Load(GetSavedData(saveable.UUID));
+			}
+		}
+
+		// Takes a whole save (such as the cloud copy) as the current one, loads it at once and keeps
+		// it on disk.
+		public void ReplaceSaveData(Dictionary<string, Dictionary<string, string>> saveData) {
+			EnsureLoaded();
+			metaData = new MetaData();
+			metaData.SaveTime = metaData.ExtractDateTime(saveData);
+			data = Copy(saveData);
+			Load();
+			WriteFile();
+		}
+
+		// The data saved under uuid, as a copy, or null when there is none.
+		internal static Dictionary<string, string> GetSavedData(string uuid) {
+			EnsureLoaded();
+			Dictionary<string, string> saved;
+			return uuid != null && data.TryGetValue(uuid, out saved) && saved != null ? new Dictionary<string, string>(saved) : null;
+		}
+
+		// A later object with the same UUID takes the place of the earlier one.
+		internal static void Register(ISaveable saveable) {
+			EnsureLoaded();
+			saveables.RemoveAll(s => s == saveable || s.UUID == saveable.UUID);
+			saveables.Add(saveable);
+		}
+
+		// Reads the file the first time it is needed, and again when the data folder changes (each
+		// test has its own); the saveables of the old folder are dropped then.
+		static void EnsureLoaded() {
+			string path = FilePath;
+			if (data != null && path == loadedPath) { return; }
+			loadedPath = path;
+			saveables.Clear();
+			Dictionary<string, Dictionary<string, string>> read = null;
+			if (File.Exists(path)) {
+				try {
+					read = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(path));
+				} catch (Exception e) {
+					Debug.LogError("[SaveManager]::Could not read " + path + ": " + e.Message);
+				}
+			}
+			metaData = new MetaData();
+			metaData.SaveTime = metaData.ExtractDateTime(read);
+			data = Copy(read);
+		}
+
+		// A deep copy without the metadata entry.
+		static Dictionary<string, Dictionary<string, string>> Copy(Dictionary<string, Dictionary<string, string>> source) {
+			var copy = new Dictionary<string, Dictionary<string, string>>();
+			if (source == null) { return copy; }
+			foreach (var entry in source) {
+				if (entry.Key != MetaDataKey && entry.Value != null) {
+					copy[entry.Key] = new Dictionary<string, string>(entry.Value);
+				}
+			}
+			return copy;
+		}
+
+		// Saveables still alive; destroyed ones are dropped.
+		static List<ISaveable> LiveSaveables() {
+			saveables.RemoveAll(s => (s as UnityEngine.Object) == null);
+			return new List<ISaveable>(saveables);
+		}
+
+		static string WriteFile() {
+			var all = new Dictionary<string, Dictionary<string, string>>(data);
+			all[MetaDataKey] = metaData.ToDictionary();
+			string json = JsonConvert.SerializeObject(all);
+			try {
+				Directory.CreateDirectory(Path.GetDirectoryName(loadedPath));
+				string temp = loadedPath + ".tmp";
+				File.WriteAllText(temp, json);
+				File.Move(temp, loadedPath, true);
+			} catch (Exception e) {
+				Debug.LogError("[SaveManager]::Could not write " + loadedPath + ": " + e.Message);
+			}
+			return json;
+		}
+	}
+}

@@ -1,0 +1,18 @@
+using System;
+using UnityEngine.Purchasing;
+
+// A product of the store catalog: its id, kind and the coins it gives (0 for non-coin products).
+[Serializable]
+public class ProductData {
+	public string id;
+	public ProductType type = ProductType.Consumable;
+	public int value;
+
+	public ProductData() { }
+
+	public ProductData(string id, ProductType type, int value) {
+		this.id = id;
+		this.type = type;
+		this.value = value;
+	}
+}

@@ -1,0 +1,33 @@
+using System;
+using UnityEngine;
+using MivoNor.Utils;
+
+// Passes TouchKit's gestures on as static events: a press is reported at touch-down (a long press of no duration), so a
+// word starts on the tile first touched; each move of the finger is a pan, and lifting it completes the press and the pan.
+public class TouchKitManager : MonoSingleton<TouchKitManager> {
+	public static event Action<Vector2> OnLongPress;
+	public static event Action OnPressComplete;
+	public static event Action<TKPanRecognizer> OnPan;
+	public static event Action<TKPanRecognizer> OnPanComplete;
+
+	private TKLongPressRecognizer pressRecognizer;
+	private TKPanRecognizer panRecognizer;
+
+	protected override void Init() {
+		pressRecognizer = new TKLongPressRecognizer(0f, float.MaxValue);
+		pressRecognizer.gestureRecognizedEvent += r => OnLongPress?.Invoke(r.startPoint);
+		pressRecognizer.gestureCompleteEvent += r => OnPressComplete?.Invoke();
+
+		panRecognizer = new TKPanRecognizer();
+		panRecognizer.gestureRecognizedEvent += r => OnPan?.Invoke(r);
+		panRecognizer.gestureCompleteEvent += r => OnPanComplete?.Invoke(r);
+
+		TouchKit.addGestureRecognizer(pressRecognizer);
+		TouchKit.addGestureRecognizer(panRecognizer);
+	}
+
+	protected void OnDestroy() {
+		TouchKit.removeGestureRecognizer(pressRecognizer);
+		TouchKit.removeGestureRecognizer(panRecognizer);
+	}
+}

@@ -1,0 +1,17 @@
+// Stand-in for Unity's UnityEngine.RemoteSettings: there are no remote values, so every Get returns the default it is given;
+// ForceUpdate raises Updated at the start of the next frame, as a finished fetch would.
+namespace UnityEngine {
+	public static class RemoteSettings {
+		public delegate void UpdatedEventHandler();
+		public static event UpdatedEventHandler Updated;
+
+		public static string GetString(string key, string defaultValue = "") => defaultValue;
+		public static int GetInt(string key, int defaultValue = 0) => defaultValue;
+		public static float GetFloat(string key, float defaultValue = 0f) => defaultValue;
+		public static bool GetBool(string key, bool defaultValue = false) => defaultValue;
+		public static bool HasKey(string key) => false;
+		public static void ForceUpdate() => Engine.Defer(() => Updated?.Invoke());
+
+		internal static void Reset() { Updated = null; }
+	}
+}
