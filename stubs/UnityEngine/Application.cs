@@ -52,5 +52,6 @@ namespace UnityEngine {
 		public static Rect safeArea => new Rect(0f, 0f, width, height);
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 		public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
+		internal static void Reset() { width = 1080; height = 1920; sleepTimeout = SleepTimeout.SystemSetting; }
 	}
 }

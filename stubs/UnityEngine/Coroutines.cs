@@ -1,6 +1,7 @@
 // Stand-in for Unity's coroutine types: Coroutine, YieldInstruction, CustomYieldInstruction and the Wait* instructions.
 // Engine runs them: null waits a frame, WaitForSeconds game time, WaitForEndOfFrame until after LateUpdate, a Coroutine until it ends,
-// and any IEnumerator (CustomYieldInstruction included) runs nested until its MoveNext returns false.
+// and any IEnumerator (CustomYieldInstruction included) runs nested until its MoveNext returns false; a nested routine or
+// Coroutine that is already over still costs the caller a frame, as in Unity.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,6 +13,8 @@ namespace UnityEngine {
 		internal MonoBehaviour owner;
 		internal IEnumerator root;
 		internal readonly List<IEnumerator> stack = new List<IEnumerator>();
+		// For each nested enumerator above the root: true until the coroutine has waited since it was entered.
+		internal readonly List<bool> unwaited = new List<bool>();
 		internal Engine.Wait wait;
 		internal int waitFrame, waitPhase;
 		internal double until;

@@ -68,6 +68,11 @@ namespace UnityEngine {
 
 		public static GameObject[] RootObjects => roots.ToArray();
 
+		// The running coroutines, for finding what the game waits on: "owner: Routine > Nested (waits for ...)".
+		public static string[] DescribeCoroutines() => coroutines.Where(co => !co.done).Select(co =>
+			co.owner.name + " (" + co.owner.GetType().Name + "): " + string.Join(" > ", co.stack.Select(e => e.GetType().Name))
+			+ " (" + (co.wait == Wait.Coroutine ? "waits for another coroutine" : co.wait == Wait.Seconds ? "waits until t=" + co.until.ToString("F2") : co.wait.ToString()) + ")").ToArray();
+
 		// A prefab or a ScriptableObject asset from Settings/Assets/<name>.json (each loaded once).
 		public static GameObject LoadPrefab(string name) => SceneFill.LoadPrefab(name);
 		public static T LoadAsset<T>(string name) where T : ScriptableObject => (T)SceneFill.LoadAsset(name, typeof(T));
@@ -83,9 +88,24 @@ namespace UnityEngine {
 			destroyQueue.Clear(); destroying.Clear(); coroutines.Clear();
 			lock (deferred) { deferred.Clear(); }
 			batch.Clear(); batchDepth = 0;
-			SceneFill.Reset(); Resources.Reset(); PlayerPrefs.Reset(); RemoteSettings.Reset(); Input.Reset(); Time.Reset();
+			DetachStaticHandlers();
+			SceneFill.Reset(); Resources.Reset(); PlayerPrefs.Reset(); RemoteSettings.Reset(); Input.Reset(); Screen.Reset(); Time.Reset();
 			lock (Exceptions) { Exceptions.Clear(); }
 			lock (Errors) { Errors.Clear(); }
+		}
+
+		// Static events of this assembly forget handlers of the objects just destroyed, as a new process would not have them.
+		static FieldInfo[] staticDelegates;
+		static void DetachStaticHandlers() {
+			staticDelegates ??= typeof(Engine).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters)
+				.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				.Where(f => typeof(Delegate).IsAssignableFrom(f.FieldType) && !f.IsLiteral && !f.IsInitOnly).ToArray();
+			foreach (var f in staticDelegates) {
+				if (!(f.GetValue(null) is Delegate d)) { continue; }
+				Delegate kept = null;
+				foreach (var h in d.GetInvocationList()) { if (!(h.Target is Object)) { kept = Delegate.Combine(kept, h); } }
+				if (!ReferenceEquals(kept, d)) { f.SetValue(null, kept); }
+			}
 		}
 
 		// ---- The frame ----
@@ -463,6 +483,7 @@ namespace UnityEngine {
 			if (co.done) { return; }
 			co.done = true;
 			co.stack.Clear();
+			co.unwaited.Clear();
 			co.waitingOn = null;
 			co.owner.m_Coroutines.Remove(co);
 			if (co.waiters == null) { return; }
@@ -475,11 +496,13 @@ namespace UnityEngine {
 			}
 		}
 		static void SetWait(Coroutine co, Wait wait) {
+			for (int i = 0; i < co.unwaited.Count; i++) { co.unwaited[i] = false; }
 			co.wait = wait;
 			co.waitFrame = Time.frameCount;
 			co.waitPhase = phase;
 		}
-		// Runs the coroutine until it waits: nested enumerators run on a stack, a finished one hands back to its caller at once.
+		// Runs the coroutine until it waits. Nested enumerators run on a stack; one that ends hands back to its caller at once if it
+		// waited on the way, else the caller goes on next frame (as Unity, where yielding a nested routine always costs a frame).
 		static void Advance(Coroutine co) {
 			co.wait = Wait.None;
 			for (int steps = 0; !co.done; steps++) {
@@ -495,6 +518,9 @@ namespace UnityEngine {
 				if (!more) {
 					co.stack.RemoveAt(co.stack.Count - 1);
 					if (co.stack.Count == 0) { End(co, true); return; }
+					bool unwaited = co.unwaited[co.unwaited.Count - 1];
+					co.unwaited.RemoveAt(co.unwaited.Count - 1);
+					if (unwaited) { SetWait(co, Wait.NextFrame); return; }
 					continue;
 				}
 				switch (top.Current) {
@@ -502,12 +528,12 @@ namespace UnityEngine {
 					case WaitForSeconds w: co.until = Time.s_Time + w.m_Seconds; SetWait(co, Wait.Seconds); return;
 					case WaitForEndOfFrame _: SetWait(co, Wait.EndOfFrame); return;
 					case Coroutine other:
-						if (other.done || ReferenceEquals(other, co)) { continue; }
+						if (other.done || ReferenceEquals(other, co)) { SetWait(co, Wait.NextFrame); return; }
 						co.waitingOn = other;
 						(other.waiters ??= new List<Coroutine>()).Add(co);
 						SetWait(co, Wait.Coroutine);
 						return;
-					case IEnumerator nested: co.stack.Add(nested); continue;
+					case IEnumerator nested: co.stack.Add(nested); co.unwaited.Add(true); continue;
 					default: SetWait(co, Wait.NextFrame); return;
 				}
 			}

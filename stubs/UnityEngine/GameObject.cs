@@ -79,20 +79,21 @@ namespace UnityEngine {
 		public T[] GetComponentsInParent<T>(bool includeInactive = false) => InParent(typeof(T), includeInactive, false).Cast<T>().ToArray();
 		public Component[] GetComponentsInParent(Type type, bool includeInactive = false) => InParent(type, includeInactive, false).ToArray();
 
-		// Depth first from this object; without includeInactive only objects active in their hierarchy count
-		// (a prefab asset counts as active here, so its parts can be read).
+		// Depth first from this object, which is always searched; without includeInactive only children active in the hierarchy count
+		// (a prefab asset counts as active here, so its parts can be read). GetComponentInParent likewise.
 		List<Component> InChildren(Type type, bool includeInactive, bool first) {
 			var found = new List<Component>();
-			if (includeInactive || ActiveChain(false)) { Collect(this, type, includeInactive, first, found); }
+			Collect(this, type, includeInactive || ActiveChain(false), includeInactive, first, found);
 			return found;
 		}
-		static void Collect(GameObject g, Type type, bool includeInactive, bool first, List<Component> found) {
+		static void Collect(GameObject g, Type type, bool descend, bool includeInactive, bool first, List<Component> found) {
 			foreach (var c in g.components) {
 				if (type.IsInstanceOfType(c)) { found.Add(c); if (first) { return; } }
 			}
+			if (!descend) { return; }
 			foreach (var child in g.T.m_Children) {
 				if (!includeInactive && !child.m_GameObject.m_Active) { continue; }
-				Collect(child.m_GameObject, type, includeInactive, first, found);
+				Collect(child.m_GameObject, type, true, includeInactive, first, found);
 				if (first && found.Count > 0) { return; }
 			}
 		}
@@ -100,7 +101,7 @@ namespace UnityEngine {
 			var found = new List<Component>();
 			for (Transform t = T; t != null; t = t.m_Parent) {
 				GameObject g = t.m_GameObject;
-				if (!includeInactive && !g.ActiveChain(false)) { continue; }
+				if (!includeInactive && g != this && !g.ActiveChain(false)) { continue; }
 				foreach (var c in g.components) {
 					if (type.IsInstanceOfType(c)) { found.Add(c); if (first) { return found; } }
 				}

@@ -1,13 +1,16 @@
 // Stand-in for Unity's scene and asset loading: fills a new component's serialized fields as a scene file would, by one plain rule.
 // 1. Values: Settings/<Type>.json (for the type and each base), then any inline values, populate the fields by name (Newtonsoft.Json).
 //    Curves are [[time, value], ...]; colours "#RRGGBB[AA]" or [r, g, b, a]; vectors [x, y(, z)]; a ScriptableObject is an inline
-//    object or the name of Settings/Assets/<name>.json (loaded once); a GameObject is a prefab {"name", "components": ["Type" or
-//    {"type": "Type", field values}], "children": [...]} or the name of such a file in Settings/Assets (or Settings/Prefabs);
-//    {"child": true, ...} (and an object for a component field) is a child object in the scene instead; art is a blank placeholder.
-// 2. Then each field still null: a component of a game type gets the nearest ancestor's one, else the scene's singleton, else (for any
-//    component type) a new child object named after the field (inactive for UIScreen types); art gets a blank placeholder; strings
-//    become ""; arrays, lists and [Serializable] classes become empty or new; ScriptableObject fields stay null, and so do GameObject
-//    fields unless Engine.GameObjectFieldsAsChildren is set (then each gets an empty active child named after the field).
+//    object or the name of Settings/Assets/<name>.json (loaded once); a GameObject (or a component on one) given as an object
+//    {"name", "components": ["Type" or {"type": "Type", field values}], "children": [...], "active"} is a child of the component's
+//    object, or a prefab if it says "prefab": true or sits in an asset; a string names the prefab file Settings/Assets/<name>.json
+//    (or Settings/Prefabs/<name>.json); for a component field without "components" the other keys are that component's values.
+//    Art is a blank placeholder named by the string.
+// 2. Then each field still null: a component of a game type gets its own object's or the nearest ancestor's one, else the scene's one if the type is a
+//    singleton or a SaveableBehaviour, else (for any component type) a new child object named after the field (inactive for UIScreen
+//    types); art gets a blank placeholder; strings become ""; arrays, lists and [Serializable] classes become empty or new;
+//    ScriptableObject fields stay null, and so do GameObject fields unless Engine.GameObjectFieldsAsChildren is set (then each gets
+//    an empty active child named after the field). Only game types (global or MivoNor namespaces) get component fields filled.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -22,7 +25,7 @@ using Newtonsoft.Json.Serialization;
 namespace UnityEngine {
 	internal static class SceneFill {
 		const int MaxDepth = 6, MaxNesting = 8;
-		static readonly string[] Reserved = { "$type", "name", "active", "child", "components", "children", "position", "scale", "rect" };
+		static readonly string[] Reserved = { "$type", "name", "active", "child", "prefab", "components", "children", "position", "scale", "rect" };
 		static readonly Dictionary<string, JObject> typeJson = new Dictionary<string, JObject>();
 		static readonly Dictionary<string, ScriptableObject> assetCache = new Dictionary<string, ScriptableObject>();
 		static readonly Dictionary<string, GameObject> prefabCache = new Dictionary<string, GameObject>();
@@ -105,9 +108,9 @@ namespace UnityEngine {
 				return g?.T;
 			}
 			if (IsGameType(ft)) {
-				for (Transform p = og.T.m_Parent; p != null; p = p.m_Parent) {
+				for (Transform p = og.T; p != null; p = p.m_Parent) {
 					Component found = p.m_GameObject.GetComponent(ft);
-					if (found != null) { return found; }
+					if (found != null && found != at) { return found; }
 				}
 				if (IsSingleton(ft)) {
 					var inst = (Component)Engine.FindObjects(ft, true, true).FirstOrDefault();
@@ -150,8 +153,10 @@ namespace UnityEngine {
 			|| t == typeof(ScriptableObject) || t == typeof(Object) || t == typeof(object);
 		// The game's own code is global or under MivoNor; the stand-ins live in the libraries' namespaces.
 		internal static bool IsGameType(Type t) => t.Namespace == null || t.Namespace == "MivoNor" || t.Namespace.StartsWith("MivoNor.");
+		// Singletons, and saveable behaviours (one per save key), are one per scene.
 		static bool IsSingleton(Type t) {
 			for (Type b = t; b != null; b = b.BaseType) {
+				if (b.Name == "SaveableBehaviour") { return true; }
 				if (b.IsGenericType && (b.GetGenericTypeDefinition().Name == "MonoSingleton`1" || b.GetGenericTypeDefinition().Name == "SaveableSingleton`1")) { return true; }
 			}
 			return false;
@@ -432,8 +437,7 @@ namespace UnityEngine {
 					GameObject go = null;
 					if (str != null) { go = LoadPrefab(str); }
 					else if (o != null) {
-						bool child = o.Value<bool?>("child") ?? (t != typeof(GameObject) && o["components"] == null && o["children"] == null);
-						if (child && owner == null) { Debug.LogError("Settings: " + source + ": a child object needs a component to hang under (" + path + ")"); return null; }
+						bool child = owner != null && (o.Value<bool?>("child") ?? !(o.Value<bool?>("prefab") ?? false));
 						go = child ? BuildObject(o, owner.m_GameObject.T, leaf, t) : BuildObject(o, null, leaf, t);
 					}
 					if (go == null || t == typeof(GameObject)) { return go; }
