@@ -31,11 +31,18 @@ public static class Commands {
 	// The open screen and modals, each with its texts, and the grid while a level is on.
 	public static void Show() {
 		ScreenManager screens = UIManager.Instance.ScreenManager;
-		var open = new List<UIScreen> { screens.CurrentScreen };
-		open.AddRange(UnityEngine.Object.FindObjectsOfType<UIModal>().Where(m => m.gameObject.activeInHierarchy));
-		foreach (UIScreen screen in open.Where(s => s != null)) {
-			Output.WriteLine((screen is UIModal ? "modal " : "screen ") + screen.GetType().Name);
-			foreach (TMP_Text text in screen.GetComponentsInChildren<TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text))) {
+		var open = new List<MonoBehaviour> { screens.CurrentScreen };
+		open.AddRange(UnityEngine.Object.FindObjectsOfType<UIModal>());
+		open.AddRange(UnityEngine.Object.FindObjectsOfType<TutorialModal>());
+		foreach (MonoBehaviour screen in open.Where(s => s != null)) {
+			Output.WriteLine((screen is UIModal ? "modal " : screen is TutorialModal ? "tutorial " : "screen ") + screen.GetType().Name);
+			if (screen is LevelSelectScreen) {
+				// The map: each topic's levels, a locked one marked as such.
+				foreach (var topic in LevelManager.Instance.Levels.GroupBy(l => l.Topic.TopicName)) {
+					Output.WriteLine("  topic " + topic.Key + ": " + string.Join(" ", topic.Select(l => l.LevelNumber + (l.IsLocked ? "-locked" : ""))));
+				}
+			}
+			foreach (TMP_Text text in screen.GetComponentsInChildren<TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text) && !(screen is LevelSelectScreen && t.name == "levelNumberText"))) {
 				Output.WriteLine("  " + text.name + ": " + text.text.Replace("\n", " / "));
 			}
 		}

@@ -12,7 +12,7 @@ using UnityEngine;
 public static class GameScene {
 	// The root objects and their components, in the scene's order.
 	static readonly Type[][] roots = {
-		new[] { typeof(Camera) },
+		new[] { typeof(Camera), typeof(OrthographicResize) },
 		new[] { typeof(Core) },
 		new[] { typeof(SaveManager) },
 		new[] { typeof(AudioEngine) },

@@ -1,0 +1,83 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Starts the game as the host does, in a fresh data folder, and runs typed lines on it.
+public sealed class GameRun : IDisposable {
+	public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+	public readonly StringWriter Log = new StringWriter();
+
+	public GameRun() {
+		Directory.CreateDirectory(DataDir);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+		Environment.SetEnvironmentVariable("FB_USER", null);
+		Engine.LogOutput = Log;
+		Commands.Output = Log;
+		Restart();
+	}
+
+	// A new start on the same data folder, as when the player opens the game again.
+	public void Restart() {
+		GameScene.Start();
+		Engine.RunSeconds(3);
+	}
+
+	public string Show() {
+		int from = Log.GetStringBuilder().Length;
+		Commands.Show();
+		return Log.ToString().Substring(from);
+	}
+
+	public void Run(params string[] lines) {
+		foreach (string line in lines) { Commands.Run(line); }
+	}
+
+	// Drags over the tiles that spell the word (neighbours in any of eight directions), if the grid holds it.
+	public bool Spell(string word) {
+		var tiles = UnityEngine.Object.FindObjectsOfType<Tile>().Where(t => t.gameObject.activeInHierarchy).ToList();
+		string[] Path(Tile at, int index, string[] path) {
+			if (char.ToUpper(word[index]) != at.LetterChar || path.Contains(at.Column + "," + at.Row)) { return null; }
+			path = path.Append(at.Column + "," + at.Row).ToArray();
+			if (index == word.Length - 1) { return path; }
+			return tiles.Where(t => Math.Abs(t.Column - at.Column) <= 1 && Math.Abs(t.Row - at.Row) <= 1)
+				.Select(t => Path(t, index + 1, path)).FirstOrDefault(p => p != null);
+		}
+		string[] cells = tiles.Select(t => Path(t, 0, new string[0])).FirstOrDefault(p => p != null);
+		if (cells == null) { return false; }
+		Commands.Drag(cells);
+		return true;
+	}
+
+	// Spells the longest dictionary word that the grid holds; false if none.
+	public bool SpellAny() {
+		if (words == null) {
+			using (var db = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + System.IO.Path.Combine(DataDir, "dwdictionary.db") + ";Pooling=False")) {
+				db.Open();
+				var command = db.CreateCommand();
+				command.CommandText = "SELECT word FROM words WHERE length(word) >= 3 ORDER BY length(word) DESC";
+				using (var reader = command.ExecuteReader()) {
+					words = new System.Collections.Generic.List<string>();
+					while (reader.Read()) { words.Add(reader.GetString(0)); }
+				}
+			}
+		}
+		return words.Any(Spell);
+	}
+	System.Collections.Generic.List<string> words;
+
+	// Plays words until the level is over (won or out of moves).
+	public void PlayLevel() {
+		for (int i = 0; i < 40 && GameManager.Instance.IsInGame && SpellAny(); i++) { Run("wait 3"); }
+		Run("wait 8");
+	}
+
+	public void Dispose() {
+		Engine.Reset();
+		Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions.Select(e => e.ToString())));
+		Directory.Delete(DataDir, true);
+	}
+}
