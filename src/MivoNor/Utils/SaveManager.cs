@@ -19,7 +19,7 @@ namespace MivoNor.Utils {
 		static Dictionary<string, Dictionary<string, string>> data;
 		static MetaData metaData;
 		static string loadedPath;
-		static readonly List<ISaveable> saveables = new List<ISaveable>();
+		static readonly List<SaveableBehaviour> saveables = new List<SaveableBehaviour>();
 
 		public bool IsLoadComplete { get; private set; }
 
@@ -40,7 +40,7 @@ namespace MivoNor.Utils {
 		// Collects every live saveable's data, stamps the time, writes the file and raises OnSave.
 		public void Save() {
 			EnsureLoaded();
-			foreach (ISaveable saveable in LiveSaveables()) {
+			foreach (SaveableBehaviour saveable in LiveSaveables()) {
 				try {
 					Dictionary<string, string> saved = saveable.Save();
 					if (saved != null) {
@@ -70,7 +70,7 @@ namespace MivoNor.Utils {
 		// Gives every live saveable its saved data, or null when there is none.
 		public void Load() {
 			EnsureLoaded();
-			foreach (ISaveable saveable in LiveSaveables()) {
+			foreach (SaveableBehaviour saveable in LiveSaveables()) {
 				saveable.Load(GetSavedData(saveable.UUID));
 			}
 		}
@@ -94,7 +94,7 @@ namespace MivoNor.Utils {
 		}
 
 		// A later object with the same UUID takes the place of the earlier one.
-		internal static void Register(ISaveable saveable) {
+		internal static void Register(SaveableBehaviour saveable) {
 			EnsureLoaded();
 			saveables.RemoveAll(s => s == saveable || s.UUID == saveable.UUID);
 			saveables.Add(saveable);
@@ -133,9 +133,9 @@ namespace MivoNor.Utils {
 		}
 
 		// Saveables still alive; destroyed ones are dropped.
-		static List<ISaveable> LiveSaveables() {
-			saveables.RemoveAll(s => (s as UnityEngine.Object) == null);
-			return new List<ISaveable>(saveables);
+		static List<SaveableBehaviour> LiveSaveables() {
+			saveables.RemoveAll(s => s == null);
+			return new List<SaveableBehaviour>(saveables);
 		}
 
 		static string WriteFile() {

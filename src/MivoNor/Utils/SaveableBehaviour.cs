@@ -2,12 +2,13 @@ using System.Collections.Generic;
 using UnityEngine;
 
 namespace MivoNor.Utils {
-	/// Like SaveableSingleton but without the shared instance: Awake runs Init, then Load with the
-	/// data saved under UUID (null when there is none), then registers with SaveManager.
-	public abstract class SaveableBehaviour : MonoBehaviour, ISaveable {
+	/// An object whose state is kept in the save under UUID. Awake runs Init, then Load with the
+	/// data saved under UUID (null when there is none), and only then registers with SaveManager,
+	/// so Save never comes before Load.
+	public abstract class SaveableBehaviour : MonoBehaviour {
 		[SerializeField] private string uuid;
 
-		// The key in the save; the type name unless set.
+		// The key in the save; the type name unless set, so it is the same on every run.
 		public string UUID {
 			get { return string.IsNullOrEmpty(uuid) ? GetType().Name : uuid; }
 			set { uuid = value; }
