@@ -65,10 +65,12 @@ public static class Commands {
 		string name = target.Substring(0, dot), methodName = target.Substring(dot + 1);
 		MonoBehaviour component = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(true)
 			.Where(c => c.GetType().Name == name || c.name == name)
-			.OrderByDescending(c => c.gameObject.activeInHierarchy).FirstOrDefault();
+			.OrderByDescending(c => c.GetType().Name == name).ThenByDescending(c => c.gameObject.activeInHierarchy).FirstOrDefault();
 		if (component == null) { Output.WriteLine("no object " + name); return; }
 		MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-			.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length);
+			.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length
+				// A typed argument is a number, a word or a name of an enum value: an overload taking an object is passed over.
+				&& m.GetParameters().Take(args.Length).All(p => p.ParameterType.IsPrimitive || p.ParameterType.IsEnum || p.ParameterType == typeof(string)));
 		if (method == null) { Output.WriteLine("no method " + target); return; }
 		object[] values = method.GetParameters().Select((p, i) => i < args.Length ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
 		try {

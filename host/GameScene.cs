@@ -40,7 +40,7 @@ public static class GameScene {
 		new[] { typeof(ScreenManager), typeof(UIManager) },
 	};
 
-	// Builds the scene, opens the loading screen and runs its first frame.
+	// Builds the scene, opens the loading screen and runs frames until it has left.
 	public static void Start() {
 		Engine.Reset();
 		Engine.GameObjectFieldsAsChildren = true;
@@ -51,8 +51,11 @@ public static class GameScene {
 				foreach (Type type in components) { go.AddComponent(type); }
 			}
 		});
+		// The scene's PowerUpManager has no helper of its own: its Start takes the UI's one, which the buttons show.
+		UnityEngine.Object.DestroyImmediate(GameManager.Instance.PowerUpManager.transform.Find("powerUpHelper").gameObject);
 		UIManager.Instance.LoadingScreen.OpenSelf();
-		Engine.Step();
+		// The loading screen waits for the dictionary, Facebook and the ads, then leaves.
+		Engine.RunUntil(() => !(UIManager.Instance.ScreenManager.CurrentScreen is LoadingScreen), 30);
 	}
 
 	// Unity's build ships StreamingAssets/dwdictionary.db; here it is made from its SQL source on the first start.

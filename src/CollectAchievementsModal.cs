@@ -49,6 +49,10 @@ public class CollectAchievementsModal : UIModal
 	{
 		// The coin counter goes back to the level select screen however the modal was closed.
 		UIManager.Instance.LevelSelectScreen.coinsContainer.SetParent(UIManager.Instance.LevelSelectScreen.transform);
+		// So do the flag and the handler: a modal replaced by another (the Facebook prompt) would
+		// else keep them, and the next Load would add a second handler over items it destroys.
+		SaveableSingleton<AchievementManager>.Instance.IsCollectModalOpen = false;
+		AchievementListItem.OnAchievementCollected -= OnAchievementCollected;
 	}
 
 	#endregion

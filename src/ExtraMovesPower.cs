@@ -17,7 +17,7 @@ public class ExtraMovesPower : Power
 
     public ExtraMovesPower()
     {
-        powerType = PowerType.ExtraMoves;
+        powerType = PowerType.StartOfGame;
         used = false;
     }
 
@@ -86,7 +86,7 @@ public class ExtraMovesPower : Power
         }
 
         // The reward is still given in tutorials, where the animation is skipped.
-        SaveableSingleton<GameManager>.Instance.Game.Referee.AddReward(GetRewardAmount());
+        SaveableSingleton<GameManager>.Instance.Game.Referee.AddReward(GetRewardAmount(), true);
     }
 
     private int GetRewardAmount()

@@ -96,10 +96,10 @@ public class FireTile : SpecialTile
 
     private void BurnBelow(Tile tile, bool isInfinite)
     {
-        // Row 4 is treated as the bottom row. A fire tile there with nothing recorded below ends
+        // On the bottom row, a fire tile with nothing recorded below ends
         // the game early. If something is recorded below, the reference is only dropped, so the
         // next burn on this row ends the game.
-        if (tile.Row == 4)
+        if (tile.Row == MonoSingleton<GridManager>.Instance.GridTileCount - 1)
         {
             // Bottom row: Game Over if nothing below
             if (tileBelow == null)
@@ -134,7 +134,7 @@ public class FireTile : SpecialTile
     
     private void FindTileBelow(Tile tile)
     {
-        if (tile.Row == 4)
+        if (tile.Row == MonoSingleton<GridManager>.Instance.GridTileCount - 1)
         {
             tileBelow = null;
         } else

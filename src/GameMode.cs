@@ -915,7 +915,6 @@ public class GameMode : MonoBehaviour
                     {
                         inactiveStart = null;
                     }
-                    tileSoundHelper.OnBombCreated();
                     inactiveStart.Select(false);
                 }
 

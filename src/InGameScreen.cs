@@ -1204,7 +1204,7 @@ public class InGameScreen : UIScreen
 
         progressBar.value = endValue;
 
-        updateTotalScoreCR = null;
+        updateProgressCR = null;
     }
 
     private void AchieveNextStar()

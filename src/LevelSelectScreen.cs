@@ -260,6 +260,7 @@ public class LevelSelectScreen : MivoNor.UI.UIScreen {
 				CostumeData newUnlockedCostume = CharacterManager.Instance.CheckForNewUnlockedCostume();
 				hasUnlockedNewCostume = (newUnlockedCostume != null);
 				if (hasUnlockedNewCostume) {
+					CharacterManager.Instance.UnlockCostume(newUnlockedCostume, false);
 					UIManager.Instance.CostumeUnlockedModal.Load(newUnlockedCostume, delegate {
 						UIManager.Instance.GameCompleteModal.OpenSelf(true);
 						shouldShowGameCompleteModal = false;

@@ -136,7 +136,7 @@ public class PlayfabManager : MonoSingleton<PlayfabManager>
         }
 
         // Subscribed only after login succeeds so saves are not pushed without a PlayFab session.
-        // Each successful login adds another subscription, and OnDestroy removes just one.
+        // Logout removes it again, so a login holds one subscription.
         SaveManager.OnSave += SaveUserData;
 
         // The login callback is not raised here; CR_LoadUserData finishes the login by calling
@@ -157,6 +157,7 @@ public class PlayfabManager : MonoSingleton<PlayfabManager>
     {
         FacebookManager.Instance.Logout();
         currentUser = null;
+        SaveManager.OnSave -= SaveUserData;
     }
 
     #region Get leaderboards
@@ -394,6 +395,9 @@ public class PlayfabManager : MonoSingleton<PlayfabManager>
     /// <param name="score"></param>
     public void SetBestWordScoreLeaderboard(int wordID, int score)
     {
+        // A word missing from the dictionary (ID -1) cannot be encoded, so it is not reported.
+        if (wordID < 0)
+            return;
         SetLeaderboardValue(BEST_WORD_SCORE_STAT_NAME, EncodeBestWord(wordID, score), false);
     }
 

@@ -63,9 +63,8 @@ public class PowerUpButton : MonoBehaviour
 
     public void SetAnimActive(bool isActive)
     {
-        // Returns at once whenever a GameManager instance exists, so in that case the active state
-        // and animator are left untouched.
-        if (SaveableSingleton<GameManager>.Instance != null) return;
+        // Nothing is set before a GameManager instance exists.
+        if (SaveableSingleton<GameManager>.Instance == null) return;
 
         // A non-interactable button keeps its current animation state.
         if (!button.interactable) return;

@@ -637,16 +637,17 @@ public class PowerUpManager : SaveableBehaviour
             //if the new "word" is a valid beginning of a word
             if (SaveableSingleton<WordManager>.Instance.DictionaryTrie.IsValidPrefix(word))
             {
-                // The search descends only when some topic word starts with this prefix. It
-                // returns that branch's result, even null, so the remaining adjacent tiles are not
-                // tried after it.
+                // The search descends only when some topic word starts with this prefix. A branch
+                // that finds nothing leaves the remaining adjacent tiles to be tried.
                 for (int i = 0; i < SaveableSingleton<GameManager>.Instance.CurrentLevel.Topic.AllTopicWords.Count; i++)
                 {
                     if (SaveableSingleton<GameManager>.Instance.CurrentLevel.Topic.AllTopicWords[i].StartsWith(word.ToLower()))
                     {
                         copyUsedTiles.Add(tile);
 
-                        return SearchForTopicWord(word, tile, copyUsedTiles);
+                        string found = SearchForTopicWord(word, tile, copyUsedTiles);
+                        if (found != null) return found;
+                        break;
                     }
                 }
             }

@@ -31,7 +31,7 @@ public class PowerUpStoreItem : StoreItem
         buttonText.text = $"<sprite name=\"Icon - Coin\"> {cost:n0}";
 
         string title1 = $"{amount} {type.ToString()}";
-        if (size != PowerUpPackSize.One)
+        if (amount != 1)
         {
             title1 += "s";
         }

@@ -66,7 +66,7 @@ public class PurchaseSuccessModal : UIModal
         newIcon.transform.localScale = Vector3.one;
         
         // Update UI
-        subtitleText.text = string.Format("You received {0}!", title);
+        subtitleText.text = title;
 
         if (type.HasValue)
         {

@@ -3,7 +3,8 @@ using UnityEngine;
 using MivoNor.Utils;
 
 // Passes TouchKit's gestures on as static events: a press is reported at touch-down (a long press of no duration), so a
-// word starts on the tile first touched; each move of the finger is a pan, and lifting it completes the press and the pan.
+// word starts on the tile first touched; each move of the finger is a pan. The press completes when the finger lifts or
+// moves off (GameMode then leaves the word to the pan), the pan when a finger that panned lifts.
 public class TouchKitManager : MonoSingleton<TouchKitManager> {
 	public static event Action<Vector2> OnLongPress;
 	public static event Action OnPressComplete;
@@ -14,7 +15,7 @@ public class TouchKitManager : MonoSingleton<TouchKitManager> {
 	private TKPanRecognizer panRecognizer;
 
 	protected override void Init() {
-		pressRecognizer = new TKLongPressRecognizer(0f, float.MaxValue);
+		pressRecognizer = new TKLongPressRecognizer(0f);
 		pressRecognizer.gestureRecognizedEvent += r => OnLongPress?.Invoke(r.startPoint);
 		pressRecognizer.gestureCompleteEvent += r => OnPressComplete?.Invoke();
 

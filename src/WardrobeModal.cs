@@ -139,7 +139,7 @@ public class WardrobeModal : UIModal
             Destroy(child.gameObject);
         }
 
-        currentCharacterTransform = Instantiate(CharacterManager.Instance.GetNextChracter(forward), owlPosition).transform;
+        currentCharacterTransform = Instantiate(CharacterManager.Instance.GetNextChracter(forward, true), owlPosition).transform;
         currentCharacter = currentCharacterTransform.GetComponent<Character>();
         UpdateCharacterUI(currentCharacterTransform);
         changeCharacterSound.Play();

@@ -75,9 +75,36 @@ public sealed class GameRun : IDisposable {
 		Run("wait 8");
 	}
 
+	// A level's end counts its words in the dictionary on a worker thread (DictionaryManager.AddWordCounts): waits until
+	// they are written, so that the data folder is not deleted under that thread.
+	public void AwaitWordCounts() {
+		for (int i = 0; i < 1000; i++) {
+			using (var db = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + System.IO.Path.Combine(DataDir, "dwdictionary.db") + ";Mode=ReadOnly;Pooling=False")) {
+				db.Open();
+				var command = db.CreateCommand();
+				command.CommandText = "SELECT count(*) FROM words WHERE count != 0";
+				try {
+					if (Convert.ToInt64(command.ExecuteScalar()) > 0) { Run("wait 0.1"); return; }
+				} catch (Microsoft.Data.Sqlite.SqliteException) { }
+			}
+			System.Threading.Thread.Sleep(2);
+		}
+	}
+
 	public void Dispose() {
+		string exceptions = string.Join("\n", Engine.Exceptions.Select(e => e.ToString()));
 		Engine.Reset();
-		Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions.Select(e => e.ToString())));
+		Assert.True(exceptions.Length == 0, exceptions);
+		// The game writes word counts on a thread of its own: its transaction ends before the folder goes.
+		string db = Path.Combine(DataDir, "dwdictionary.db");
+		if (File.Exists(db)) {
+			using (var connection = new Microsoft.Data.Sqlite.SqliteConnection("Data Source=" + db + ";Pooling=False")) {
+				connection.Open();
+				var command = connection.CreateCommand();
+				command.CommandText = "BEGIN IMMEDIATE; COMMIT;";
+				command.ExecuteNonQuery();
+			}
+		}
 		Directory.Delete(DataDir, true);
 	}
 }

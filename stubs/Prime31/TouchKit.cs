@@ -88,7 +88,7 @@ public abstract class TKAbstractGestureRecognizer {
 }
 
 // Recognised once the finger has stayed down minimumPressDuration seconds within allowableMovement screen pixels (at
-// touch-down when the duration is 0); completes when that finger lifts.
+// touch-down when the duration is 0); completes when that finger lifts or moves farther.
 public class TKLongPressRecognizer : TKAbstractGestureRecognizer {
 	public event Action<TKLongPressRecognizer> gestureRecognizedEvent;
 	public event Action<TKLongPressRecognizer> gestureCompleteEvent;
@@ -110,10 +110,15 @@ public class TKLongPressRecognizer : TKAbstractGestureRecognizer {
 		Check();
 	}
 
+	// As in the library, a recognised press that moves too far completes there, then fails.
 	protected override void TouchMoved(Touch touch) {
-		if (recognized || failed) return;
-		if (Vector2.Distance(touch.position, startPoint) > allowableMovement) failed = true;
-		else Check();
+		if (failed) return;
+		if (Vector2.Distance(touch.position, startPoint) > allowableMovement) {
+			if (recognized) gestureCompleteEvent?.Invoke(this);
+			recognized = false;
+			failed = true;
+		}
+		else if (!recognized) Check();
 	}
 
 	protected override void TouchEnded(Touch touch) {

@@ -9,7 +9,8 @@ namespace UnityEngine {
 		public bool loop;
 		public bool playOnAwake = true;
 		public float spatialBlend;
-		public AudioMixerGroup outputAudioMixerGroup;
+		// A property, as in Unity: the scene's fill leaves it None, so the game routes the source to its group.
+		public AudioMixerGroup outputAudioMixerGroup { get; set; }
 
 		bool playing;
 		float startTime;

@@ -107,9 +107,10 @@ namespace MivoNor.UI {
 		}
 
 		// Open only starts the open animation when the object becomes active, so a screen that is
-		// still closing is switched off first to open afresh.
+		// still closing is switched off first to open afresh. A close that began while the open
+		// animation ran leaves State at Open, but IsOpen is off then.
 		static void Show(UIScreen screen) {
-			if (screen.gameObject.activeSelf && screen.State == UIScreen.AnimState.Closing) {
+			if (screen.gameObject.activeSelf && (screen.State == UIScreen.AnimState.Closing || !screen.animator.GetBool("IsOpen"))) {
 				screen.StopAllCoroutines();
 				screen.gameObject.SetActive(false);
 			}

@@ -37,6 +37,11 @@ namespace MivoNor.Utils {
 			IsLoadComplete = true;
 		}
 
+		// The next start of the game reads the file again, as a new run of the app does.
+		protected void OnDestroy() {
+			data = null;
+		}
+
 		// Collects every live saveable's data, stamps the time, writes the file and raises OnSave.
 		public void Save() {
 			EnsureLoaded();

@@ -1,0 +1,389 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+// Power-ups, character powers, the store, rewards and ads.
+public class StoreTests {
+	static PowerUpManager PowerUps => GameManager.Instance.PowerUpManager;
+	static PowerUpHelper Helper => UIManager.Instance.PowerUpHelper;
+	static int Coins => GameManager.Instance.Coins;
+	static bool AdsRemoved => AppAdvisory.Ads.AdsManager.Instance.AreAdsRemoved;
+	static bool PowerReady => GameManager.Instance.Game.Power.CanActivelyUse();
+	static readonly System.Reflection.FieldInfo letter = typeof(Tile).GetField("letterChar", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+
+	static Tile At(int column, int row) => GridManager.Instance.AllTiles.First(t => t.Column == column && t.Row == row);
+	static string Grid() => string.Concat(GridManager.Instance.AllTiles.OrderBy(t => t.Column).ThenBy(t => t.Row).Select(t => t.LetterChar));
+	static string Hinted() => string.Concat(PowerUps.CurrentHint.Select(t => t.LetterChar));
+	static string Shown(GameRun game, string label) => game.Show().Split('\n').Select(l => l.Trim()).Last(l => l.StartsWith(label + ": ")).Substring(label.Length + 2);
+
+	// Puts a word on row 0 from column 0, and the given letter (if any) on every other tile.
+	static void Letters(string word, char others = '\0') {
+		foreach (Tile tile in GridManager.Instance.AllTiles) {
+			if (tile.Row == 0 && tile.Column < word.Length) { letter.SetValue(tile, char.ToUpper(word[tile.Column])); }
+			else if (others != '\0') { letter.SetValue(tile, others); }
+		}
+	}
+
+	// GameRun.Dispose clears the engine's exceptions before it looks at them: each test looks first.
+	static void NoExceptions() => Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
+
+	static GameRun StartLevel(int id, string character = "Owlbert") {
+		var game = new GameRun();
+		CharacterManager.Instance.SetSpecificCharacter(CharacterManager.Instance.Characters.First(c => c.gameObject.name == character));
+		game.Run("call LevelManager.StartLevel " + id, "wait 3");
+		return game;
+	}
+
+	static GameRun OpenMap() {
+		var game = new GameRun();
+		game.Run("call LevelSelectScreen.LoadScreen", "wait 3");
+		return game;
+	}
+
+	// ---- Power-ups ----
+
+	[Fact]
+	public void HintSpendsOneAndShowsAWordOfTheGridThenOpensTheStoreWhenNoneAreLeft() {
+		using (var game = StartLevel(2)) {
+			game.Run("call PowerUpManager.BuyPowerUp Hint 1", "call PowerUpHelper.Hint");
+			Assert.Equal(0, PowerUps.HintCount);
+			Assert.True(WordManager.Instance.DictionaryTrie.IsValidWord(Hinted()), Hinted());
+			game.Run("wait 2");
+			Assert.All(PowerUps.CurrentHint, t => Assert.True(t.IsHint));
+			game.Run("call PowerUpManager.StopHint", "call PowerUpHelper.Hint");
+			Assert.Contains("modal StoreModal", game.Show());
+			NoExceptions();
+		}
+	}
+
+	[Fact]
+	public void AnIdlePlayerGetsAFreeHintAfterFiveToEightSeconds() {
+		using (var game = StartLevel(2)) {
+			game.Run("wait 4.5");
+			Assert.DoesNotContain(GridManager.Instance.AllTiles, t => t.IsHint);
+			game.Run("wait 4");
+			Assert.Contains(GridManager.Instance.AllTiles, t => t.IsHint);
+			Assert.Equal(0, PowerUps.HintCount);
+			NoExceptions();
+		}
+	}
+
+	[Fact]
+	public void ShuffleSpendsOneAndMovesTheTilesThenOpensTheStoreWhenNoneAreLeft() {
+		using (var game = StartLevel(2)) {
+			game.Run("call PowerUpManager.BuyPowerUp Shuffle 1");
+			string before = Grid();
+			game.Run("call PowerUpHelper.Shuffle", "wait 3");
+			Assert.Equal(0, PowerUps.ShuffleCount);
+			Assert.NotEqual(before, Grid());
+			Assert.Equal(before.OrderBy(c => c), Grid().OrderBy(c => c));
+			game.Run("call PowerUpHelper.Shuffle");
+			Assert.Contains("modal StoreModal", game.Show());
+			NoExceptions();
+		}
+	}
+
+	[Fact]
+	public void SwapTakesTwoTilesAndSpendsOneOnConfirmButNothingOnCancel() {
+		using (var game = StartLevel(2)) {
+			game.Run("call PowerUpManager.BuyPowerUp Swap 1", "call PowerUpHelper.ShowSwapOptions", "drag 0,0", "drag 1,0");
+			char a = At(0, 0).LetterChar, b = At(1, 0).LetterChar;
+			Helper.CancelSwapButton.onClick.Invoke();
+			game.Run("wait 2");
+			Assert.Equal(1, PowerUps.SwapCount);
+			Assert.Equal(a, At(0, 0).LetterChar);
+
+			game.Run("call PowerUpHelper.ShowSwapOptions", "drag 0,0");
+			Assert.False(Helper.ConfirmSwapButton.interactable);
+			game.Run("drag 1,0");
+			Helper.ConfirmSwapButton.onClick.Invoke();
+			game.Run("wait 3");
+			Assert.Equal(0, PowerUps.SwapCount);
+			Assert.Equal(new[] { b, a }, new[] { At(0, 0).LetterChar, At(1, 0).LetterChar });
+			Assert.False(PowerUps.IsSwappingTiles);
+			NoExceptions();
+		}
+	}
+
+	[Fact]
+	public void ShuffleIsFreeWhenNoWordCanBeSpelled() {
+		using (var game = StartLevel(2)) {
+			var real = GridManager.Instance.AllTiles.ToDictionary(t => t, t => (t.LetterChar, t.Column, t.Row));
+			Letters("", 'Q');
+			GridManager.Instance.ShuffleIfNoOptions();
+			game.Run("wait 0.5");
+			foreach (Tile tile in real.Keys) { letter.SetValue(tile, real[tile].LetterChar); }
+			game.Run("wait 3");
+			Assert.Contains(real.Keys, t => (t.Column, t.Row) != (real[t].Column, real[t].Row));
+			Assert.Equal(0, PowerUps.ShuffleCount);
+			Assert.DoesNotContain("StoreModal", game.Show());
+			NoExceptions();
+		}
+	}
+
+	[Fact]
+	public void TheTopicHintTriesTheNextTileWhenABranchLeadsNowhere() {
+		using (var game = StartLevel(2)) {
+			// C at 1,1 with a dead-end O at 0,0, searched first, and C-O-W through 2,2 and 3,3; Q elsewhere.
+			Letters("o", 'Q');
+			foreach (var (column, row, c) in new[] { (1, 1, 'C'), (2, 2, 'O'), (3, 3, 'W') }) { letter.SetValue(At(column, row), c); }
+			GridManager.Instance.AllTiles.Sort((a, b) => a.Column != b.Column ? a.Column - b.Column : a.Row - b.Row);
+			Assert.Equal("COW", PowerUps.GetTopicWord());
+			NoExceptions();
+		}
+	}
+
+	// ---- Character powers ----
+
+	[Fact]
+	public void SpectresFinalHintShowsAWordOnTheLastMoveWithoutSpendingAHint() {
+		using (var game = StartLevel(2, "Spectre")) {
+			Assert.False(PowerReady);
+			GameManager.Instance.Game.Referee.ReduceRemainingUI(9);
+			Assert.True(PowerReady);
+			game.Run("call InGameScreen.UseCharacterPower");
+			Assert.True(WordManager.Instance.DictionaryTrie.IsValidWord(Hinted()), Hinted());
+			Assert.Equal(0, PowerUps.HintCount);
+			Assert.False(PowerReady);
+			NoExceptions();
+		}
+	}
+
+	[Fact]
+	public void HoodinisHammerClearsTheRowAndColumnOfTheChosenTile() {
+		using (var game = StartLevel(2, "Hoodini")) {
+			var used = new List<(int, int)>();
+			Tile.TileUsedDelegate count = t => used.Add((t.Column, t.Row));
+			Tile.OnTileUsed += count;
+			game.Run("call InGameScreen.UseCharacterPower", "drag 2,1");
+			Helper.ConfirmSwapButton.onClick.Invoke();
+			game.Run("wait 8");
+			Tile.OnTileUsed -= count;
+			Assert.Equal(9, used.Distinct().Count());
+			Assert.All(used, t => Assert.True(t.Item1 == 2 || t.Item2 == 1));
+			Assert.False(PowerReady);
+			Assert.True(GridManager.Instance.IsInteractable);
+			NoExceptions();
+		}
+	}
+
+	[Fact]
+	public void CaponeBombsZeusExtraMovesAndOwlbertsTopicWordsReachTheGame() {
+		using (var game = StartLevel(2, "Owl Capone")) {
+			Letters("bear");
+			Assert.True(game.Spell("bear"));
+			game.Run("wait 3");
+			Assert.Contains(GridManager.Instance.AllTiles, t => t.SpecialEffect != null && t.SpecialEffect.Type == TileType.Bomb);
+			NoExceptions();
+		}
+		using (var game = StartLevel(2, "Zeus")) {
+			game.Run("wait 5");
+			Assert.Equal("12", Shown(game, "actionsOrTimerText"));
+			Assert.True(game.SpellAny());
+			game.Run("wait 3");
+			Assert.Equal("11", Shown(game, "actionsOrTimerText"));
+			NoExceptions();
+		}
+		// Level 16 is in Food; cow is a word of Animals, a topic already reached.
+		using (var game = StartLevel(16, "Owlbert")) {
+			Letters("cow");
+			Assert.True(game.Spell("cow"));
+			game.Run("wait 3");
+			Assert.Contains("cow", LevelManager.Instance.Topics.First(t => t.TopicName == "Animals").CompletedTopicWords);
+			NoExceptions();
+		}
+	}
+
+	// ---- Store ----
+
+	[Fact]
+	public void PowerUpPacksAndCostumesAreBoughtWithCoinsAndSavedButRefusedWithTooFew() {
+		using (var game = OpenMap()) {
+			game.Run("call LevelSelectScreen.OpenPowerUpsStore", "wait 1", "call HintMedium.InitiatePurchase");
+			Assert.Equal(0, PowerUps.HintCount);
+			Assert.DoesNotContain("PurchaseSuccessModal", game.Show());
+			Assert.Contains("titleText: 1 Hint\n", game.Show());
+
+			game.Run("call GameManager.AddCoins 200", "call HintMedium.InitiatePurchase", "wait 1");
+			Assert.Equal(5, PowerUps.HintCount);
+			Assert.Equal("135", Shown(game, "coinText"));
+			Assert.Equal("You received 5 Hints!", Shown(game, "subtitleText"));
+
+			game.Run("call PurchaseSuccessModal.Hide", "call StoreModal.OpenOther", "wait 1", "call BowTie.InitiatePurchase");
+			Assert.DoesNotContain(CharacterManager.Instance.UnlockedCostumeItems, c => c.CostumeName == "Bow Tie");
+			game.Run("call GameManager.AddCoins 100", "call BowTie.InitiatePurchase", "wait 2", "call SaveManager.Save");
+			game.Restart();
+			Assert.Equal(5, PowerUps.HintCount);
+			Assert.Equal(85, Coins);
+			Assert.Contains(CharacterManager.Instance.UnlockedCostumeItems, c => c.CostumeName == "Bow Tie");
+			NoExceptions();
+		}
+	}
+
+	[Fact]
+	public void MoneyPurchasesAreRefusedByTheBillingAndRestoreFindsNothing() {
+		using (var game = OpenMap()) {
+			game.Run("call LevelSelectScreen.OpenCoinStore", "wait 1");
+			foreach (string item in new[] { "Coins250", "StarterBundle", "NoAds", "SkipLevel" }) {
+				if (item == "NoAds") { game.Run("call StoreModal.OpenOther", "wait 1"); }
+				game.Run("call " + item + ".InitiatePurchase", "wait 1");
+				Assert.True(UIManager.Instance.StoreModal.ModalCanvas.interactable, item);
+				Assert.Contains("[FakeStore] Purchase of " + item + " failed", game.Log.ToString());
+			}
+			game.Run("call StoreModal.RestorePurchases", "wait 1");
+			Assert.True(UIManager.Instance.StoreModal.ModalCanvas.interactable);
+			Assert.Equal(new[] { 0, 0 }, new[] { Coins, PowerUps.HintCount });
+			Assert.False(AdsRemoved);
+			Assert.Equal(1, LevelManager.Instance.HighestUnlockedLevel.LevelNumber);
+			Assert.DoesNotContain("PurchaseSuccessModal", game.Show());
+			NoExceptions();
+		}
+	}
+
+	[Fact]
+	public void PaidCoinPacksAndBundlesGiveTheirContentsAndOfferToRemoveAdsWhileAdsAreOn() {
+		using (var game = OpenMap()) {
+			game.Run("call LevelSelectScreen.OpenCoinStore", "wait 1");
+			FakeStore.CompleteNextPurchase("Coins1000");
+			game.Run("call Coins1000.InitiatePurchase", "wait 1");
+			Assert.Equal(1000, Coins);
+			Assert.Equal("You received 1,000 Coins!", Shown(game, "subtitleText"));
+
+			FakeStore.CompleteNextPurchase("StarterBundle");
+			game.Run("call PurchaseSuccessModal.Hide", "call StarterBundle.InitiatePurchase", "wait 1");
+			Assert.Equal(1500, Coins);
+			Assert.Equal(new[] { 3, 3, 3 }, new[] { PowerUps.HintCount, PowerUps.ShuffleCount, PowerUps.SwapCount });
+			Assert.Equal("You received the Starter Bundle!  /  Click below to Remove Ads", Shown(game, "subtitleText"));
+			game.Run("call PurchaseSuccessModal.Hide", "wait 1");
+			Assert.True(AdsRemoved);
+
+			FakeStore.CompleteNextPurchase("Coins3000");
+			game.Run("call Coins3000.InitiatePurchase", "wait 1");
+			Assert.Equal(4500, Coins);
+			Assert.Equal("You received 3,000 Coins!", Shown(game, "subtitleText"));
+			NoExceptions();
+		}
+	}
+
+	[Fact]
+	public void PaidNoAdsAndSkipLevelAreGrantedAndSaved() {
+		using (var game = OpenMap()) {
+			game.Run("call LevelSelectScreen.OpenCoinStore", "wait 1", "call StoreModal.OpenOther", "wait 1");
+			FakeStore.CompleteNextPurchase("NoAds");
+			game.Run("call NoAds.InitiatePurchase", "wait 1");
+			Assert.True(AdsRemoved);
+			game.Run("call PurchaseSuccessModal.Hide", "call LevelSelectScreen.OpenCoinStore", "wait 1", "call StoreModal.OpenOther", "wait 1");
+			Assert.Contains("buttonText: Purchased", game.Show());
+
+			FakeStore.CompleteNextPurchase("SkipLevel");
+			game.Run("call SkipLevel.InitiatePurchase", "wait 1", "call PurchaseSuccessModal.Hide", "wait 3");
+			Assert.Contains("topic Animals: 1 2 3-locked", game.Show());
+			game.Run("call SaveManager.Save");
+			game.Restart();
+			Assert.True(AdsRemoved);
+			Assert.Equal(2, LevelManager.Instance.HighestUnlockedLevel.LevelNumber);
+			NoExceptions();
+		}
+	}
+
+	// ---- Rewards ----
+
+	// Saves, moves the last daily reward back by some days and starts the game again: a later visit.
+	static void ComeBackAfter(GameRun game, int days) {
+		game.Run("call SaveManager.Save");
+		string file = System.IO.Path.Combine(game.DataDir, "save.json");
+		var save = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(file));
+		save.Properties().Select(p => p.Value).OfType<Newtonsoft.Json.Linq.JObject>().First(o => o["LDRT"] != null)["LDRT"] = System.DateTime.Now.Date.AddDays(-days).ToString();
+		System.IO.File.WriteAllText(file, save.ToString());
+		game.Restart();
+		game.Run("call LevelSelectScreen.LoadScreen", "wait 5");
+	}
+
+	[Fact]
+	public void TheDailyRewardFollowsTheStreakAcrossDaysAndStartsAgainAfterAGap() {
+		using (var game = OpenMap()) {
+			ComeBackAfter(game, 1);
+			Assert.Contains("screen DailyRewardScreen", game.Show());
+			Assert.Equal("You earned your daily reward! / 20 <sprite name=\"Icon - Coin\">", Shown(game, "subtitleText"));
+			Assert.Equal(20, Coins);
+			game.Run("call PurchaseSuccessModal.Hide", "wait 3");
+			ComeBackAfter(game, 0);
+			Assert.Contains("screen LevelSelectScreen", game.Show());
+			ComeBackAfter(game, 1);
+			Assert.Equal(2, PowerUps.HintCount);
+			ComeBackAfter(game, 3);
+			Assert.Equal(40, Coins);
+			NoExceptions();
+		}
+	}
+
+	[Fact]
+	public void TheFreeCoinsVideoGivesTenCoinsThenWaitsHalfAnHour() {
+		using (var game = OpenMap()) {
+			game.Run("call LevelSelectScreen.PlayVideoForVC", "wait 1");
+			Assert.Equal(10, Coins);
+			Assert.Equal("You received 10 coins!", Shown(game, "subtitleText"));
+			game.Run("call PurchaseSuccessModal.Hide", "wait 1");
+			Assert.Equal("29:59", Shown(game, "timerText"));
+
+			RewardsManager.Instance.NextRewardedVideoTime = System.DateTime.Now;
+			game.Run("wait 1");
+			Assert.Equal("Free Coins!", Shown(game, "timerText"));
+			Assert.True(UIManager.Instance.LevelSelectScreen.V4VCLoadingButton.interactable);
+			NoExceptions();
+		}
+	}
+
+	// Takes the level to its last move and spells a short word there, so the out-of-moves modal opens.
+	static void RunOutOfMoves(GameRun game) {
+		GameManager.Instance.Game.Referee.ReduceRemainingUI(9);
+		Letters("tip");
+		Assert.True(game.Spell("tip"));
+		game.Run("wait 3");
+		Assert.Contains("modal OutOfMovesModal", game.Show());
+	}
+
+	[Fact]
+	public void OutOfMovesGivesThreeMovesForAVideoOrTenCoinsAndOpensTheStoreWithoutThem() {
+		using (var game = StartLevel(2)) {
+			RunOutOfMoves(game);
+			game.Run("call OutOfMovesModal.WatchVideoForReward", "wait 2");
+			Assert.DoesNotContain("modal OutOfMovesModal", game.Show());
+			Assert.Equal("3", Shown(game, "actionsOrTimerText"));
+			NoExceptions();
+		}
+		using (var game = StartLevel(2)) {
+			RunOutOfMoves(game);
+			game.Run("call OutOfMovesModal.BuyRewardWithCoins", "wait 1");
+			Assert.Contains("modal StoreModal", game.Show());
+			game.Run("call StoreModal.ReturnToPreviousScreen", "wait 1", "call GameManager.AddCoins 15", "call OutOfMovesModal.BuyRewardWithCoins", "wait 2");
+			Assert.Equal(5, Coins);
+			Assert.DoesNotContain("modal OutOfMovesModal", game.Show());
+			Assert.Equal("3", Shown(game, "actionsOrTimerText"));
+			NoExceptions();
+		}
+	}
+
+	[Fact]
+	public void AFailedLevelMayOfferABundleThatOnlyAPaidPurchaseGives() {
+		using (var game = StartLevel(2)) {
+			RunOutOfMoves(game);
+			game.Run("call OutOfMovesModal.ExitGame", "wait 5");
+			game.AwaitWordCounts();
+			Assert.Contains("levelStatusText: FAILED", game.Show());
+			// The offer shows on half of the failures.
+			for (int i = 0; i < 30 && !Object.FindObjectOfType<PointOfSaleWidget>().gameObject.activeInHierarchy; i++) { game.Run("call PointOfSaleWidget.Load"); }
+			Assert.Contains("titleText: Level Helper Pack", game.Show());
+
+			game.Run("call BundleStoreItem.InitiatePurchase", "wait 1");
+			Assert.Equal(0, Coins);
+			FakeStore.CompleteNextPurchase("OfferBundle");
+			game.Run("call BundleStoreItem.InitiatePurchase", "wait 1");
+			Assert.Equal(new[] { 200, 2 }, new[] { Coins, PowerUps.HintCount });
+			Assert.Equal("You received Level Helper Pack!", Shown(game, "subtitleText"));
+			NoExceptions();
+		}
+	}
+}
