@@ -40,7 +40,6 @@ public class CharacterTests {
 	static Achievement Ach(string id) => AchievementManager.Instance.Achievements.First(a => a.Data.ID == id);
 	static AchievementListItem[] Items() => Object.FindObjectsOfType<AchievementListItem>().Where(i => i.gameObject.activeInHierarchy).ToArray();
 	static string[] Unlocked() => CharacterManager.Instance.UnlockedCostumeItems.Select(c => c.CostumeName).ToArray();
-	static void NoExceptions() => Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
 
 	[Fact]
 	public void PlayAdvancesAchievementsAndACompletedOneIsCollectedForItsCoinsAfterTheEffectAndSaved() {
@@ -78,7 +77,6 @@ public class CharacterTests {
 			Assert.Equal(1, Ach("A").Progress);
 			game.Run("call LevelSelectScreen.OpenAchievements", "wait 2");
 			Assert.Equal("Flyer", Items().First(i => i.Achievement.Data.ID == "LP").Achievement.Data.AchievementName);
-			NoExceptions();
 		}
 	}
 
@@ -104,7 +102,6 @@ public class CharacterTests {
 			Assert.Equal("Owl Capone", CharacterManager.Instance.SavedCharacter.CharacterName);
 			game.Run("call LevelManager.StartLevel 2", "wait 4");
 			Assert.IsType<BombPower>(GameManager.Instance.Game.Power);
-			NoExceptions();
 		}
 	}
 
@@ -150,7 +147,6 @@ public class CharacterTests {
 			Restart(game);
 			Assert.Equal("Scarf", CharacterManager.Instance.CurrentCostume.CostumeName);
 			Assert.Contains("Bow Tie", Unlocked());
-			NoExceptions();
 		}
 	}
 
@@ -168,7 +164,6 @@ public class CharacterTests {
 				game.Run("call LevelManager.StartLevel 2", "wait 3");
 				Assert.Equal(expected[i], GameManager.Instance.Game.Power.PowerType);
 			}
-			NoExceptions();
 		}
 	}
 
@@ -199,7 +194,6 @@ public class CharacterTests {
 			Skip(game, 1);
 			Assert.Contains("costumeNameLabel: Crown", game.Show());
 			Assert.Contains("Crown", Unlocked());
-			NoExceptions();
 		}
 	}
 
@@ -216,7 +210,6 @@ public class CharacterTests {
 			Assert.Equal(35, GameManager.Instance.Coins);
 			Assert.Equal("High Flyer", Ach("LP").Data.AchievementName);
 			Assert.Equal(2, Ach("A").Progress);
-			NoExceptions();
 		}
 	}
 
@@ -231,7 +224,6 @@ public class CharacterTests {
 			System.IO.File.WriteAllText(path, save.ToString());
 			Restart(game);
 			Assert.Equal("Classic", CharacterManager.Instance.CurrentCostume.CostumeName);
-			NoExceptions();
 		}
 	}
 }

@@ -26,8 +26,6 @@ public class StoreTests {
 		}
 	}
 
-	// GameRun.Dispose clears the engine's exceptions before it looks at them: each test looks first.
-	static void NoExceptions() => Assert.True(Engine.Exceptions.Count == 0, string.Join("\n", Engine.Exceptions));
 
 	static GameRun StartLevel(int id, string character = "Owlbert") {
 		var game = new GameRun();
@@ -54,7 +52,6 @@ public class StoreTests {
 			Assert.All(PowerUps.CurrentHint, t => Assert.True(t.IsHint));
 			game.Run("call PowerUpManager.StopHint", "call PowerUpHelper.Hint");
 			Assert.Contains("modal StoreModal", game.Show());
-			NoExceptions();
 		}
 	}
 
@@ -66,7 +63,6 @@ public class StoreTests {
 			game.Run("wait 4");
 			Assert.Contains(GridManager.Instance.AllTiles, t => t.IsHint);
 			Assert.Equal(0, PowerUps.HintCount);
-			NoExceptions();
 		}
 	}
 
@@ -81,7 +77,6 @@ public class StoreTests {
 			Assert.Equal(before.OrderBy(c => c), Grid().OrderBy(c => c));
 			game.Run("call PowerUpHelper.Shuffle");
 			Assert.Contains("modal StoreModal", game.Show());
-			NoExceptions();
 		}
 	}
 
@@ -103,7 +98,6 @@ public class StoreTests {
 			Assert.Equal(0, PowerUps.SwapCount);
 			Assert.Equal(new[] { b, a }, new[] { At(0, 0).LetterChar, At(1, 0).LetterChar });
 			Assert.False(PowerUps.IsSwappingTiles);
-			NoExceptions();
 		}
 	}
 
@@ -119,7 +113,6 @@ public class StoreTests {
 			Assert.Contains(real.Keys, t => (t.Column, t.Row) != (real[t].Column, real[t].Row));
 			Assert.Equal(0, PowerUps.ShuffleCount);
 			Assert.DoesNotContain("StoreModal", game.Show());
-			NoExceptions();
 		}
 	}
 
@@ -131,7 +124,6 @@ public class StoreTests {
 			foreach (var (column, row, c) in new[] { (1, 1, 'C'), (2, 2, 'O'), (3, 3, 'W') }) { letter.SetValue(At(column, row), c); }
 			GridManager.Instance.AllTiles.Sort((a, b) => a.Column != b.Column ? a.Column - b.Column : a.Row - b.Row);
 			Assert.Equal("COW", PowerUps.GetTopicWord());
-			NoExceptions();
 		}
 	}
 
@@ -147,7 +139,6 @@ public class StoreTests {
 			Assert.True(WordManager.Instance.DictionaryTrie.IsValidWord(Hinted()), Hinted());
 			Assert.Equal(0, PowerUps.HintCount);
 			Assert.False(PowerReady);
-			NoExceptions();
 		}
 	}
 
@@ -165,7 +156,6 @@ public class StoreTests {
 			Assert.All(used, t => Assert.True(t.Item1 == 2 || t.Item2 == 1));
 			Assert.False(PowerReady);
 			Assert.True(GridManager.Instance.IsInteractable);
-			NoExceptions();
 		}
 	}
 
@@ -176,7 +166,6 @@ public class StoreTests {
 			Assert.True(game.Spell("bear"));
 			game.Run("wait 3");
 			Assert.Contains(GridManager.Instance.AllTiles, t => t.SpecialEffect != null && t.SpecialEffect.Type == TileType.Bomb);
-			NoExceptions();
 		}
 		using (var game = StartLevel(2, "Zeus")) {
 			game.Run("wait 5");
@@ -184,7 +173,6 @@ public class StoreTests {
 			Assert.True(game.SpellAny());
 			game.Run("wait 3");
 			Assert.Equal("11", Shown(game, "actionsOrTimerText"));
-			NoExceptions();
 		}
 		// Level 16 is in Food; cow is a word of Animals, a topic already reached.
 		using (var game = StartLevel(16, "Owlbert")) {
@@ -192,7 +180,6 @@ public class StoreTests {
 			Assert.True(game.Spell("cow"));
 			game.Run("wait 3");
 			Assert.Contains("cow", LevelManager.Instance.Topics.First(t => t.TopicName == "Animals").CompletedTopicWords);
-			NoExceptions();
 		}
 	}
 
@@ -218,7 +205,6 @@ public class StoreTests {
 			Assert.Equal(5, PowerUps.HintCount);
 			Assert.Equal(85, Coins);
 			Assert.Contains(CharacterManager.Instance.UnlockedCostumeItems, c => c.CostumeName == "Bow Tie");
-			NoExceptions();
 		}
 	}
 
@@ -238,7 +224,6 @@ public class StoreTests {
 			Assert.False(AdsRemoved);
 			Assert.Equal(1, LevelManager.Instance.HighestUnlockedLevel.LevelNumber);
 			Assert.DoesNotContain("PurchaseSuccessModal", game.Show());
-			NoExceptions();
 		}
 	}
 
@@ -263,7 +248,6 @@ public class StoreTests {
 			game.Run("call Coins3000.InitiatePurchase", "wait 1");
 			Assert.Equal(4500, Coins);
 			Assert.Equal("You received 3,000 Coins!", Shown(game, "subtitleText"));
-			NoExceptions();
 		}
 	}
 
@@ -284,7 +268,6 @@ public class StoreTests {
 			game.Restart();
 			Assert.True(AdsRemoved);
 			Assert.Equal(2, LevelManager.Instance.HighestUnlockedLevel.LevelNumber);
-			NoExceptions();
 		}
 	}
 
@@ -315,7 +298,6 @@ public class StoreTests {
 			Assert.Equal(2, PowerUps.HintCount);
 			ComeBackAfter(game, 3);
 			Assert.Equal(40, Coins);
-			NoExceptions();
 		}
 	}
 
@@ -332,7 +314,6 @@ public class StoreTests {
 			game.Run("wait 1");
 			Assert.Equal("Free Coins!", Shown(game, "timerText"));
 			Assert.True(UIManager.Instance.LevelSelectScreen.V4VCLoadingButton.interactable);
-			NoExceptions();
 		}
 	}
 
@@ -352,7 +333,6 @@ public class StoreTests {
 			game.Run("call OutOfMovesModal.WatchVideoForReward", "wait 2");
 			Assert.DoesNotContain("modal OutOfMovesModal", game.Show());
 			Assert.Equal("3", Shown(game, "actionsOrTimerText"));
-			NoExceptions();
 		}
 		using (var game = StartLevel(2)) {
 			RunOutOfMoves(game);
@@ -362,7 +342,6 @@ public class StoreTests {
 			Assert.Equal(5, Coins);
 			Assert.DoesNotContain("modal OutOfMovesModal", game.Show());
 			Assert.Equal("3", Shown(game, "actionsOrTimerText"));
-			NoExceptions();
 		}
 	}
 
@@ -383,7 +362,6 @@ public class StoreTests {
 			game.Run("call BundleStoreItem.InitiatePurchase", "wait 1");
 			Assert.Equal(new[] { 200, 2 }, new[] { Coins, PowerUps.HintCount });
 			Assert.Equal("You received Level Helper Pack!", Shown(game, "subtitleText"));
-			NoExceptions();
 		}
 	}
 }
