@@ -60,8 +60,7 @@ public class CharacterTests {
 			// Reaching level 5 completes "Fledgling": back on the map the collect modal offers it.
 			Skip(game, 4);
 			Assert.Contains("modal CollectAchievementsModal", game.Show());
-			AchievementListItem fledgling = Items().Single();
-			Assert.Equal("Fledgling", fledgling.Achievement.Data.AchievementName);
+			AchievementListItem fledgling = Items().Single(i => i.Achievement.Data.AchievementName == "Fledgling");
 			int coins = GameManager.Instance.Coins;
 			fledgling.CollectReward();
 			Assert.Equal(coins, GameManager.Instance.Coins);

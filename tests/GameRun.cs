@@ -23,6 +23,8 @@ public sealed class GameRun : IDisposable {
 	// A new start on the same data folder, as when the player opens the game again.
 	public void Restart() {
 		GameScene.Start();
+		// The same letters on every run.
+		UnityEngine.Random.InitState(1);
 		Engine.RunSeconds(3);
 	}
 
