@@ -96,7 +96,6 @@ public sealed class GameRun : IDisposable {
 	public void Dispose() {
 		string exceptions = string.Join("\n", Engine.Exceptions.Select(e => e.ToString()));
 		Engine.Reset();
-		Assert.True(exceptions.Length == 0, exceptions);
 		// The game writes word counts on a thread of its own: its transaction ends before the folder goes.
 		string db = Path.Combine(DataDir, "dwdictionary.db");
 		if (File.Exists(db)) {
@@ -108,5 +107,6 @@ public sealed class GameRun : IDisposable {
 			}
 		}
 		Directory.Delete(DataDir, true);
+		Assert.True(exceptions.Length == 0, exceptions);
 	}
 }
