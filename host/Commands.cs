@@ -106,5 +106,6 @@ public static class Commands {
 		Engine.Step();
 	}
 
-	static List<Tile> Tiles() => UnityEngine.Object.FindObjectsOfType<Tile>().Where(t => t.gameObject.activeInHierarchy).ToList();
+	// The grid's tiles.
+	public static List<Tile> Tiles() => UnityEngine.Object.FindObjectsOfType<Tile>().Where(t => t.gameObject.activeInHierarchy).ToList();
 }

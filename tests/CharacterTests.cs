@@ -7,19 +7,16 @@ using Xunit;
 public class CharacterTests {
 	static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
-	// TutorialManager's inspector switch; it is not saved, so it is set again after each start.
-	static void NoTutorials() => typeof(TutorialManager).GetField("disableTutorial", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(TutorialManager.Instance, true);
-
 	static GameRun AtMap() {
 		var game = new GameRun();
-		NoTutorials();
+		GameRun.DisableTutorials();
 		game.Run("call LoginScreen.GoToLevelSelect", "wait 5");
 		return game;
 	}
 
 	static void Restart(GameRun game) {
 		game.Restart();
-		NoTutorials();
+		GameRun.DisableTutorials();
 		game.Run("call LoginScreen.GoToLevelSelect", "wait 5");
 	}
 

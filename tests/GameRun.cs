@@ -28,6 +28,11 @@ public sealed class GameRun : IDisposable {
 		Engine.RunSeconds(3);
 	}
 
+	// TutorialManager's inspector switch that turns the tutorials off.
+	public static void DisableTutorials() {
+		typeof(TutorialManager).GetField("disableTutorial", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(TutorialManager.Instance, true);
+	}
+
 	public string Show() {
 		int from = Log.GetStringBuilder().Length;
 		Commands.Show();
@@ -40,7 +45,7 @@ public sealed class GameRun : IDisposable {
 
 	// Drags over the tiles that spell the word (neighbours in any of eight directions), if the grid holds it.
 	public bool Spell(string word) {
-		var tiles = UnityEngine.Object.FindObjectsOfType<Tile>().Where(t => t.gameObject.activeInHierarchy).ToList();
+		var tiles = Commands.Tiles();
 		string[] Path(Tile at, int index, string[] path) {
 			if (char.ToUpper(word[index]) != at.LetterChar || path.Contains(at.Column + "," + at.Row)) { return null; }
 			path = path.Append(at.Column + "," + at.Row).ToArray();

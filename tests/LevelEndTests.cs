@@ -15,12 +15,11 @@ public class LevelEndTests {
 	}
 
 	static void ToMap(GameRun game) {
-		typeof(TutorialManager).GetField("disableTutorial", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(TutorialManager.Instance, true);
+		GameRun.DisableTutorials();
 		game.Run("call LoginScreen.GoToLevelSelect", "wait 5");
 	}
 
-	static List<Tile> Tiles() => UnityEngine.Object.FindObjectsOfType<Tile>().Where(t => t.gameObject.activeInHierarchy).ToList();
-	static Tile At(int column, int row) => Tiles().First(t => t.Column == column && t.Row == row);
+	static Tile At(int column, int row) => Commands.Tiles().First(t => t.Column == column && t.Row == row);
 
 	// Paths over neighbouring tiles spelling dictionary words of the given lengths (longest first) that pass the test.
 	// Words of any topic (or with a topic base form) are left out: the default owl's power counts them as topic words.
@@ -35,7 +34,7 @@ public class LevelEndTests {
 			using (var reader = command.ExecuteReader()) { while (reader.Read()) { words.Add(reader.GetString(0)); } }
 		}
 		var topicWords = new HashSet<string>(LevelManager.Instance.Topics.SelectMany(t => t.AllTopicWords));
-		var tiles = Tiles();
+		var tiles = Commands.Tiles();
 		List<Tile> Find(string word, Tile at, List<Tile> path) {
 			if (char.ToUpper(word[path.Count]) != at.LetterChar || path.Contains(at)) { return null; }
 			path = path.Append(at).ToList();
@@ -93,17 +92,17 @@ public class LevelEndTests {
 			string word = SpellWhere(game, 5, 8, p => p.Last().Column % 4 != 0 && p.Last().Row % 4 != 0);
 			game.Run("wait 2");
 			Assert.Equal(1, madeSounds);
-			Tile bomb = Tiles().Single(t => t.SpecialEffect?.Type == TileType.Bomb);
+			Tile bomb = Commands.Tiles().Single(t => t.SpecialEffect?.Type == TileType.Bomb);
 			Assert.Equal(char.ToUpper(word.Last()), bomb.LetterChar);
 			// Any bomb covers at least the four tiles beside it.
-			var beside = Tiles().Where(t => Math.Abs(t.Column - bomb.Column) + Math.Abs(t.Row - bomb.Row) == 1).ToList();
+			var beside = Commands.Tiles().Where(t => Math.Abs(t.Column - bomb.Column) + Math.Abs(t.Row - bomb.Row) == 1).ToList();
 
 			SpellWhere(game, 3, 4, p => p.Contains(bomb));
 			game.Run("wait 0.05");
 			Assert.True(bomb.IsVanished);
 			Assert.All(beside, t => Assert.True(t.IsVanished));
 			game.Run("wait 2");
-			Assert.DoesNotContain(Tiles(), t => t.SpecialEffect?.Type == TileType.Bomb);
+			Assert.DoesNotContain(Commands.Tiles(), t => t.SpecialEffect?.Type == TileType.Bomb);
 		}
 	}
 
@@ -111,7 +110,7 @@ public class LevelEndTests {
 	public void FireTileBurnsDownItsColumnAndEndsTheLevelAtTheBottomRow() {
 		using (var game = AtLevel(19)) {
 			// A 7x7 score attack level; the fire is lit on row 3 over plain tiles, and words keep off its column.
-			int column = Enumerable.Range(0, 7).First(c => Tiles().All(t => t.Column != c || t.Row < 3 || t.SpecialEffect == null));
+			int column = Enumerable.Range(0, 7).First(c => Commands.Tiles().All(t => t.Column != c || t.Row < 3 || t.SpecialEffect == null));
 			Tile fire = At(column, 3);
 			fire.UpdateTileType(TileType.Fire);
 			var rows = new List<int>();
@@ -134,7 +133,7 @@ public class LevelEndTests {
 	// The level's one starting bonus tile of the kind is on the grid; a word over it (made of plain tiles otherwise) scores its letters times factor.
 	static void BonusTileMultipliesTheWord(int levelId, TileType kind, int factor) {
 		using (var game = AtLevel(levelId)) {
-			Assert.Single(Tiles(), t => t.SpecialEffect?.Type == kind);
+			Assert.Single(Commands.Tiles(), t => t.SpecialEffect?.Type == kind);
 			List<Tile> path = FindWord(game, 3, 4, p => p.All(t => t.SpecialEffect == null));
 			path[1].UpdateTileType(kind);
 			int letters = Letters(path);

@@ -8,7 +8,7 @@ using Xunit;
 public class ModeTests {
 	// Tutorials off (TutorialManager's own setting), then the level started as the map's button does.
 	static string StartLevel(GameRun game, int id) {
-		typeof(TutorialManager).GetField("disableTutorial", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(TutorialManager.Instance, true);
+		GameRun.DisableTutorials();
 		game.Run("call LoginScreen.GoToLevelSelect", "wait 3");
 		// A fixed grid each run (the play below wins and loses on almost any, but not on every one).
 		UnityEngine.Random.InitState(1);
@@ -18,11 +18,10 @@ public class ModeTests {
 		return pregame;
 	}
 
-	static List<Tile> Tiles() => UnityEngine.Object.FindObjectsOfType<Tile>().Where(t => t.gameObject.activeInHierarchy).ToList();
 
 	// Every dictionary word of 3+ letters the grid holds now, with the tiles of one path for it.
 	static List<(string word, List<Tile> path)> GridWords() {
-		var tiles = Tiles();
+		var tiles = Commands.Tiles();
 		var trie = WordManager.Instance.DictionaryTrie;
 		var found = new List<(string, List<Tile>)>();
 		void Walk(Tile at, string prefix, List<Tile> path) {
@@ -93,7 +92,7 @@ public class ModeTests {
 	public void ScoreAttackScoresValidWordsKeepsInvalidOnesCountsMovesLightsStarsAndEnds() {
 		using (var game = new GameRun()) {
 			Assert.Contains("objectiveText: Reach 90 points", StartLevel(game, 2));
-			var tiles = Tiles();
+			var tiles = Commands.Tiles();
 			Assert.Equal(25, tiles.Count);
 			Assert.All(tiles, t => Assert.InRange(t.LetterChar, 'A', 'Z'));
 
@@ -101,11 +100,11 @@ public class ModeTests {
 			var trie = WordManager.Instance.DictionaryTrie;
 			var row = tiles.Where(t => t.Row == 0).OrderBy(t => t.Column).ToList();
 			var bad = Enumerable.Range(0, 3).Select(i => row.Skip(i).Take(3).ToList()).First(p => !trie.IsValidWord(string.Concat(p.Select(t => t.LetterChar))));
-			string before = string.Concat(Tiles().OrderBy(t => t.Row * 10 + t.Column).Select(t => t.LetterChar));
+			string before = string.Concat(Commands.Tiles().OrderBy(t => t.Row * 10 + t.Column).Select(t => t.LetterChar));
 			Drag(game, bad);
 			Assert.Equal(0, Score());
 			Assert.Equal("10", Text("actionsOrTimerText"));
-			Assert.Equal(before, string.Concat(Tiles().OrderBy(t => t.Row * 10 + t.Column).Select(t => t.LetterChar)));
+			Assert.Equal(before, string.Concat(Commands.Tiles().OrderBy(t => t.Row * 10 + t.Column).Select(t => t.LetterChar)));
 
 			// A word with no special tile and no topic word scores its letters plus the length bonus.
 			var word = GridWords().Where(w => w.path.All(t => t.SpecialEffect == null) && !IsTopicWord(w.word))
@@ -113,8 +112,8 @@ public class ModeTests {
 			Drag(game, word.path);
 			Assert.Equal(LetterSum(word.word) + GameManager.GetLengthBonusScore(word.word), Score());
 			Assert.Equal("9", Text("actionsOrTimerText"));
-			Assert.Equal(25, Tiles().Count);
-			Assert.All(Tiles(), t => Assert.False(t.IsVanished));
+			Assert.Equal(25, Commands.Tiles().Count);
+			Assert.All(Commands.Tiles(), t => Assert.False(t.IsVanished));
 
 			// Playing on: the stars light at the level's targets, the level is won.
 			Play(game, Any, Longest);
@@ -237,9 +236,9 @@ public class ModeTests {
 	public void BuddyTilesPairWhenOneWordUsesBoth() {
 		using (var game = new GameRun()) {
 			Assert.Contains("objectiveText: Pair 3 buddy tiles", StartLevel(game, 30));
-			Assert.Equal(2, Tiles().Count(IsBuddy));
+			Assert.Equal(2, Commands.Tiles().Count(IsBuddy));
 			// A word through one buddy moves that one near the other; one beside them brings new letters round them.
-			Play(game, Any, w => w.path.Count(IsBuddy) * 1000 + w.path.Count(t => Tiles().Any(b => IsBuddy(b) && Math.Abs(b.Column - t.Column) <= 1 && Math.Abs(b.Row - t.Row) <= 1)) * 10 - w.word.Length);
+			Play(game, Any, w => w.path.Count(IsBuddy) * 1000 + w.path.Count(t => Commands.Tiles().Any(b => IsBuddy(b) && Math.Abs(b.Column - t.Column) <= 1 && Math.Abs(b.Row - t.Row) <= 1)) * 10 - w.word.Length);
 			Assert.Contains("levelStatusText: COMPLETE", AwaitEnd(game));
 		}
 		using (var game = new GameRun()) {

@@ -12,11 +12,6 @@ public class OnlineTests {
 	static string CloudSave(GameRun game, int player) => (string)Player(game, player)["Data"]["SaveData"]?["Value"];
 	static bool ReachedLevel2(string save) => save.Contains("\"levelData-highestLevel\":\"2\"");
 
-	// TutorialManager's inspector switch; a new start sets it again.
-	static void NoTutorials() {
-		typeof(TutorialManager).GetField("disableTutorial", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(TutorialManager.Instance, true);
-	}
-
 	static void LoginAs(GameRun game, string user) {
 		Environment.SetEnvironmentVariable("FB_USER", user);
 		game.Run("call LoginScreen.LoginWithFB", "wait 3");
@@ -66,14 +61,14 @@ public class OnlineTests {
 	[Fact]
 	public void FriendBoardsRankThePlayersStoredByEarlierRunsAndAGuestIsAskedToLogIn() {
 		using (var game = new GameRun()) {
-			NoTutorials();
+			GameRun.DisableTutorials();
 			LoginAs(game, "Ann Lee");
 			PassLevel1(game);
 			LogoutInSettings(game);
 			game.Run("call SettingsModal.CloseSelf", "wait 1");
 
 			game.Restart();
-			NoTutorials();
+			GameRun.DisableTutorials();
 			LoginAs(game, "Bob Stone");
 			game.Run("call LevelSelectScreen.OpenLeaderboards", "wait 8");
 			string boards = game.Show();
@@ -109,7 +104,7 @@ public class OnlineTests {
 	[Fact]
 	public void PassingALevelWritesItsScoreTheLevelProgressTheBestWordAndTheWordCount() {
 		using (var game = new GameRun()) {
-			NoTutorials();
+			GameRun.DisableTutorials();
 			LoginAs(game, "Ann Lee");
 			PassLevel1(game);
 			int score = LevelManager.Instance.Levels[0].HighScore;
@@ -131,7 +126,7 @@ public class OnlineTests {
 	[Fact]
 	public void EachSaveGoesUpAndALoginBehindTheCloudSaveOffersTheCloudOrTheLocalOne() {
 		using (var game = new GameRun()) {
-			NoTutorials();
+			GameRun.DisableTutorials();
 			LoginAs(game, "Ann Lee");
 			PassLevel1(game);
 			Assert.True(ReachedLevel2(CloudSave(game, 0)));
@@ -163,7 +158,7 @@ public class OnlineTests {
 	[Fact]
 	public void SettingsLogOutAndInAndTheResetClearsTheStatisticsTheSaveAndTheLogin() {
 		using (var game = new GameRun()) {
-			NoTutorials();
+			GameRun.DisableTutorials();
 			LoginAs(game, "Ann Lee");
 			PassLevel1(game);
 			game.Run("call LevelSelectScreen.OpenSettings", "wait 2");
@@ -200,7 +195,7 @@ public class OnlineTests {
 	[Fact]
 	public void NoSaveGoesUpAfterLogoutAndABestWordTheDictionaryLacksIsNotReported() {
 		using (var game = new GameRun()) {
-			NoTutorials();
+			GameRun.DisableTutorials();
 			LoginAs(game, "Ann Lee");
 			PassLevel1(game);
 			int best = Stat(game, 0, "BestWordScore");

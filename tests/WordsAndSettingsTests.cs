@@ -209,7 +209,7 @@ public class WordsAndSettingsTests {
 			Assert.Equal(TutorialScoreAttack.Complete, TutorialManager.Instance.ScoreAttackStep);
 
 			// Switched off (its inspector switch): a first start goes to the map, a level shows its objectives.
-			Set(TutorialManager.Instance, "disableTutorial", true);
+			GameRun.DisableTutorials();
 			game.Run("call LoginScreen.GoToLevelSelect", "wait 5");
 			Assert.Contains("screen LevelSelectScreen", game.Show());
 			game.Run("call LevelManager.StartLevel 4", "wait 1");
