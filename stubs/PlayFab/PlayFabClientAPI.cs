@@ -55,10 +55,6 @@ namespace PlayFab {
 			return sessionId != null && sessionFile == StoreFile;
 		}
 
-		public static void ForgetAllCredentials() {
-			sessionId = sessionFile = null;
-		}
-
 		static Store Load() {
 			string file = StoreFile;
 			return File.Exists(file) ? JsonConvert.DeserializeObject<Store>(File.ReadAllText(file)) ?? new Store() : new Store();

@@ -17,10 +17,6 @@ namespace UnityEngine.EventSystems {
 
 		public GameObject currentSelectedGameObject { get { return m_CurrentSelected; } }
 
-		public void SetSelectedGameObject(GameObject selected) {
-			m_CurrentSelected = selected;
-		}
-
 		protected override void OnEnable() {
 			base.OnEnable();
 			if (s_Current == null) s_Current = this;

@@ -7,7 +7,6 @@ namespace UnityEngine {
 	public class Animator : Behaviour {
 		public float speed = 1f;
 
-		static readonly Dictionary<int, string> hashNames = new Dictionary<int, string>();
 		static readonly ConditionalWeakTable<Animator, Runtime> runtimes = new ConditionalWeakTable<Animator, Runtime>();
 
 		class Visit { public int asked, lastAsked, entered = int.MinValue; }
@@ -28,10 +27,8 @@ namespace UnityEngine {
 				for (int k = 0; k < 8; k++) { crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1; }
 			}
 			int hash = (int)~crc;
-			lock (hashNames) { hashNames[hash] = name; }
 			return hash;
 		}
-		public static string HashToName(int hash) { lock (hashNames) { return hashNames.TryGetValue(hash, out var n) ? n : null; } }
 
 		// Any parameter set or Play starts afresh every state visit that is over or no longer asked about;
 		// a state asked about every frame keeps its visit, so a parameter set each frame cannot hold it off.

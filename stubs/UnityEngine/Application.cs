@@ -22,7 +22,6 @@ namespace UnityEngine {
 		public static string version => "1.0";
 		public static int targetFrameRate { get; set; } = -1;
 		public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-		public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
 		// Read anew on each use, so each test may point it at a fresh folder; made if missing.
 		public static string persistentDataPath {
 			get {
@@ -48,10 +47,8 @@ namespace UnityEngine {
 	public static class Screen {
 		public static int width { get; private set; } = 1080;
 		public static int height { get; private set; } = 1920;
-		public static float dpi => 420f;
 		public static Rect safeArea => new Rect(0f, 0f, width, height);
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-		public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; }
 		internal static void Reset() { width = 1080; height = 1920; sleepTimeout = SleepTimeout.SystemSetting; }
 	}
 }

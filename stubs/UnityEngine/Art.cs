@@ -7,10 +7,8 @@ namespace UnityEngine {
 	public class Texture2D : Texture { }
 
 	public class Sprite : Object {
-		public Texture2D texture;
 		public Rect rect;
 		public Vector2 pivot;
-		public float pixelsPerUnit = 100f;
 	}
 
 	public class Material : Object {

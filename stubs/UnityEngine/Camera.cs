@@ -3,7 +3,6 @@ namespace UnityEngine {
 	public class Camera : Behaviour {
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
-		public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
 		public Rect rect = new Rect(0, 0, 1, 1);
 
 		public static Camera main {

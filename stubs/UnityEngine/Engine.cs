@@ -11,7 +11,6 @@ using Newtonsoft.Json.Linq;
 
 namespace UnityEngine {
 	public static class Engine {
-		public const float FrameSeconds = Time.Frame;
 		// Exceptions thrown by messages and coroutines (logged and swallowed, as Unity does); tests assert it stays empty.
 		public static readonly List<Exception> Exceptions = new List<Exception>();
 		// Every Debug.LogError, LogException and failed Assert message.
@@ -65,13 +64,6 @@ namespace UnityEngine {
 
 		// Runs an action at the start of the next frame, on the loop's thread (safe to call from any thread).
 		public static void Defer(Action action) { lock (deferred) { deferred.Add(action); } }
-
-		public static GameObject[] RootObjects => roots.ToArray();
-
-		// The running coroutines, for finding what the game waits on: "owner: Routine > Nested (waits for ...)".
-		public static string[] DescribeCoroutines() => coroutines.Where(co => !co.done).Select(co =>
-			co.owner.name + " (" + co.owner.GetType().Name + "): " + string.Join(" > ", co.stack.Select(e => e.GetType().Name))
-			+ " (" + (co.wait == Wait.Coroutine ? "waits for another coroutine" : co.wait == Wait.Seconds ? "waits until t=" + co.until.ToString("F2") : co.wait.ToString()) + ")").ToArray();
 
 		// A prefab or a ScriptableObject asset from Settings/Assets/<name>.json (each loaded once).
 		public static GameObject LoadPrefab(string name) => SceneFill.LoadPrefab(name);
@@ -210,7 +202,6 @@ namespace UnityEngine {
 			if (i >= 0) { list.RemoveAt(i); }
 			return i >= 0;
 		}
-		internal static int RootIndex(GameObject go) => Math.Max(0, IndexOfRef(roots, go));
 		internal static void SetRootIndex(GameObject go, int index) {
 			if (!RemoveRef(roots, go)) { return; }
 			roots.Insert(Math.Max(0, Math.Min(index, roots.Count)), go);

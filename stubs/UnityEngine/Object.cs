@@ -13,7 +13,6 @@ namespace UnityEngine {
 		public Object() { }
 
 		public virtual string name { get => m_Name ?? ""; set => m_Name = value; }
-		public int GetInstanceID() => m_InstanceID;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 
 		// A destroyed object compares equal to null, as in Unity.

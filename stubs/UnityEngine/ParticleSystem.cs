@@ -42,7 +42,6 @@ namespace UnityEngine {
 		ParticleSystem[] Tree => GetComponentsInChildren<ParticleSystem>();
 
 		public bool isPlaying => SelfAlive;
-		public bool isStopped => !SelfAlive;
 		// The bursts' particles, while the system is alive and not cleared.
 		public int particleCount => SelfAlive && !cleared ? bursts.Sum(b => (int)b.maxCount) : 0;
 

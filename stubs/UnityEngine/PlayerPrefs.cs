@@ -36,10 +36,7 @@ namespace UnityEngine {
 		public static string GetString(string key, string defaultValue = "") => S.strings.TryGetValue(key, out var v) ? v : defaultValue;
 		public static void SetInt(string key, int value) => Put(S.ints, key, value);
 		public static void SetFloat(string key, float value) => Put(S.floats, key, value);
-		public static void SetString(string key, string value) => Put(S.strings, key, value);
 		public static bool HasKey(string key) => S.ints.ContainsKey(key) || S.floats.ContainsKey(key) || S.strings.ContainsKey(key);
-		public static void DeleteKey(string key) { Store s = S; s.ints.Remove(key); s.floats.Remove(key); s.strings.Remove(key); Save(); }
-		public static void DeleteAll() { store = new Store(); storePath = Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); Save(); }
 		public static void Save() { if (store != null) { File.WriteAllText(storePath, JsonConvert.SerializeObject(store, Formatting.Indented)); } }
 
 		internal static void Reset() { store = null; storePath = null; }

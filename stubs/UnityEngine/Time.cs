@@ -9,10 +9,7 @@ namespace UnityEngine {
 		public static float time => (float)s_Time;
 		public static float deltaTime => s_DeltaTime;
 		public static float smoothDeltaTime => s_DeltaTime;
-		public static float unscaledTime => (float)s_UnscaledTime;
 		public static float unscaledDeltaTime => s_UnscaledDeltaTime;
-		public static float realtimeSinceStartup => (float)s_UnscaledTime;
-		public static float timeSinceLevelLoad => (float)s_Time;
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static int frameCount => s_FrameCount;
 		public static float timeScale {

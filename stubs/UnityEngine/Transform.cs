@@ -38,7 +38,6 @@ namespace UnityEngine {
 		}
 
 		List<Transform> Siblings => m_Parent != null ? m_Parent.m_Children : null;
-		public int GetSiblingIndex() => m_Parent != null ? m_Parent.m_Children.IndexOf(this) : Engine.RootIndex(m_GameObject);
 		public void SetSiblingIndex(int index) {
 			var list = Siblings;
 			if (list == null) { Engine.SetRootIndex(m_GameObject, index); return; }
@@ -51,7 +50,6 @@ namespace UnityEngine {
 		public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
 		public Quaternion localRotation { get => m_LocalRotation; set => m_LocalRotation = value; }
 		public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
-		public Vector3 localEulerAngles { get => m_LocalRotation.eulerAngles; set => m_LocalRotation = Quaternion.Euler(value); }
 
 		public Vector3 position {
 			get => m_Parent == null ? m_LocalPosition : m_Parent.TransformPoint(m_LocalPosition);
