@@ -1,0 +1,5 @@
+namespace MivoNor.LexicalSage {
+	// Six files import this namespace and use none of its types; this holds it open.
+	internal static class LexicalSage {
+	}
+}
