@@ -24,7 +24,7 @@ namespace UnityEngine.Purchasing {
 			this.listener = listener;
 			List<Product> products = new List<Product>();
 			foreach (ProductDefinition d in definitions) {
-				products.Add(new Product(d, new ProductMetadata("$0.99", d.id, string.Empty, "USD", 0.99m)));
+				products.Add(new Product(d, new ProductMetadata("$0.99", "USD", 0.99m)));
 			}
 			collection = new ProductCollection(products);
 		}
@@ -41,8 +41,7 @@ namespace UnityEngine.Purchasing {
 				listener.OnPurchaseFailed(product, new PurchaseFailureDescription(product.definition.id, PurchaseFailureReason.PaymentDeclined, NOT_PAID_MESSAGE));
 				return;
 			}
-			product.transactionID = Guid.NewGuid().ToString("N");
-			product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"" + product.definition.id + "\"}";
+			product.receipt = "{\"Store\":\"fake\",\"TransactionID\":\"" + Guid.NewGuid().ToString("N") + "\",\"Payload\":\"" + product.definition.id + "\"}";
 			Debug.Log("[FakeStore] Purchase of " + product.definition.id + " approved by a test");
 			listener.ProcessPurchase(new PurchaseEventArgs(product));
 		}

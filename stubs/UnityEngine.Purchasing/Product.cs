@@ -16,15 +16,11 @@ namespace UnityEngine.Purchasing {
 
 	public class ProductMetadata {
 		public string localizedPriceString { get; private set; }
-		public string localizedTitle { get; private set; }
-		public string localizedDescription { get; private set; }
 		public string isoCurrencyCode { get; private set; }
 		public decimal localizedPrice { get; private set; }
 
-		public ProductMetadata(string priceString, string title, string description, string currencyCode, decimal localizedPrice) {
+		public ProductMetadata(string priceString, string currencyCode, decimal localizedPrice) {
 			localizedPriceString = priceString;
-			localizedTitle = title;
-			localizedDescription = description;
 			isoCurrencyCode = currencyCode;
 			this.localizedPrice = localizedPrice;
 		}
@@ -34,7 +30,6 @@ namespace UnityEngine.Purchasing {
 		public ProductDefinition definition { get; private set; }
 		public ProductMetadata metadata { get; internal set; }
 		public bool availableToPurchase { get; internal set; }
-		public string transactionID { get; internal set; }
 		public string receipt { get; internal set; }
 		public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 

@@ -27,28 +27,12 @@ namespace UnityEngine.UI {
 				}
 				return m_Content;
 			}
-			set { m_Content = value; }
 		}
 
-		public bool horizontal {
-			get { return m_Horizontal; }
-			set { m_Horizontal = value; }
-		}
-
-		public bool vertical {
-			get { return m_Vertical; }
-			set { m_Vertical = value; }
-		}
-
-		public MovementType movementType {
-			get { return m_MovementType; }
-			set { m_MovementType = value; }
-		}
-
-		public ScrollRectEvent onValueChanged {
-			get { return m_OnValueChanged; }
-			set { m_OnValueChanged = value; }
-		}
+		public bool horizontal => m_Horizontal;
+		public bool vertical => m_Vertical;
+		public MovementType movementType => m_MovementType;
+		public ScrollRectEvent onValueChanged => m_OnValueChanged;
 
 		public Vector2 normalizedPosition {
 			get { return m_Normalized; }

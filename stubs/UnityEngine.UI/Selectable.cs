@@ -12,24 +12,11 @@ namespace UnityEngine.UI {
 		// Unity sets this in the editor to the object's own Graphic; here it is found on first use.
 		Graphic m_TargetGraphic;
 
-		public Transition transition {
-			get { return m_Transition; }
-			set { m_Transition = value; }
-		}
-
-		public ColorBlock colors {
-			get { return m_Colors; }
-			set { m_Colors = value; }
-		}
-
-		public Graphic targetGraphic {
-			get { FindTargetGraphic(); return m_TargetGraphic; }
-			set { m_TargetGraphic = value; }
-		}
+		public Transition transition => m_Transition;
+		public ColorBlock colors => m_Colors;
 
 		public Image image {
-			get { return targetGraphic as Image; }
-			set { m_TargetGraphic = value; }
+			get { FindTargetGraphic(); return m_TargetGraphic as Image; }
 		}
 
 		public bool interactable {
