@@ -51,8 +51,6 @@ public static class GameScene {
 				foreach (Type type in components) { go.AddComponent(type); }
 			}
 		});
-		// The scene's PowerUpManager has no helper of its own: its Start takes the UI's one, which the buttons show.
-		UnityEngine.Object.DestroyImmediate(GameManager.Instance.PowerUpManager.transform.Find("powerUpHelper").gameObject);
 		UIManager.Instance.LoadingScreen.OpenSelf();
 		// The loading screen waits for the dictionary, Facebook and the ads, then leaves.
 		Engine.RunUntil(() => !(UIManager.Instance.ScreenManager.CurrentScreen is LoadingScreen), 30);

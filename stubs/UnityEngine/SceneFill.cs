@@ -7,7 +7,7 @@
 //    (or Settings/Prefabs/<name>.json), and "." the component's own object; for a component field without "components" the other
 //    keys are that component's values.
 //    Art is a blank placeholder named by the string.
-// 2. Then each field still null: a component of a game type gets its own object's or the nearest ancestor's one, else the scene's one if the type is a
+// 2. Then each field still null (unless the values gave it as null): a component of a game type gets its own object's or the nearest ancestor's one, else the scene's one if the type is a
 //    singleton or a SaveableBehaviour, else (for any component type) a new child object named after the field (inactive for UIScreen
 //    types); art gets a blank placeholder; strings become ""; arrays, lists and [Serializable] classes become empty or new;
 //    ScriptableObject fields stay null, and so do GameObject fields unless Engine.GameObjectFieldsAsChildren is set (then each gets
@@ -47,22 +47,28 @@ namespace UnityEngine {
 			if (c is Transform) { return; }
 			Component prev = owner;
 			owner = c;
+			// A field given as null stays None, as a scene leaves it.
+			var none = new HashSet<string>();
 			try {
 				var chain = new List<Type>();
 				for (Type t = c.GetType(); t != null && !IsEngineBase(t); t = t.BaseType) { chain.Insert(0, t); }
+				foreach (var j in chain.Select(TypeJson).Append(inline).Where(j => j != null)) {
+					none.UnionWith(j.Properties().Where(p => p.Value.Type == JTokenType.Null).Select(p => p.Name));
+				}
 				foreach (var t in chain) {
 					JObject j = TypeJson(t);
 					if (j != null) { Populate(c, j, "Settings/" + t.Name + ".json"); }
 				}
 				if (inline != null) { Populate(c, inline, "values given for " + c.GetType().Name + " on " + c.m_GameObject.name); }
 			} finally { owner = prev; }
-			FillFields(c, c, IsGameType(c.GetType()), DepthOf(c.m_GameObject), 0);
+			FillFields(c, c, IsGameType(c.GetType()), DepthOf(c.m_GameObject), 0, none);
 		}
 
 		// ---- Rule 2: fields still null ----
 
-		static void FillFields(object target, Component at, bool makeComponents, int depth, int nesting) {
+		static void FillFields(object target, Component at, bool makeComponents, int depth, int nesting, ISet<string> none = null) {
 			foreach (var f in SerializedFields(target.GetType())) {
+				if (none != null && none.Contains(f.Name)) { continue; }
 				Type ft = f.FieldType;
 				object v = f.GetValue(target);
 				if (v == null || (v is Object uo && uo == null)) {
