@@ -77,7 +77,8 @@ public static class Commands {
 			object result = method.Invoke(component, values);
 			if (method.ReturnType != typeof(void)) { Output.WriteLine(result); }
 		} catch (TargetInvocationException e) {
-			// A button's handler that throws is logged, as the engine does, and the game goes on.
+			// A button's handler that throws is kept and logged, as the engine does with its messages, and the game goes on.
+			lock (Engine.Exceptions) { Engine.Exceptions.Add(e.InnerException); }
 			Debug.LogException(e.InnerException);
 		}
 		Engine.Step();

@@ -16,6 +16,18 @@ public abstract class IAPStoreItem : StoreItem
 
     #endregion
 
+    #region Unity Functions
+
+    /// <summary>
+    /// A destroyed item, such as a replaced offer, stops listening to the store's events.
+    /// </summary>
+    protected virtual void OnDestroy()
+    {
+        Unsubscribe();
+    }
+
+    #endregion
+
     #region Public Methods
 
     /// <summary>

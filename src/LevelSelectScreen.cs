@@ -109,7 +109,7 @@ public class LevelSelectScreen : MivoNor.UI.UIScreen {
     public int LevelCount {
 		get { 
 			if(allLevelButtons.Count == 0) {
-				allLevelButtons.AddRange(levelContainer.GetComponentsInChildren<LevelButton>());
+				allLevelButtons.AddRange(levelContainer.GetComponentsInChildren<LevelButton>(true));
 			}
 			return allLevelButtons.Count;
 			}
@@ -191,7 +191,7 @@ public class LevelSelectScreen : MivoNor.UI.UIScreen {
 		if (!RewardsManager.Instance.CheckDailyReward()) {
 
             if (allLevelButtons.Count == 0) {
-                allLevelButtons.AddRange(levelContainer.GetComponentsInChildren<LevelButton>());
+                allLevelButtons.AddRange(levelContainer.GetComponentsInChildren<LevelButton>(true));
             }
 
 			coinText.text = GameManager.Instance.Coins.ToString("N0");

@@ -91,14 +91,14 @@ public class RewardsManager : SaveableSingleton<RewardsManager>
     {
         if (wasWatchedUntilEnd)
         {
-            // Update the timer
-            nextRewardedVideoTime = DateTime.Now.AddMinutes(rewardedVideoWaitTime);
-
             // Check for ad closed
             yield return new WaitWhile(() => { return AppAdvisory.Ads.AdsManager.Instance.IsShowingAd; });
 
             // Show congrats modal and give rewards
             MonoSingleton<UIManager>.Instance.LevelSelectScreen.V4VCLoadingButton.SetLoading(false);
+
+            // Update the timer
+            nextRewardedVideoTime = DateTime.Now.AddMinutes(rewardedVideoWaitTime);
 
             SaveableSingleton<GameManager>.Instance.AddCoins(rewardedVideoCoins);
 

@@ -20,8 +20,9 @@ public sealed class GameRun : IDisposable {
 		Restart();
 	}
 
-	// A new start on the same data folder, as when the player opens the game again.
+	// A new start on the same data folder, as when the player quits and opens the game again.
 	public void Restart() {
+		Engine.Quit();
 		GameScene.Start();
 		// The same letters on every run.
 		UnityEngine.Random.InitState(1);

@@ -2,7 +2,7 @@ using Xunit;
 
 public class StartTests {
 	[Fact]
-	public void NewPlayerGoesFromLoginToFirstLevelThenToTheMapAndASecondStartKeepsProgress() {
+	public void NewPlayerGoesFromLoginToFirstLevelAndFromTheMapToEachLevelAndASecondStartKeepsProgress() {
 		using (var game = new GameRun()) {
 			Assert.Contains("screen LoginScreen", game.Show());
 			game.Run("call LoginScreen.GoToLevelSelect", "wait 8");
@@ -10,6 +10,12 @@ public class StartTests {
 			Assert.Contains("screen InGameScreen", level);
 			Assert.Contains("levelNumText: ~ 1 ~", level);
 			Assert.Contains("tutorial TutorialModal", level);
+
+			// Left at once, then opened again from the map's button.
+			game.Run("call TutorialModal.Close", "call InGameScreen.ShowExitGameModal", "call ExitGameModal.ExitGame", "wait 5");
+			Assert.Contains("topic Animals: 1 2-locked", game.Show());
+			game.Run("call Level1.InitLevelDetails", "wait 1", "call LevelDetailsModal.StartLevel", "wait 8");
+			Assert.Contains("levelNumText: ~ 1 ~", game.Show());
 
 			game.Run("call TutorialModal.Close", "wait 2");
 			foreach (string word in new[] { "owls", "vowels", "spell" }) {
@@ -22,6 +28,8 @@ public class StartTests {
 			string map = game.Show();
 			Assert.Contains("screen LevelSelectScreen", map);
 			Assert.Contains("topic Animals: 1 2 3-locked 4-locked", map);
+			game.Run("call Level2.InitLevelDetails", "wait 1", "call LevelDetailsModal.StartLevel", "wait 3");
+			Assert.Contains("levelNumText: ~ 2 ~", game.Show());
 
 			game.Restart();
 			game.Run("call LoginScreen.GoToLevelSelect", "wait 5");

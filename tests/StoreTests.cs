@@ -200,7 +200,7 @@ public class StoreTests {
 
 			game.Run("call PurchaseSuccessModal.Hide", "call StoreModal.OpenOther", "wait 1", "call BowTie.InitiatePurchase");
 			Assert.DoesNotContain(CharacterManager.Instance.UnlockedCostumeItems, c => c.CostumeName == "Bow Tie");
-			game.Run("call GameManager.AddCoins 100", "call BowTie.InitiatePurchase", "wait 2", "call SaveManager.Save");
+			game.Run("call GameManager.AddCoins 100", "call BowTie.InitiatePurchase", "wait 2");
 			game.Restart();
 			Assert.Equal(5, PowerUps.HintCount);
 			Assert.Equal(85, Coins);
@@ -264,7 +264,6 @@ public class StoreTests {
 			FakeStore.CompleteNextPurchase("SkipLevel");
 			game.Run("call SkipLevel.InitiatePurchase", "wait 1", "call PurchaseSuccessModal.Hide", "wait 3");
 			Assert.Contains("topic Animals: 1 2 3-locked", game.Show());
-			game.Run("call SaveManager.Save");
 			game.Restart();
 			Assert.True(AdsRemoved);
 			Assert.Equal(2, LevelManager.Instance.HighestUnlockedLevel.LevelNumber);
@@ -273,9 +272,10 @@ public class StoreTests {
 
 	// ---- Rewards ----
 
-	// Saves, moves the last daily reward back by some days and starts the game again: a later visit.
+	// Quits, moves the last daily reward back by some days and starts the game again: a later visit.
 	static void ComeBackAfter(GameRun game, int days) {
-		game.Run("call SaveManager.Save");
+		Engine.Quit();
+		Engine.Reset();
 		string file = System.IO.Path.Combine(game.DataDir, "save.json");
 		var save = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(file));
 		save.Properties().Select(p => p.Value).OfType<Newtonsoft.Json.Linq.JObject>().First(o => o["LDRT"] != null)["LDRT"] = System.DateTime.Now.Date.AddDays(-days).ToString();
@@ -309,6 +309,11 @@ public class StoreTests {
 			Assert.Equal("You received 10 coins!", Shown(game, "subtitleText"));
 			game.Run("call PurchaseSuccessModal.Hide", "wait 1");
 			Assert.Equal("29:59", Shown(game, "timerText"));
+			Assert.False(UIManager.Instance.LevelSelectScreen.V4VCLoadingButton.interactable);
+			// Kept when the player quits, before any other save.
+			game.Restart();
+			Assert.Equal(10, Coins);
+			game.Run("call LevelSelectScreen.LoadScreen", "wait 3");
 
 			RewardsManager.Instance.NextRewardedVideoTime = System.DateTime.Now;
 			game.Run("wait 1");
@@ -353,7 +358,13 @@ public class StoreTests {
 			game.AwaitWordCounts();
 			Assert.Contains("levelStatusText: FAILED", game.Show());
 			// The offer shows on half of the failures.
-			for (int i = 0; i < 30 && !Object.FindObjectOfType<PointOfSaleWidget>().gameObject.activeInHierarchy; i++) { game.Run("call PointOfSaleWidget.Load"); }
+			// Drawn again until an offer has been shown twice: the replaced one no longer hears the store.
+			var offer = Object.FindObjectOfType<PointOfSaleWidget>(true);
+			for (int i = 0, shown = 0; i < 60 && shown < 2; i++) {
+				offer.Load();
+				game.Run("wait 0.1");
+				if (offer.gameObject.activeInHierarchy) { shown++; }
+			}
 			Assert.Contains("titleText: Level Helper Pack", game.Show());
 
 			game.Run("call BundleStoreItem.InitiatePurchase", "wait 1");

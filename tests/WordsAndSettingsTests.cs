@@ -203,8 +203,7 @@ public class WordsAndSettingsTests {
 			Assert.Equal(TutorialScoreAttack.Complete, TutorialManager.Instance.ScoreAttackStep);
 			ExitToMap(game);
 
-			// Saved with the game (as a passed level or closed settings do), and loaded on the next start.
-			game.Run("call SaveManager.Save");
+			// Saved when the player quits, and loaded on the next start.
 			game.Restart();
 			Assert.Equal(TutorialScoreAttack.Complete, TutorialManager.Instance.ScoreAttackStep);
 

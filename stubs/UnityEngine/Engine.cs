@@ -37,6 +37,11 @@ namespace UnityEngine {
 
 		public static void Step(int frames = 1) { for (int i = 0; i < frames; i++) { Frame(); } }
 
+		// The player quits: every active behaviour gets OnApplicationQuit, as Unity sends it before the app ends.
+		public static void Quit() {
+			foreach (var c in FindObjects(typeof(MonoBehaviour), false, false)) { Send(c, FindMessage(c.GetType(), "OnApplicationQuit")); }
+		}
+
 		// Steps until that much game time has passed (unscaled time while timeScale is 0).
 		public static void RunSeconds(float seconds) {
 			double done = 0;

@@ -42,6 +42,15 @@ namespace MivoNor.Utils {
 			data = null;
 		}
 
+		// A phone game also saves when it goes to the background or quits.
+		void OnApplicationPause(bool paused) {
+			if (paused) { Save(); }
+		}
+
+		void OnApplicationQuit() {
+			Save();
+		}
+
 		// Collects every live saveable's data, stamps the time, writes the file and raises OnSave.
 		public void Save() {
 			EnsureLoaded();
