@@ -1,9 +1,8 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace MivoNor.Audio {
-	// Plays one of its clips through an AudioSource routed to the mixer group of its sound type.
+	// Plays its clip through an AudioSource routed to the mixer group of its sound type.
 	public class SoundHelper : MonoBehaviour {
 		public event Action OnPlay;
 
@@ -11,11 +10,10 @@ namespace MivoNor.Audio {
 		[SerializeField] protected AudioSource customSource;
 		[SerializeField] protected SoundType soundType = SoundType.Sfx;
 
-		[Header("Clips")]
-		[SerializeField] protected List<AudioClip> clips = new List<AudioClip>();
+		[Header("Clip")]
+		[SerializeField] protected AudioClip clip;
 
 		protected SoundInstance currentSound;
-		private int lastClipIndex = -1;
 
 		public AudioSource AudioSource {
 			get {
@@ -51,7 +49,6 @@ namespace MivoNor.Audio {
 
 		public virtual void Play() {
 			SetUpSource();
-			AudioClip clip = NextClip();
 			if (clip != null) {
 				customSource.clip = clip;
 			}
@@ -74,24 +71,6 @@ namespace MivoNor.Audio {
 
 		public void SetVolume(float volume) {
 			AudioSource.volume = volume;
-		}
-
-		// A random clip, never the same one twice in a row when there are several.
-		private AudioClip NextClip() {
-			if (clips == null || clips.Count == 0) {
-				return null;
-			}
-			int index = 0;
-			if (clips.Count > 1 && lastClipIndex < 0) {
-				index = UnityEngine.Random.Range(0, clips.Count);
-			} else if (clips.Count > 1) {
-				index = UnityEngine.Random.Range(0, clips.Count - 1);
-				if (index >= lastClipIndex) {
-					index++;
-				}
-			}
-			lastClipIndex = index;
-			return clips[index];
 		}
 	}
 }
