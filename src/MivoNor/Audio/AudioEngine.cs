@@ -21,11 +21,7 @@ namespace MivoNor.Audio {
 		[SerializeField] private string musicVolumeParam = "Music_Group_Volume";
 		[SerializeField] private string ambienceVolumeParam = "Ambience_Group_Volume";
 
-		[Header("One Shots")]
-		[SerializeField] private int maxOneShotSources = 8;
-
-		private readonly List<AudioSource> oneShotSources = new List<AudioSource>();
-		private int nextOneShot;
+		private AudioSource oneShotSource;
 		private bool sfxEnabled = true;
 		private bool musicEnabled = true;
 		private bool hasStarted;
@@ -82,33 +78,18 @@ namespace MivoNor.Audio {
 			}
 		}
 
-		// Plays a clip once on the Sfx group, on a free pooled source or else the next one in turn.
+		// Plays a clip once on the Sfx group, through a source of its own made on the first play.
 		public void Play(AudioClip clip) {
 			if (clip == null) {
 				return;
 			}
-			AudioSource source = GetOneShotSource();
-			source.Stop();
-			source.clip = clip;
-			source.Play();
-		}
-
-		private AudioSource GetOneShotSource() {
-			foreach (AudioSource s in oneShotSources) {
-				if (!s.isPlaying) {
-					return s;
-				}
+			if (oneShotSource == null) {
+				oneShotSource = gameObject.AddComponent<AudioSource>();
+				oneShotSource.playOnAwake = false;
+				oneShotSource.outputAudioMixerGroup = sfxGroup;
 			}
-			if (oneShotSources.Count < Mathf.Max(1, maxOneShotSources)) {
-				AudioSource created = gameObject.AddComponent<AudioSource>();
-				created.playOnAwake = false;
-				created.outputAudioMixerGroup = sfxGroup;
-				oneShotSources.Add(created);
-				return created;
-			}
-			AudioSource oldest = oneShotSources[nextOneShot % oneShotSources.Count];
-			nextOneShot = (nextOneShot + 1) % oneShotSources.Count;
-			return oldest;
+			oneShotSource.clip = clip;
+			oneShotSource.Play();
 		}
 
 		public override Dictionary<string, string> Save() {
