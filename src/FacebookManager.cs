@@ -10,7 +10,6 @@ public class FacebookManager : MivoNor.Utils.MonoSingleton<FacebookManager> {
 	[SerializeField] private List<string> readPermissions = new List<string> { "public_profile", "user_friends" };
 
 	private bool hasLoaded;
-	private readonly Dictionary<string, string> nameCache = new Dictionary<string, string>();
 
 	public bool HasLoaded { get { return hasLoaded; } }
 	public bool IsLoggedIn { get { return FB.IsInitialized && FB.IsLoggedIn; } }
@@ -41,17 +40,11 @@ public class FacebookManager : MivoNor.Utils.MonoSingleton<FacebookManager> {
 
 	public void Logout() {
 		FB.LogOut();
-		nameCache.Clear();
 		Debug.Log("[FacebookManager] Logged out");
 	}
 
 	// The callback always comes: with the user's name, or a stand-in name if Facebook cannot tell it. No pictures are fetched.
 	public void GetFBDetails(string id, Action<string, Sprite> onComplete) {
-		string name;
-		if (!string.IsNullOrEmpty(id) && nameCache.TryGetValue(id, out name)) {
-			onComplete(name, null);
-			return;
-		}
 		if (string.IsNullOrEmpty(id) || !IsLoggedIn) {
 			onComplete(UNKNOWN_NAME, null);
 			return;
@@ -59,8 +52,7 @@ public class FacebookManager : MivoNor.Utils.MonoSingleton<FacebookManager> {
 		FB.API(id + "?fields=id,name", HttpMethod.GET, result => {
 			object value;
 			if (result.Error == null && result.ResultDictionary != null && result.ResultDictionary.TryGetValue("name", out value) && value != null) {
-				nameCache[id] = value.ToString();
-				onComplete(nameCache[id], null);
+				onComplete(value.ToString(), null);
 			} else {
 				Debug.LogWarning("[FacebookManager] No details for " + id + ": " + result.Error);
 				onComplete(UNKNOWN_NAME, null);
