@@ -10,12 +10,8 @@ public class IAPManager : MivoNor.Utils.MonoSingleton<IAPManager>, IDetailedStor
 	public static event Action<Product> OnIAPPurchaseSucceeded;
 	public static event Action<Product> OnIAPPurchaseFailed;
 
-	// Coin packs go here too, their value the coins they give; ids must match the store items' iapIDs.
-	[SerializeField] private List<ProductData> products = new List<ProductData> {
-		new ProductData("SkipLevel", ProductType.Consumable, 0),
-		new ProductData("NoAds", ProductType.NonConsumable, 0),
-		new ProductData("FreeAds", ProductType.NonConsumable, 0)
-	};
+	// The catalog, set in the inspector: coin packs too, their value the coins they give; ids match the store items' iapIDs.
+	[SerializeField] private List<ProductData> products;
 
 	private IStoreController controller;
 	private IExtensionProvider extensions;
@@ -72,14 +68,8 @@ public class IAPManager : MivoNor.Utils.MonoSingleton<IAPManager>, IDetailedStor
 		}
 	}
 
-	// Never null: an id missing from the catalog gives a product worth nothing.
 	public ProductData GetProductData(string productId) {
-		ProductData data = products.Find(p => p.id == productId);
-		if (data == null) {
-			Debug.LogWarning("[IAPManager] No product data for " + productId);
-			data = new ProductData(productId, ProductType.Consumable, 0);
-		}
-		return data;
+		return products.Find(p => p.id == productId);
 	}
 
 	// For example "$0.99 USD"; "-" while the price is not known.

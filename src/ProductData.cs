@@ -7,12 +7,4 @@ public class ProductData {
 	public string id;
 	public ProductType type = ProductType.Consumable;
 	public int value;
-
-	public ProductData() { }
-
-	public ProductData(string id, ProductType type, int value) {
-		this.id = id;
-		this.type = type;
-		this.value = value;
-	}
 }
