@@ -18,7 +18,6 @@ namespace MivoNor.Utils {
 
 		static Dictionary<string, Dictionary<string, string>> data;
 		static MetaData metaData;
-		static string loadedPath;
 		static readonly List<SaveableBehaviour> saveables = new List<SaveableBehaviour>();
 
 		public bool IsLoadComplete { get; private set; }
@@ -37,22 +36,20 @@ namespace MivoNor.Utils {
 			IsLoadComplete = true;
 		}
 
-		// The next start of the game reads the file again, as a new run of the app does.
+		// The next start of the game reads the file again and registers its saveables afresh, as a new
+		// run of the app does.
 		protected void OnDestroy() {
 			data = null;
+			saveables.Clear();
 		}
 
 		// Collects every live saveable's data, stamps the time, writes the file and raises OnSave.
 		public void Save() {
 			EnsureLoaded();
 			foreach (SaveableBehaviour saveable in LiveSaveables()) {
-				try {
-					Dictionary<string, string> saved = saveable.Save();
-					if (saved != null) {
-						data[saveable.UUID] = new Dictionary<string, string>(saved);
-					}
-				} catch (Exception e) {
-					Debug.LogError("[SaveManager]::Could not save " + saveable.UUID + ": " + e);
+				Dictionary<string, string> saved = saveable.Save();
+				if (saved != null) {
+					data[saveable.UUID] = new Dictionary<string, string>(saved);
 				}
 			}
 			metaData.SaveTime = DateTime.Now;
@@ -65,11 +62,7 @@ namespace MivoNor.Utils {
 			EnsureLoaded();
 			data = new Dictionary<string, Dictionary<string, string>>();
 			metaData = new MetaData();
-			try {
-				if (File.Exists(loadedPath)) { File.Delete(loadedPath); }
-			} catch (Exception e) {
-				Debug.LogError("[SaveManager]::Could not delete " + loadedPath + ": " + e.Message);
-			}
+			if (File.Exists(FilePath)) { File.Delete(FilePath); }
 		}
 
 		// Gives every live saveable its saved data, or null when there is none.
@@ -105,20 +98,12 @@ namespace MivoNor.Utils {
 			saveables.Add(saveable);
 		}
 
-		// Reads the file the first time it is needed, and again when the data folder changes (each
-		// test has its own); the saveables of the old folder are dropped then.
+		// Reads the file the first time it is needed.
 		static void EnsureLoaded() {
-			string path = FilePath;
-			if (data != null && path == loadedPath) { return; }
-			loadedPath = path;
-			saveables.Clear();
+			if (data != null) { return; }
 			Dictionary<string, Dictionary<string, string>> read = null;
-			if (File.Exists(path)) {
-				try {
-					read = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(path));
-				} catch (Exception e) {
-					Debug.LogError("[SaveManager]::Could not read " + path + ": " + e.Message);
-				}
+			if (File.Exists(FilePath)) {
+				read = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(File.ReadAllText(FilePath));
 			}
 			metaData = new MetaData();
 			metaData.SaveTime = metaData.ExtractDateTime(read);
@@ -147,14 +132,7 @@ namespace MivoNor.Utils {
 			var all = new Dictionary<string, Dictionary<string, string>>(data);
 			all[MetaDataKey] = metaData.ToDictionary();
 			string json = JsonConvert.SerializeObject(all);
-			try {
-				Directory.CreateDirectory(Path.GetDirectoryName(loadedPath));
-				string temp = loadedPath + ".tmp";
-				File.WriteAllText(temp, json);
-				File.Move(temp, loadedPath, true);
-			} catch (Exception e) {
-				Debug.LogError("[SaveManager]::Could not write " + loadedPath + ": " + e.Message);
-			}
+			File.WriteAllText(FilePath, json);
 			return json;
 		}
 	}
