@@ -6,12 +6,9 @@ namespace MivoNor.Utils {
 	/// data saved under UUID (null when there is none), and only then registers with SaveManager,
 	/// so Save never comes before Load.
 	public abstract class SaveableBehaviour : MonoBehaviour {
-		[SerializeField] private string uuid;
-
-		// The key in the save; the type name unless set, so it is the same on every run.
+		// The key in the save: the type name, so it is the same on every run.
 		public string UUID {
-			get { return string.IsNullOrEmpty(uuid) ? GetType().Name : uuid; }
-			set { uuid = value; }
+			get { return GetType().Name; }
 		}
 
 		protected virtual void Awake() {
