@@ -43,6 +43,15 @@ namespace MivoNor.Utils {
 			saveables.Clear();
 		}
 
+		// Progress is kept when the app goes to the background or quits.
+		protected void OnApplicationPause(bool paused) {
+			if (paused) { Save(); }
+		}
+
+		protected void OnApplicationQuit() {
+			Save();
+		}
+
 		// Collects every live saveable's data, stamps the time, writes the file and raises OnSave.
 		public void Save() {
 			EnsureLoaded();
