@@ -1,64 +1,71 @@
 // The game's global enums. The tutorial steps are saved as ints and advanced by adding 1, so each
 // track's values are consecutive, Step1 first and Complete last.
 
-public enum LevelMode {
-	ScoreAttack,
-	TimeTrial,
-	Hangman,
-	TileBlast,
-	WordLength,
-	BuddyTiles,
-	Infinite,
-	None,
-	NONE = None
+public enum LevelMode
+{
+    ScoreAttack,
+    TimeTrial,
+    Hangman,
+    TileBlast,
+    WordLength,
+    BuddyTiles,
+    Infinite,
+    None,
+    NONE = None
 }
 
-public enum TileType {
-	Normal,
-	DoubleWord,
-	TripleWord,
-	Bomb,
-	Fire,
-	Ice,
-	Streak,
-	Lightning
+public enum TileType
+{
+    Normal,
+    DoubleWord,
+    TripleWord,
+    Bomb,
+    Fire,
+    Ice,
+    Streak,
+    Lightning
 }
 
-public enum PowerType {
-	StartOfGame,
-	FinalHint,
-	HammerPower,
-	TopicWords,
-	SmallBombs,
-	ExtraMoves
+public enum PowerType
+{
+    StartOfGame,
+    FinalHint,
+    HammerPower,
+    TopicWords,
+    SmallBombs,
+    ExtraMoves
 }
 
-public enum PowerUpType {
-	Hint,
-	Shuffle,
-	Swap
+public enum PowerUpType
+{
+    Hint,
+    Shuffle,
+    Swap
 }
 
-public enum PowerUpPackSize {
-	Small,
-	Medium,
-	Large,
-	One
+public enum PowerUpPackSize
+{
+    Small,
+    Medium,
+    Large,
+    One
 }
 
-public enum GridSize {
-	FourByFour,
-	FiveByFive,
-	SixBySix,
-	SevenBySeven,
-	EightByEight
+public enum GridSize
+{
+    FourByFour,
+    FiveByFive,
+    SixBySix,
+    SevenBySeven,
+    EightByEight
 }
 
-public enum LetterState {
-	NotUsed,
-	Using,
-	Used,
-	Complete
+public enum LetterState
+{
+    NotUsed,
+    Using,
+    Used,
+    Complete
 }
 
 public enum TutorialLoginScreen { Step1, Complete }
@@ -72,7 +79,11 @@ public enum TutorialBuddyTiles { Step1, Complete }
 public enum TutorialFirstLevel { Step1, Step2, Step3, Step4, Step5, Step6, Step7, Complete }
 public enum TutorialWordLength { Step1, Step2, Step3, Step4, Step5, Complete }
 public enum TutorialActivePower { Step1, Step2, Step3, Step4, Complete }
-// Step6 sits between the definition and the word list (InGameScreen advances twice after Step5).
+/// <summary>
+/// Step6 sits between the definition and the word list (InGameScreen advances twice after Step5).
+/// </summary>
 public enum TutorialTopicWords { Step1, Step2, Step3, Step4, Step5, Step6, Complete }
-// Step5 sits between the two advances around the wardrobe tutorial modal.
+/// <summary>
+/// Step5 sits between the two advances around the wardrobe tutorial modal.
+/// </summary>
 public enum TutorialCharacterPowers { Step1, Step2, Step3, Step4, Step4a, Step5, Complete }

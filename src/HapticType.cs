@@ -1,4 +1,5 @@
-public enum HapticType {
-	ImpactLight,
-	ImpactMedium
+public enum HapticType
+{
+    ImpactLight,
+    ImpactMedium
 }
