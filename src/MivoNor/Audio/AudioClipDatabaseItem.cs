@@ -1,8 +1,12 @@
 using System;
 
-namespace MivoNor.Audio {
-	// An entry of an AudioClipDatabase.
-	[Serializable]
-	public class AudioClipDatabaseItem {
-	}
+namespace MivoNor.Audio
+{
+    /// <summary>
+    /// An entry of an AudioClipDatabase.
+    /// </summary>
+    [Serializable]
+    public class AudioClipDatabaseItem
+    {
+    }
 }

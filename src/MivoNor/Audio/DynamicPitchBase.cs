@@ -1,23 +1,33 @@
 using UnityEngine;
 
-namespace MivoNor.Audio {
-	// Base of behaviours that set the pitch of the SoundHelper beside them from a per-frame amount of change.
-	[RequireComponent(typeof(SoundHelper))]
-	public abstract class DynamicPitchBase : MonoBehaviour {
-		protected const float MAX_DELTA = 2f;
+namespace MivoNor.Audio
+{
+    /// <summary>
+    /// Base of behaviours that set the pitch of the SoundHelper beside them from a per-frame amount of change.
+    /// </summary>
+    [RequireComponent(typeof(SoundHelper))]
+    public abstract class DynamicPitchBase : MonoBehaviour
+    {
+        protected const float MAX_DELTA = 2f;
 
-		[SerializeField]
-		[Tooltip("X value is the change per frame, Y value is pitch.")]
-		protected AnimationCurve pitchCurve = AnimationCurve.Linear(0, 1, MAX_DELTA, 2);
+        [SerializeField]
+        [Tooltip("X value is the change per frame, Y value is pitch.")]
+        protected AnimationCurve pitchCurve = AnimationCurve.Linear(0, 1, MAX_DELTA, 2);
 
-		protected SoundHelper soundHelper;
+        protected SoundHelper soundHelper;
 
-		protected virtual void Awake() {
-			soundHelper = GetComponent<SoundHelper>();
-		}
+        #region Start
+        protected virtual void Awake()
+        {
+            soundHelper = GetComponent<SoundHelper>();
+        }
+        #endregion
 
-		protected float GetPitch(float delta) {
-			return pitchCurve.Evaluate(delta);
-		}
-	}
+        #region GetPitch
+        protected float GetPitch(float delta)
+        {
+            return pitchCurve.Evaluate(delta);
+        }
+        #endregion
+    }
 }

@@ -1,12 +1,17 @@
 using UnityEngine;
 
-namespace MivoNor.Audio {
-	// The sound a SoundHelper plays: the source its clip goes through.
-	public class SoundInstance {
-		public AudioSource AudioSource { get; private set; }
+namespace MivoNor.Audio
+{
+    /// <summary>
+    /// The sound a SoundHelper plays: the source its clip goes through.
+    /// </summary>
+    public class SoundInstance
+    {
+        public AudioSource AudioSource { get; private set; }
 
-		public SoundInstance(AudioSource source) {
-			AudioSource = source;
-		}
-	}
+        public SoundInstance(AudioSource source)
+        {
+            AudioSource = source;
+        }
+    }
 }

@@ -1,7 +1,9 @@
-namespace MivoNor.Audio {
-	public enum SoundType {
-		Sfx,
-		Music,
-		Ambience
-	}
+namespace MivoNor.Audio
+{
+    public enum SoundType
+    {
+        Sfx,
+        Music,
+        Ambience
+    }
 }
