@@ -1,8 +1,12 @@
-namespace MivoNor.Localization {
-	// How TextLocalizer cases its text; None (the default) leaves it as written.
-	public enum TextCase {
-		None,
-		Lower,
-		Upper
-	}
+namespace MivoNor.Localization
+{
+    /// <summary>
+    /// How TextLocalizer cases its text; None (the default) leaves it as written.
+    /// </summary>
+    public enum TextCase
+    {
+        None,
+        Lower,
+        Upper
+    }
 }
