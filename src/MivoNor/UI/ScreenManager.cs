@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 
 namespace MivoNor.UI {
+	/// <summary>
 	/// Keeps the current screen and a stack of modals over it, and opens and closes them through
 	/// UIScreen.Open and Close.
 	/// - Opening a screen closes the previous one and every open modal, then raises
@@ -11,6 +12,7 @@ namespace MivoNor.UI {
 	///   false while the last modal's OnModalClosing runs. OnModalClosed follows its close animation.
 	/// - Closing a screen leaves the modals open; the closed screen is passed as prev to the next
 	///   OnScreenChanged.
+	/// </summary>
 	public class ScreenManager : MonoBehaviour {
 		public static event Action<UIScreen, UIScreen> OnScreenChanged;
 		public static event Action<UIModal> OnModalOpening;
@@ -24,7 +26,9 @@ namespace MivoNor.UI {
 		public UIModal CurrentModal { get { return modals.Count > 0 ? modals[modals.Count - 1] : null; } }
 		public bool HasModalOpen { get { return modals.Count > 0; } }
 
-		// A modal opened this way replaces the open modals.
+		/// <summary>
+		/// A modal opened this way replaces the open modals.
+		/// </summary>
 		public void OpenScreen(UIScreen screen) {
 			if (screen == null) { return; }
 			UIModal modal = screen as UIModal;
@@ -87,7 +91,9 @@ namespace MivoNor.UI {
 			for (int i = open.Count - 1; i >= 0; i--) { CloseModal(open[i]); }
 		}
 
-		// The modal is already off the stack.
+		/// <summary>
+		/// The modal is already off the stack.
+		/// </summary>
 		void CloseModal(UIModal modal) {
 			if (OnModalClosing != null) { OnModalClosing(modal); }
 			if (modal == null || !modal.gameObject.activeSelf) {
@@ -97,7 +103,9 @@ namespace MivoNor.UI {
 			}
 		}
 
-		// Not raised when the modal was opened again during its close.
+		/// <summary>
+		/// Not raised when the modal was opened again during its close.
+		/// </summary>
 		void RaiseClosed(UIModal modal) {
 			if (!modals.Contains(modal) && OnModalClosed != null) { OnModalClosed(modal); }
 		}
@@ -106,9 +114,11 @@ namespace MivoNor.UI {
 			return screen.gameObject.activeSelf && screen.State != UIScreen.AnimState.Closing;
 		}
 
-		// Open only starts the open animation when the object becomes active, so a screen that is
-		// still closing is switched off first to open afresh. A close that began while the open
-		// animation ran leaves State at Open, but IsOpen is off then.
+		/// <summary>
+		/// Open only starts the open animation when the object becomes active, so a screen that is
+		/// still closing is switched off first to open afresh. A close that began while the open
+		/// animation ran leaves State at Open, but IsOpen is off then.
+		/// </summary>
 		static void Show(UIScreen screen) {
 			if (screen.gameObject.activeSelf && (screen.State == UIScreen.AnimState.Closing || !screen.animator.GetBool("IsOpen"))) {
 				screen.StopAllCoroutines();
