@@ -1,6 +1,10 @@
-namespace MivoNor.Utils {
-	// Core's debugging level; None (the default) turns it off.
-	public enum DebugLevel {
-		None
-	}
+namespace MivoNor.Utils
+{
+    /// <summary>
+    /// Core's debugging level; None (the default) turns it off.
+    /// </summary>
+    public enum DebugLevel
+    {
+        None
+    }
 }
