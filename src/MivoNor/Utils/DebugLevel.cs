@@ -1,9 +1,10 @@
-namespace MivoNor.Utils {
-	// How much Core's debugging shows; None (the default) turns it off.
-	public enum DebugLevel {
-		None,
-		Errors,
-		Warnings,
-		Verbose
-	}
+namespace MivoNor.Utils
+{
+    /// <summary>
+    /// Core's debugging level; None (the default) turns it off.
+    /// </summary>
+    public enum DebugLevel
+    {
+        None
+    }
 }
