@@ -8,27 +8,33 @@ using System.Reflection;
 using MivoNor.UI;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 public static class Commands {
 	public static TextWriter Output = Console.Out;
 
-	// Runs one line; false for quit.
+	// Runs one line; false for quit. A line that cannot be run says why, and the game goes on.
 	public static bool Run(string line) {
 		string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
 		if (words.Length == 0) { return true; }
-		switch (words[0]) {
-			case "quit": return false;
-			case "show": Show(); break;
-			case "grid": Grid(); break;
-			case "wait": Engine.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
-			case "call": Call(words[1], words.Skip(2).ToArray()); break;
-			case "drag": Drag(words.Skip(1).ToArray()); break;
-			default: Output.WriteLine("unknown command: " + words[0]); break;
+		try {
+			switch (words[0]) {
+				case "quit": return false;
+				case "show": Show(); break;
+				case "grid": Grid(); break;
+				case "wait": Engine.RunSeconds(float.Parse(words[1], CultureInfo.InvariantCulture)); break;
+				case "call": Call(words[1], words.Skip(2).ToArray()); break;
+				case "press": Press(words[1]); break;
+				case "drag": Drag(words.Skip(1).ToArray()); break;
+				default: Output.WriteLine("unknown command: " + words[0]); break;
+			}
+		} catch (Exception e) {
+			Output.WriteLine("bad line: " + line + " (" + e.Message + ")");
 		}
 		return true;
 	}
 
-	// The open screen and modals, each with its texts, and the grid while a level is on.
+	// The open screen and modals, each with its texts, and the grid while a level is on (also under a tutorial box).
 	public static void Show() {
 		ScreenManager screens = UIManager.Instance.ScreenManager;
 		var open = new List<MonoBehaviour> { screens.CurrentScreen };
@@ -46,10 +52,10 @@ public static class Commands {
 				Output.WriteLine("  " + text.name + ": " + text.text.Replace("\n", " / "));
 			}
 		}
-		if (GameManager.Instance.IsInGame) { Grid(); }
+		if (screens.CurrentScreen is InGameScreen) { Grid(); }
 	}
 
-	// The tiles' letters by row; a drag names a tile as column,row.
+	// The tiles' letters by row (a drag names a tile as column,row), then the special tiles and the Hangman tray.
 	public static void Grid() {
 		var tiles = Tiles();
 		if (tiles.Count == 0) { Output.WriteLine("no grid"); return; }
@@ -57,29 +63,99 @@ public static class Commands {
 			Output.WriteLine("  " + string.Join(" ", Enumerable.Range(0, tiles.Max(t => t.Column) + 1)
 				.Select(column => tiles.FirstOrDefault(t => t.Column == column && t.Row == row)?.LetterChar ?? '.')));
 		}
+		// The special tiles by their places, and in Hangman the tray's letters with their state.
+		var special = tiles.Where(t => t.SpecialEffect != null).Select(t => (kind: t.SpecialEffect.Type.ToString(), t))
+			.Concat(tiles.Where(t => t.GetComponent<Animator>().GetBool("BoolIsBuddyEgg")).Select(t => (kind: "BuddyEgg", t)));
+		foreach (var kind in special.GroupBy(s => s.kind)) {
+			Output.WriteLine("  " + kind.Key + ": " + string.Join(" ", kind.Select(s => s.t.Column + "," + s.t.Row)));
+		}
+		var tray = UnityEngine.Object.FindObjectsOfType<TopicWordLetter>();
+		if (tray.Length > 0) { Output.WriteLine("  tray: " + string.Join(" ", tray.Select(l => l.LetterChar + ":" + l.State))); }
 	}
 
-	// Calls a method of a component, found by its type or object name, as a scene button does.
+	// The Button that calls a handler, where it is not on the handler's own object: the scene's wiring of a component's button fields.
+	static readonly Dictionary<string, string> buttonFields = new Dictionary<string, string> {
+		["LevelButton.InitLevelDetails"] = "levelButton",
+		["LevelSelectScreen.PlayVideoForVC"] = "V4VCButton",
+		["InGameScreen.ShowExitGameModal"] = "exitButton",
+		["InGameScreen.UseCharacterPower"] = "characterPowerButton",
+		["LevelOverModal.NextLevel"] = "nextLevelButton",
+		["LevelOverModal.RetryLevel"] = "retryLevelButton",
+		["OutOfMovesModal.WatchVideoForReward"] = "watchVideoButton",
+		["OutOfMovesModal.BuyRewardWithCoins"] = "payCoinsButton",
+		["StoreItem.InitiatePurchase"] = "purchaseButton",
+		["StoreModal.RestorePurchases"] = "restorePurchaseButton",
+		["AchievementListItem.CollectReward"] = "collectButton",
+		["AchievementListItem.CollectCostume"] = "collectButton",
+		["WordOfTheDayModal.FooterButtonPressed"] = "button",
+		["ResetProgressModal.ResetProgress"] = "resetButton",
+		["WardrobeModal.ToggleDescription"] = "expandButton",
+		["InfiniteLevelButton.PlayLevel"] = "infiniteLevelButton",
+	};
+
+	// Calls a public method of a shown component, found by its type or object name (_ for a space), only as a tap on its button
+	// could: on the UI, with that button shown and interactable. Of the managers, only a property's getter is read.
 	public static void Call(string target, string[] args) {
 		int dot = target.LastIndexOf('.');
 		string name = target.Substring(0, dot), methodName = target.Substring(dot + 1);
 		MonoBehaviour component = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(true)
-			.Where(c => c.GetType().Name == name || c.name == name)
-			.OrderByDescending(c => c.GetType().Name == name).ThenByDescending(c => c.gameObject.activeInHierarchy).FirstOrDefault();
+			.Where(c => c.GetType().Name == name || c.name == name || c.name == name.Replace('_', ' '))
+			.OrderByDescending(c => c.GetType().Name == name).ThenByDescending(c => c.gameObject.activeInHierarchy)
+			.ThenByDescending(c => c.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Any(m => m.Name == methodName || m.Name == "get_" + methodName))
+			.FirstOrDefault();
 		if (component == null) { Output.WriteLine("no object " + name); return; }
 		MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
-			.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length
+			.FirstOrDefault(m => (m.Name == methodName || m.Name == "get_" + methodName) && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length
 				// A typed argument is a number, a word or a name of an enum value: an overload taking an object is passed over.
 				&& m.GetParameters().Take(args.Length).All(p => p.ParameterType.IsPrimitive || p.ParameterType.IsEnum || p.ParameterType == typeof(string)));
 		if (method == null) { Output.WriteLine("no method " + target); return; }
+		string refusal = Refusal(component, method);
+		if (refusal != null) { Output.WriteLine("refused: " + target + " " + refusal); return; }
 		object[] values = method.GetParameters().Select((p, i) => i < args.Length ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
-		try {
+		Invoke(() => {
 			object result = method.Invoke(component, values);
 			if (method.ReturnType != typeof(void)) { Output.WriteLine(result); }
-		} catch (TargetInvocationException e) {
+		});
+	}
+
+	// Why a tap could not call this, or null.
+	static string Refusal(MonoBehaviour component, MethodInfo method) {
+		bool getter = method.IsSpecialName && method.Name.StartsWith("get_");
+		if (!method.IsPublic) { return "is not public"; }
+		if (!component.gameObject.activeInHierarchy) { return "is not shown"; }
+		// The UI: what sits under the UI root, and the tutorial boxes that the tutorial manager spawns.
+		if (!getter && !(component is TutorialModal) && !component.transform.IsChildOf(UIManager.Instance.transform)) { return "is not on the UI (of a manager, only a property is read)"; }
+		if (method.Name == "FinalizePurchase") { return "comes only after a payment or a coin check"; }
+		var buttons = new List<Button> { component.GetComponent<Button>() };
+		for (Type type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType) {
+			if (buttonFields.TryGetValue(type.Name + "." + method.Name, out string field)) {
+				object value = type.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(component);
+				buttons.Add(value is LoadingButton loading ? loading.Button : (Button)value);
+			}
+		}
+		return buttons.Any(b => b != null && !Tappable(b)) ? "has its button hidden or not interactable" : null;
+	}
+
+	static bool Tappable(Button button) => button.gameObject.activeInHierarchy && button.IsInteractable();
+
+	// Taps the Button on the named object (_ for a space): its onClick, when it is shown and interactable.
+	public static void Press(string name) {
+		Button button = UnityEngine.Object.FindObjectsOfType<Button>(true).Where(b => b.name == name || b.name == name.Replace('_', ' '))
+			.OrderByDescending(b => b.gameObject.activeInHierarchy).FirstOrDefault();
+		if (button == null) { Output.WriteLine("no button " + name); return; }
+		if (!Tappable(button)) { Output.WriteLine("refused: " + name + " is hidden or not interactable"); return; }
+		Invoke(button.onClick.Invoke);
+	}
+
+	// Runs a tap's handler, then a frame.
+	static void Invoke(Action tap) {
+		try {
+			tap();
+		} catch (Exception e) {
 			// A button's handler that throws is kept and logged, as the engine does with its messages, and the game goes on.
-			lock (Engine.Exceptions) { Engine.Exceptions.Add(e.InnerException); }
-			Debug.LogException(e.InnerException);
+			Exception thrown = e is TargetInvocationException ? e.InnerException : e;
+			lock (Engine.Exceptions) { Engine.Exceptions.Add(thrown); }
+			Debug.LogException(thrown);
 		}
 		Engine.Step();
 	}

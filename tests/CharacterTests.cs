@@ -22,13 +22,13 @@ public class CharacterTests {
 
 	// Skips levels (the store's SkipLevel) and comes back to the map, as after a level.
 	static void Skip(GameRun game, int levels) {
-		for (int i = 0; i < levels; i++) { game.Run("call LevelManager.SkipLevel"); }
-		game.Run("call LevelSelectScreen.LoadScreen", "wait 5");
+		for (int i = 0; i < levels; i++) { LevelManager.Instance.SkipLevel(); }
+		UIManager.Instance.LevelSelectScreen.LoadScreen(); game.Run("wait 5");
 	}
 
 	// Plays level 2 (Score Attack) to its end and goes on to the map; passing a level saves the game.
 	static void PassLevel2(GameRun game) {
-		game.Run("call LevelManager.StartLevel 2", "wait 4");
+		LevelManager.Instance.StartLevel(2); game.Run("wait 4");
 		game.PlayLevel();
 		Assert.Contains("levelStatusText: COMPLETE", game.Show());
 		game.Run("call LevelOverModal.NextLevel", "wait 5");
@@ -96,7 +96,7 @@ public class CharacterTests {
 			PassLevel2(game);
 			Restart(game);
 			Assert.Equal("Owl Capone", CharacterManager.Instance.SavedCharacter.CharacterName);
-			game.Run("call LevelManager.StartLevel 2", "wait 4");
+			LevelManager.Instance.StartLevel(2); game.Run("wait 4");
 			Assert.IsType<BombPower>(GameManager.Instance.Game.Power);
 		}
 	}
@@ -115,13 +115,13 @@ public class CharacterTests {
 			game.Run("wait 3");
 
 			// The Bow Tie is bought in the store's other tab.
-			game.Run("call GameManager.AddCoins 140", "call LevelSelectScreen.OpenCoinStore", "call StoreModal.OpenOther", "wait 1", "call CostumeStoreItem.InitiatePurchase", "wait 2");
+			GameManager.Instance.AddCoins(140); game.Run("call LevelSelectScreen.OpenCoinStore", "call StoreModal.OpenOther", "wait 1", "call CostumeStoreItem.InitiatePurchase", "wait 2");
 			Assert.Equal(0, GameManager.Instance.Coins);
 			Assert.Contains("costumeNameLabel: Bow Tie", game.Show());
 			game.Run("call CostumeUnlockedModal.CloseSelf", "wait 2");
 
 			// The Scarf is the reward of the word of the day achievement.
-			game.Run("call AchievementManager.UpdateAchievementProgressByID WOTD 3", "call LevelSelectScreen.OpenAchievements", "wait 2");
+			AchievementManager.Instance.UpdateAchievementProgressByID("WOTD", 3); game.Run("call LevelSelectScreen.OpenAchievements", "wait 2");
 			Items().First(i => i.Achievement.Data.ID == "WOTD").CollectCostume();
 			game.Run("wait 2");
 			Assert.Contains("costumeNameLabel: Scarf", game.Show());
@@ -132,9 +132,10 @@ public class CharacterTests {
 			game.Run("call LevelSelectScreen.OpenWardrobe", "wait 2");
 			var cells = Object.FindObjectsOfType<CostumeListItem>().ToDictionary(c => Field<CostumeData>(c, "costumeItem").CostumeName);
 			Assert.False(Field<UnityEngine.UI.Button>(cells["Top Hat"], "button").interactable);
-			Field<UnityEngine.UI.Button>(cells["Crown"], "button").onClick.Invoke();
+			// A cell is tapped by its pooled name, such as CostumeListItem_2.
+			game.Run("press " + cells["Crown"].name.Replace(' ', '_'));
 			Assert.Contains("tooltipLabel: Pass Level 45.", game.Show());
-			Field<UnityEngine.UI.Button>(cells["Scarf"], "button").onClick.Invoke();
+			game.Run("press " + cells["Scarf"].name.Replace(' ', '_'));
 			Assert.Equal("Scarf", CharacterManager.Instance.CurrentCostume.CostumeName);
 			Assert.NotEmpty(Object.FindObjectOfType<WardrobeModal>().GetComponentsInChildren<Character>().Single().Neckwear.Cast<Transform>());
 			game.Run("call WardrobeModal.CloseSelf", "wait 2");
@@ -157,7 +158,7 @@ public class CharacterTests {
 			for (int i = 0; i < characters.Count; i++) {
 				Assert.False(string.IsNullOrEmpty(characters[i].PowerDescription));
 				CharacterManager.Instance.SetSpecificCharacter(characters[i]);
-				game.Run("call LevelManager.StartLevel 2", "wait 3");
+				LevelManager.Instance.StartLevel(2); game.Run("wait 3");
 				Assert.Equal(expected[i], GameManager.Instance.Game.Power.PowerType);
 			}
 		}
@@ -177,9 +178,9 @@ public class CharacterTests {
 			Assert.Contains("characterNameLabel: Owlbert", game.Show());
 			game.Run("call WardrobeModal.CloseSelf", "wait 2");
 
-			game.Run("call AchievementManager.UpdateAchievementProgressByID UH 5", "call LevelSelectScreen.LoadScreen", "wait 3");
+			AchievementManager.Instance.UpdateAchievementProgressByID("UH", 5); UIManager.Instance.LevelSelectScreen.LoadScreen(); game.Run("wait 3");
 			Assert.Contains("modal CollectAchievementsModal", game.Show());
-			game.Run("call LoginWithFacebookModal.OpenSelf True", "wait 2", "call LoginWithFacebookModal.CloseSelf", "wait 2", "call LevelSelectScreen.LoadScreen", "wait 3");
+			UIManager.Instance.LoginWithFacebookModal.OpenSelf(true); game.Run("wait 2", "call LoginWithFacebookModal.CloseSelf", "wait 2"); UIManager.Instance.LevelSelectScreen.LoadScreen(); game.Run("wait 3");
 			Items().Single().CollectReward();
 			game.Run("wait 3");
 			Assert.DoesNotContain("modal CollectAchievementsModal", game.Show());
@@ -196,9 +197,9 @@ public class CharacterTests {
 	[Fact]
 	public void CollectingATierWhoseNextTierIsAlreadyReachedOffersTheNextOneOnTheNextVisit() {
 		using (var game = AtMap()) {
-			game.Run("call AchievementManager.UpdateAchievementProgressByID LP 15", "call LevelSelectScreen.LoadScreen", "wait 3");
+			AchievementManager.Instance.UpdateAchievementProgressByID("LP", 15); UIManager.Instance.LevelSelectScreen.LoadScreen(); game.Run("wait 3");
 			Items().Single().CollectReward();
-			game.Run("wait 3", "call LevelSelectScreen.LoadScreen", "wait 3");
+			game.Run("wait 3"); UIManager.Instance.LevelSelectScreen.LoadScreen(); game.Run("wait 3");
 			Assert.Contains("modal CollectAchievementsModal", game.Show());
 			Assert.Equal("Flyer", Items().Single().Achievement.Data.AchievementName);
 			Items().Single().CollectReward();

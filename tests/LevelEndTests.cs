@@ -10,7 +10,7 @@ public class LevelEndTests {
 	static GameRun AtLevel(int id) {
 		var game = new GameRun();
 		ToMap(game);
-		game.Run("call LevelManager.StartLevel " + id, "wait 4");
+		LevelManager.Instance.StartLevel(id); game.Run("wait 4");
 		return game;
 	}
 
@@ -94,6 +94,7 @@ public class LevelEndTests {
 			Assert.Equal(1, madeSounds);
 			Tile bomb = Commands.Tiles().Single(t => t.SpecialEffect?.Type == TileType.Bomb);
 			Assert.Equal(char.ToUpper(word.Last()), bomb.LetterChar);
+			Assert.Contains("  Bomb: " + bomb.Column + "," + bomb.Row + "\n", game.Show());
 			// Any bomb covers at least the four tiles beside it.
 			var beside = Commands.Tiles().Where(t => Math.Abs(t.Column - bomb.Column) + Math.Abs(t.Row - bomb.Row) == 1).ToList();
 
@@ -118,6 +119,7 @@ public class LevelEndTests {
 				SpellCheapest(game, p => p.All(t => t.Column != column));
 				game.Run("wait 2");
 				Assert.Equal(TileType.Fire, fire.SpecialEffect.Type);
+				Assert.Contains(column + "," + fire.Row, game.Show().Split('\n').Single(l => l.StartsWith("  Fire: ")).Substring(8).Split(' '));
 				rows.Add(fire.Row);
 			}
 			// Lit on one word, then one row lower per word; on the bottom row the next word ends the level.
@@ -268,11 +270,12 @@ public class LevelEndTests {
 	}
 
 	[Fact]
-	public void OutOfMovesWithTooFewCoinsOpensTheStoreAndGivesNoMoves() {
+	public void OutOfMovesWithTooFewCoinsCannotBuyMoves() {
 		using (var game = OutOfMoves(coins: 5)) {
 			game.Run("call OutOfMovesModal.BuyRewardWithCoins", "wait 2");
 			string shown = game.Show();
-			Assert.Contains("modal StoreModal", shown);
+			Assert.Contains("refused: OutOfMovesModal.BuyRewardWithCoins has its button hidden or not interactable", game.Log.ToString());
+			Assert.Contains("modal OutOfMovesModal", shown);
 			Assert.Equal("0", Text(shown, "actionsOrTimerText"));
 			Assert.Equal(5, GameManager.Instance.Coins);
 		}
@@ -337,7 +340,7 @@ public class LevelEndTests {
 			Assert.DoesNotContain("modal", shown);
 			Assert.False(GameManager.Instance.IsInGame);
 			// The level's touch handlers went with it: in the next level a word takes one move, not two.
-			game.Run("call LevelManager.StartLevel 2", "wait 4");
+			LevelManager.Instance.StartLevel(2); game.Run("wait 4");
 			SpellWhere(game, 3, 4, p => true);
 			game.Run("wait 2");
 			Assert.Equal("9", Text(game.Show(), "actionsOrTimerText"));

@@ -6,13 +6,13 @@ using Xunit;
 
 // Playing a level in each mode: the words spelled, each referee's objective, its win and its loss.
 public class ModeTests {
-	// Tutorials off (TutorialManager's own setting), then the level started as the map's button does.
+	// Tutorials off (TutorialManager's own setting), then the level, still locked, started through LevelManager as the level details modal does.
 	static string StartLevel(GameRun game, int id) {
 		GameRun.DisableTutorials();
 		game.Run("call LoginScreen.GoToLevelSelect", "wait 3");
 		// A fixed grid each run (the play below wins and loses on almost any, but not on every one).
 		UnityEngine.Random.InitState(1);
-		game.Run("call LevelManager.StartLevel " + id, "wait 1");
+		LevelManager.Instance.StartLevel(id); game.Run("wait 1");
 		string pregame = game.Show();
 		game.Run("wait 3");
 		return pregame;
@@ -216,6 +216,7 @@ public class ModeTests {
 			var referee = (HangmanReferee)GameManager.Instance.Game.Referee;
 			Assert.Equal("bread", referee.CurrentTargetWord);
 			Assert.Equal(5, GameManager.Instance.Game.HangmanHelper.GetUnusedLetters().Count);
+			Assert.Contains("  tray: B:NotUsed R:NotUsed E:NotUsed A:NotUsed D:NotUsed", game.Show());
 			Assert.NotNull(Spell(game, w => Covered(w.word) is > 0 and < 5, w => Covered(w.word) * 100 - w.word.Length));
 			Assert.InRange(GameManager.Instance.Game.HangmanHelper.GetUnusedLetters().Count, 1, 4);
 			Play(game, Any, w => Covered(w.word) * 100 - w.word.Length);
@@ -237,6 +238,7 @@ public class ModeTests {
 		using (var game = new GameRun()) {
 			Assert.Contains("objectiveText: Pair 3 buddy tiles", StartLevel(game, 30));
 			Assert.Equal(2, Commands.Tiles().Count(IsBuddy));
+			Assert.Contains("  BuddyEgg: " + string.Join(" ", Commands.Tiles().Where(IsBuddy).Select(t => t.Column + "," + t.Row)), game.Show());
 			// A word through one buddy moves that one near the other; one beside them brings new letters round them.
 			Play(game, Any, w => w.path.Count(IsBuddy) * 1000 + w.path.Count(t => Commands.Tiles().Any(b => IsBuddy(b) && Math.Abs(b.Column - t.Column) <= 1 && Math.Abs(b.Row - t.Row) <= 1)) * 10 - w.word.Length);
 			Assert.Contains("levelStatusText: COMPLETE", AwaitEnd(game));

@@ -20,7 +20,7 @@ public class OnlineTests {
 	// Passes level 1 from the map, then opens and closes the settings, whose closing saves: the save made on leaving the
 	// level comes before the map unlocks level 2.
 	static void PassLevel1(GameRun game) {
-		game.Run("call LevelManager.StartLevel 1", "wait 4");
+		LevelManager.Instance.StartLevel(1); game.Run("wait 4");
 		game.PlayLevel();
 		game.Run("call LevelOverModal.NextLevel", "wait 5", "call LevelSelectScreen.OpenSettings", "wait 2", "call SettingsModal.CloseSelf", "wait 2");
 	}
@@ -82,7 +82,7 @@ public class OnlineTests {
 			Assert.Equal(6, rows.Length);
 			Assert.All(rows, row => Assert.NotEmpty(row.GetComponentsInChildren<Character>(true)));
 
-			game.Run("call LeaderboardsModal.CloseLeaderboard", "wait 1", "call LevelDetailsModal.Init 1", "wait 4");
+			game.Run("call LeaderboardsModal.CloseLeaderboard", "wait 1"); UIManager.Instance.LevelDetailsModal.Init(1); game.Run("wait 4");
 			string details = game.Show();
 			Assert.Contains("username: 1. Ann L\n  score: " + LevelManager.Instance.Levels[0].HighScore, details);
 			Assert.NotEmpty(UnityEngine.Object.FindObjectOfType<HighscoreListItem>().GetComponentsInChildren<Character>(true));
@@ -92,7 +92,7 @@ public class OnlineTests {
 			LogoutInSettings(game);
 			game.Run("call SettingsModal.CloseSelf", "wait 1", "call LevelSelectScreen.OpenLeaderboards", "wait 8");
 			Assert.Contains("Connect with Facebook", game.Show());
-			game.Run("call LeaderboardsModal.CloseLeaderboard", "wait 1", "call LevelDetailsModal.Init 1", "wait 4");
+			game.Run("call LeaderboardsModal.CloseLeaderboard", "wait 1"); UIManager.Instance.LevelDetailsModal.Init(1); game.Run("wait 4");
 			string guest = game.Show();
 			Assert.Contains("scoreLabel: " + LevelManager.Instance.Levels[0].HighScore, guest);
 			Assert.DoesNotContain("username:", guest);

@@ -10,6 +10,8 @@ public class StartTests {
 			Assert.Contains("screen InGameScreen", level);
 			Assert.Contains("levelNumText: ~ 1 ~", level);
 			Assert.Contains("tutorial TutorialModal", level);
+			// The grid shows under the tutorial box.
+			Assert.Equal(5, System.Text.RegularExpressions.Regex.Matches(level, "^  [A-Z]( [A-Z]){4}$", System.Text.RegularExpressions.RegexOptions.Multiline).Count);
 
 			// Left at once, then opened again from the map's button.
 			game.Run("call TutorialModal.Close", "call InGameScreen.ShowExitGameModal", "call ExitGameModal.ExitGame", "wait 5");
@@ -34,6 +36,30 @@ public class StartTests {
 			game.Restart();
 			game.Run("call LoginScreen.GoToLevelSelect", "wait 5");
 			Assert.Contains("screen LevelSelectScreen", game.Show());
+		}
+	}
+
+	[Fact]
+	public void TypedLinesDoOnlyWhatATapCanAndABadLineIsReportedAndSkipped() {
+		using (var game = new GameRun()) {
+			GameRun.DisableTutorials();
+			game.Run("call LoginScreen.GoToLevelSelect", "wait 5", "call LevelSelectScreen.OpenCoinStore", "wait 1",
+				"call LevelSelectScreen.UpdateButtons", "call LoginScreen.GoToLevelSelect", "call GameManager.AddCoins 500", "call LevelManager.StartLevel 30",
+				"call Coins3000.FinalizePurchase", "call GameManager.Coins", "drag 0,0 1,0 EAC", "wait x",
+				"call StoreModal.ReturnToPreviousScreen", "wait 1", "call Level30.InitLevelDetails");
+			string log = game.Log.ToString();
+			Assert.Contains("refused: LevelSelectScreen.UpdateButtons is not public", log);
+			Assert.Contains("refused: LoginScreen.GoToLevelSelect is not shown", log);
+			Assert.Contains("refused: GameManager.AddCoins is not on the UI (of a manager, only a property is read)", log);
+			Assert.Contains("refused: LevelManager.StartLevel is not on the UI", log);
+			Assert.Contains("refused: Coins3000.FinalizePurchase comes only after a payment or a coin check", log);
+			Assert.Contains("\n0\n", log);
+			Assert.Contains("bad line: drag 0,0 1,0 EAC", log);
+			Assert.Contains("bad line: wait x", log);
+			Assert.Contains("refused: Level30.InitLevelDetails has its button hidden or not interactable", log);
+			Assert.Equal(0, GameManager.Instance.Coins);
+			Assert.Contains("screen LevelSelectScreen", game.Show());
+			Assert.DoesNotContain("modal", game.Show());
 		}
 	}
 }

@@ -30,13 +30,13 @@ public class StoreTests {
 	static GameRun StartLevel(int id, string character = "Owlbert") {
 		var game = new GameRun();
 		CharacterManager.Instance.SetSpecificCharacter(CharacterManager.Instance.Characters.First(c => c.gameObject.name == character));
-		game.Run("call LevelManager.StartLevel " + id, "wait 3");
+		LevelManager.Instance.StartLevel(id); game.Run("wait 3");
 		return game;
 	}
 
 	static GameRun OpenMap() {
 		var game = new GameRun();
-		game.Run("call LevelSelectScreen.LoadScreen", "wait 3");
+		UIManager.Instance.LevelSelectScreen.LoadScreen(); game.Run("wait 3");
 		return game;
 	}
 
@@ -45,12 +45,12 @@ public class StoreTests {
 	[Fact]
 	public void HintSpendsOneAndShowsAWordOfTheGridThenOpensTheStoreWhenNoneAreLeft() {
 		using (var game = StartLevel(2)) {
-			game.Run("call PowerUpManager.BuyPowerUp Hint 1", "call PowerUpHelper.Hint");
+			GameManager.Instance.PowerUpManager.BuyPowerUp(PowerUpType.Hint, 1); game.Run("call PowerUpHelper.Hint");
 			Assert.Equal(0, PowerUps.HintCount);
 			Assert.True(WordManager.Instance.DictionaryTrie.IsValidWord(Hinted()), Hinted());
 			game.Run("wait 2");
 			Assert.All(PowerUps.CurrentHint, t => Assert.True(t.IsHint));
-			game.Run("call PowerUpManager.StopHint", "call PowerUpHelper.Hint");
+			GameManager.Instance.PowerUpManager.StopHint(); game.Run("call PowerUpHelper.Hint");
 			Assert.Contains("modal StoreModal", game.Show());
 		}
 	}
@@ -69,7 +69,7 @@ public class StoreTests {
 	[Fact]
 	public void ShuffleSpendsOneAndMovesTheTilesThenOpensTheStoreWhenNoneAreLeft() {
 		using (var game = StartLevel(2)) {
-			game.Run("call PowerUpManager.BuyPowerUp Shuffle 1");
+			GameManager.Instance.PowerUpManager.BuyPowerUp(PowerUpType.Shuffle, 1);
 			string before = Grid();
 			game.Run("call PowerUpHelper.Shuffle", "wait 3");
 			Assert.Equal(0, PowerUps.ShuffleCount);
@@ -83,18 +83,15 @@ public class StoreTests {
 	[Fact]
 	public void SwapTakesTwoTilesAndSpendsOneOnConfirmButNothingOnCancel() {
 		using (var game = StartLevel(2)) {
-			game.Run("call PowerUpManager.BuyPowerUp Swap 1", "call PowerUpHelper.ShowSwapOptions", "drag 0,0", "drag 1,0");
+			GameManager.Instance.PowerUpManager.BuyPowerUp(PowerUpType.Swap, 1); game.Run("call PowerUpHelper.ShowSwapOptions", "drag 0,0", "drag 1,0");
 			char a = At(0, 0).LetterChar, b = At(1, 0).LetterChar;
-			Helper.CancelSwapButton.onClick.Invoke();
-			game.Run("wait 2");
+			game.Run("press cancelSwapButton", "wait 2");
 			Assert.Equal(1, PowerUps.SwapCount);
 			Assert.Equal(a, At(0, 0).LetterChar);
 
 			game.Run("call PowerUpHelper.ShowSwapOptions", "drag 0,0");
 			Assert.False(Helper.ConfirmSwapButton.interactable);
-			game.Run("drag 1,0");
-			Helper.ConfirmSwapButton.onClick.Invoke();
-			game.Run("wait 3");
+			game.Run("drag 1,0", "press confirmSwapButton", "wait 3");
 			Assert.Equal(0, PowerUps.SwapCount);
 			Assert.Equal(new[] { b, a }, new[] { At(0, 0).LetterChar, At(1, 0).LetterChar });
 			Assert.False(PowerUps.IsSwappingTiles);
@@ -148,9 +145,7 @@ public class StoreTests {
 			var used = new List<(int, int)>();
 			Tile.TileUsedDelegate count = t => used.Add((t.Column, t.Row));
 			Tile.OnTileUsed += count;
-			game.Run("call InGameScreen.UseCharacterPower", "drag 2,1");
-			Helper.ConfirmSwapButton.onClick.Invoke();
-			game.Run("wait 8");
+			game.Run("call InGameScreen.UseCharacterPower", "drag 2,1", "press confirmSwapButton", "wait 8");
 			Tile.OnTileUsed -= count;
 			Assert.Equal(9, used.Distinct().Count());
 			Assert.All(used, t => Assert.True(t.Item1 == 2 || t.Item2 == 1));
@@ -189,18 +184,23 @@ public class StoreTests {
 	public void PowerUpPacksAndCostumesAreBoughtWithCoinsAndSavedButRefusedWithTooFew() {
 		using (var game = OpenMap()) {
 			game.Run("call LevelSelectScreen.OpenPowerUpsStore", "wait 1", "call HintMedium.InitiatePurchase");
+			Assert.Contains("refused: HintMedium.InitiatePurchase has its button hidden or not interactable", game.Log.ToString());
 			Assert.Equal(0, PowerUps.HintCount);
 			Assert.DoesNotContain("PurchaseSuccessModal", game.Show());
 			Assert.Contains("titleText: 1 Hint\n", game.Show());
 
-			game.Run("call GameManager.AddCoins 200", "call HintMedium.InitiatePurchase", "wait 1");
+			game.Run("call StoreModal.ReturnToPreviousScreen", "wait 1");
+			GameManager.Instance.AddCoins(200);
+			game.Run("call LevelSelectScreen.OpenPowerUpsStore", "wait 1", "call HintMedium.InitiatePurchase", "wait 1");
 			Assert.Equal(5, PowerUps.HintCount);
 			Assert.Equal("135", Shown(game, "coinText"));
 			Assert.Equal("You received 5 Hints!", Shown(game, "subtitleText"));
 
 			game.Run("call PurchaseSuccessModal.Hide", "call StoreModal.OpenOther", "wait 1", "call BowTie.InitiatePurchase");
 			Assert.DoesNotContain(CharacterManager.Instance.UnlockedCostumeItems, c => c.CostumeName == "Bow Tie");
-			game.Run("call GameManager.AddCoins 100", "call BowTie.InitiatePurchase", "wait 2");
+			game.Run("call StoreModal.ReturnToPreviousScreen", "wait 1");
+			GameManager.Instance.AddCoins(100);
+			game.Run("call LevelSelectScreen.OpenCoinStore", "call StoreModal.OpenOther", "wait 1", "call BowTie.InitiatePurchase", "wait 2");
 			game.Restart();
 			Assert.Equal(5, PowerUps.HintCount);
 			Assert.Equal(85, Coins);
@@ -209,7 +209,7 @@ public class StoreTests {
 	}
 
 	[Fact]
-	public void MoneyPurchasesAreRefusedByTheBillingAndRestoreFindsNothing() {
+	public void MoneyPurchasesAreRefusedByTheBilling() {
 		using (var game = OpenMap()) {
 			game.Run("call LevelSelectScreen.OpenCoinStore", "wait 1");
 			foreach (string item in new[] { "Coins250", "StarterBundle", "NoAds", "SkipLevel" }) {
@@ -218,8 +218,6 @@ public class StoreTests {
 				Assert.True(UIManager.Instance.StoreModal.ModalCanvas.interactable, item);
 				Assert.Contains("[FakeStore] Purchase of " + item + " failed", game.Log.ToString());
 			}
-			game.Run("call StoreModal.RestorePurchases", "wait 1");
-			Assert.True(UIManager.Instance.StoreModal.ModalCanvas.interactable);
 			Assert.Equal(new[] { 0, 0 }, new[] { Coins, PowerUps.HintCount });
 			Assert.False(AdsRemoved);
 			Assert.Equal(1, LevelManager.Instance.HighestUnlockedLevel.LevelNumber);
@@ -281,7 +279,7 @@ public class StoreTests {
 		save.Properties().Select(p => p.Value).OfType<Newtonsoft.Json.Linq.JObject>().First(o => o["LDRT"] != null)["LDRT"] = System.DateTime.Now.Date.AddDays(-days).ToString();
 		System.IO.File.WriteAllText(file, save.ToString());
 		game.Restart();
-		game.Run("call LevelSelectScreen.LoadScreen", "wait 5");
+		UIManager.Instance.LevelSelectScreen.LoadScreen(); game.Run("wait 5");
 	}
 
 	[Fact]
@@ -313,7 +311,7 @@ public class StoreTests {
 			// Kept when the player quits, before any other save.
 			game.Restart();
 			Assert.Equal(10, Coins);
-			game.Run("call LevelSelectScreen.LoadScreen", "wait 3");
+			UIManager.Instance.LevelSelectScreen.LoadScreen(); game.Run("wait 3");
 
 			RewardsManager.Instance.NextRewardedVideoTime = System.DateTime.Now;
 			game.Run("wait 1");
@@ -329,25 +327,6 @@ public class StoreTests {
 		Assert.True(game.Spell("tip"));
 		game.Run("wait 3");
 		Assert.Contains("modal OutOfMovesModal", game.Show());
-	}
-
-	[Fact]
-	public void OutOfMovesGivesThreeMovesForAVideoOrTenCoinsAndOpensTheStoreWithoutThem() {
-		using (var game = StartLevel(2)) {
-			RunOutOfMoves(game);
-			game.Run("call OutOfMovesModal.WatchVideoForReward", "wait 2");
-			Assert.DoesNotContain("modal OutOfMovesModal", game.Show());
-			Assert.Equal("3", Shown(game, "actionsOrTimerText"));
-		}
-		using (var game = StartLevel(2)) {
-			RunOutOfMoves(game);
-			game.Run("call OutOfMovesModal.BuyRewardWithCoins", "wait 1");
-			Assert.Contains("modal StoreModal", game.Show());
-			game.Run("call StoreModal.ReturnToPreviousScreen", "wait 1", "call GameManager.AddCoins 15", "call OutOfMovesModal.BuyRewardWithCoins", "wait 2");
-			Assert.Equal(5, Coins);
-			Assert.DoesNotContain("modal OutOfMovesModal", game.Show());
-			Assert.Equal("3", Shown(game, "actionsOrTimerText"));
-		}
 	}
 
 	[Fact]

@@ -54,7 +54,7 @@ public class WordsAndSettingsTests {
 	// A level started directly, once its objectives box has gone.
 	static GameRun Level(int id) {
 		var game = new GameRun();
-		game.Run("call LevelManager.StartLevel " + id, "wait 8");
+		LevelManager.Instance.StartLevel(id); game.Run("wait 8");
 		Assert.True(GameManager.Instance.IsInGame);
 		return game;
 	}
@@ -62,7 +62,7 @@ public class WordsAndSettingsTests {
 	[Fact]
 	public void QuickDefineShowsTheDefinitionsOfAWordItsBaseFormOrTheNoDefinitionText() {
 		using (var game = FirstLevel()) {
-			game.Run("call QuickDefineModal.DefineWord storms");
+			UIManager.Instance.QuickDefineModal.DefineWord("storms"); game.Run("wait 0.1");
 			string shown = game.Show();
 			Assert.Contains("targetWord: STORM", shown);
 			Assert.Contains("1. <indent=8%>Bad weather with strong wind and rain.</indent>", shown);
@@ -70,11 +70,11 @@ public class WordsAndSettingsTests {
 			game.Run("call QuickDefineModal.ResumeGame");
 			Assert.True(GameManager.Instance.IsInGame);
 
-			game.Run("call QuickDefineModal.DefineWord spelling");
+			UIManager.Instance.QuickDefineModal.DefineWord("spelling"); game.Run("wait 0.1");
 			shown = game.Show();
 			Assert.Contains("targetWord: SPELL", shown);
 			Assert.Contains("noun</size></b> / 1. <indent=8%>A set of magic words.</indent> /  / <b><size=130%>verb", shown);
-			game.Run("call QuickDefineModal.ResumeGame", "call QuickDefineModal.DefineWord qwzx");
+			game.Run("call QuickDefineModal.ResumeGame"); UIManager.Instance.QuickDefineModal.DefineWord("qwzx"); game.Run("wait 0.1");
 			shown = game.Show();
 			Assert.Contains("definitionLabel: Sorry, we don't have a definition for this word yet.", shown);
 		}
@@ -100,7 +100,7 @@ public class WordsAndSettingsTests {
 	public void SpellingTheWordOfTheDayPaysOnceADayAndKeepsTheStreak() {
 		using (var game = Level(2)) {
 			string word = WordManager.Instance.WordOfTheDay;
-			game.Run("call WordOfTheDayModal.OpenFromLevelSelect", "wait 1");
+			UIManager.Instance.WordOfTheDayModal.OpenFromLevelSelect(); game.Run("wait 1");
 			string shown = game.Show();
 			Assert.Contains("wordOfTheDay: " + word.ToUpper() + "\n  buttonText: What does \"" + word + "\" mean?", shown);
 			game.Run("call WordOfTheDayModal.CloseSelf", "wait 1");
@@ -114,7 +114,7 @@ public class WordsAndSettingsTests {
 			int coins = GameManager.Instance.Coins;
 			game.Run("call WordOfTheDayModal.FooterButtonPressed", "wait 1");
 			Assert.Equal(coins + 10, GameManager.Instance.Coins);
-			game.Run("call WordOfTheDayModal.OpenFromLevelSelect", "wait 1");
+			UIManager.Instance.WordOfTheDayModal.OpenFromLevelSelect(); game.Run("wait 1");
 			Assert.Contains("headText: Well done! You spelled today's word of the day. Check back tomorrow.", game.Show());
 			// Once paid, the button defines the word.
 			game.Run("call WordOfTheDayModal.FooterButtonPressed", "wait 1");
@@ -130,9 +130,9 @@ public class WordsAndSettingsTests {
 			game.Run("wait 3", "call TutorialModal.Close", "wait 2");
 			ExitToMap(game);
 
-			for (int i = 0; i < 14; i++) { game.Run("call LevelManager.SkipLevel"); }
-			game.Run("call LevelSelectScreen.LoadScreen", "wait 8", "call CharacterUnlockedModal.CloseSelf", "wait 2");
-			game.Run("call LevelManager.SkipLevel", "call LevelSelectScreen.LoadScreen", "wait 8");
+			for (int i = 0; i < 14; i++) { LevelManager.Instance.SkipLevel(); }
+			UIManager.Instance.LevelSelectScreen.LoadScreen(); game.Run("wait 8", "call CharacterUnlockedModal.CloseSelf", "wait 2");
+			LevelManager.Instance.SkipLevel(); UIManager.Instance.LevelSelectScreen.LoadScreen(); game.Run("wait 8");
 			Assert.Contains("topicUnlockedText: You just unlocked the Food topic!", game.Show());
 			game.Run("call NewTopicModal.ShowCurrentTopicWords", "wait 2");
 			Topic food = LevelManager.Instance.Topics[1];
@@ -194,7 +194,7 @@ public class WordsAndSettingsTests {
 	[Fact]
 	public void AModeTutorialRunsAtItsLevelIsSavedAndTutorialsCanBeSwitchedOff() {
 		using (var game = new GameRun()) {
-			game.Run("call LevelManager.StartLevel 4", "wait 3");
+			LevelManager.Instance.StartLevel(4); game.Run("wait 3");
 			Assert.Contains("tutorial TutorialModal", game.Show());
 			Assert.False(GameManager.Instance.IsInGame);
 			Assert.Equal(TutorialScoreAttack.Step1, TutorialManager.Instance.ScoreAttackStep);
@@ -211,7 +211,7 @@ public class WordsAndSettingsTests {
 			GameRun.DisableTutorials();
 			game.Run("call LoginScreen.GoToLevelSelect", "wait 5");
 			Assert.Contains("screen LevelSelectScreen", game.Show());
-			game.Run("call LevelManager.StartLevel 4", "wait 1");
+			LevelManager.Instance.StartLevel(4); game.Run("wait 1");
 			string shown = game.Show();
 			Assert.DoesNotContain("tutorial TutorialModal", shown);
 			Assert.Contains("modal PregameModal", shown);
@@ -226,9 +226,9 @@ public class WordsAndSettingsTests {
 			label.GetComponent<TextLocalizer>().SetText("play", TextCase.Upper);
 			Assert.Equal("PLAY", label.GetComponent<UnityEngine.UI.Text>().text);
 
-			game.Run("call LocalizationManager.ChangeLanguageTo fr");
+			MivoNor.Localization.LocalizationManager.Instance.ChangeLanguageTo(MivoNor.Localization.LocalizationManager.Language.fr);
 			Assert.Equal("JOUER", label.GetComponent<UnityEngine.UI.Text>().text);
-			game.Run("call LocalizationManager.ChangeLanguageTo jp");
+			MivoNor.Localization.LocalizationManager.Instance.ChangeLanguageTo(MivoNor.Localization.LocalizationManager.Language.jp);
 			Assert.Equal("プレイ", label.GetComponent<UnityEngine.UI.Text>().text);
 			Assert.Equal("午後", LocalizationManager.Instance.GetText("MobileAct_0027"));
 
@@ -249,7 +249,7 @@ public class WordsAndSettingsTests {
 			game.Run("call LoginScreen.GoToLevelSelect", "wait 8");
 			Assert.All(menuMusic, s => Assert.False(s.isPlaying));
 			Assert.True(inGame.isPlaying);
-			game.Run("call TutorialModal.Close", "wait 2", "call QuickDefineModal.DefineWord owls", "wait 1");
+			game.Run("call TutorialModal.Close", "wait 2"); UIManager.Instance.QuickDefineModal.DefineWord("owls"); game.Run("wait 1");
 			Assert.True(musicMixer.GetFloat(AudioManager.MUSIC_VOLUME_PARAM, out float volume) && volume == -8f);
 			Assert.True(musicMixer.GetFloat(AudioManager.MUSIC_LOWPASS_CUTOFF_FREQ_PARAM, out float cutoff) && cutoff == 1200f);
 			game.Run("call QuickDefineModal.ResumeGame", "wait 1");
@@ -276,8 +276,8 @@ public class WordsAndSettingsTests {
 			ExitToMap(game);
 
 			// Level 10 asks for a rating when the owl gets there.
-			for (int i = 0; i < 9; i++) { game.Run("call LevelManager.SkipLevel"); }
-			game.Run("call LevelSelectScreen.LoadScreen", "wait 8");
+			for (int i = 0; i < 9; i++) { LevelManager.Instance.SkipLevel(); }
+			UIManager.Instance.LevelSelectScreen.LoadScreen(); game.Run("wait 8");
 			RateThisAppModal rate = UIManager.Instance.RateThisAppModal;
 			Assert.Contains("modal RateThisAppModal", game.Show());
 			game.Run("call RateThisAppModal.ShowFeedbackForm");
@@ -287,7 +287,7 @@ public class WordsAndSettingsTests {
 			Assert.DoesNotContain("modal RateThisAppModal", game.Show());
 			Assert.False(LevelManager.Instance.ShouldShowRateUs());
 
-			game.Run("call RateThisAppModal.Show", "call RateThisAppModal.ShowRateGameQuestion");
+			UIManager.Instance.RateThisAppModal.Show(); game.Run("call RateThisAppModal.ShowRateGameQuestion");
 			Assert.True(Get<GameObject>(rate, "rateUsPanel").activeSelf);
 			game.Run("call RateThisAppModal.OpenRatingPopup", "wait 1");
 			Assert.Contains("Application.OpenURL: market://details?id=com.example.owlsandvowels", game.Log.ToString());
