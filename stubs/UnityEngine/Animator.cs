@@ -1,21 +1,16 @@
-// Stand-in for Unity's UnityEngine.Animator: keeps parameters, plays no clips; a state asked about is entered on a later frame and left the frame after, and a parameter set or Play re-arms it.
+// Stand-in for Unity's UnityEngine.Animator: keeps bool and trigger parameters, plays no clips; a state asked about is entered on a later frame and left the frame after, and a parameter set or Play re-arms it.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text;
 
 namespace UnityEngine {
 	public class Animator : Behaviour {
-		public float speed = 1f;
-
 		static readonly ConditionalWeakTable<Animator, Runtime> runtimes = new ConditionalWeakTable<Animator, Runtime>();
 
 		class Visit { public int asked, lastAsked, entered = int.MinValue; }
 		class Runtime {
 			public readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
-			public readonly Dictionary<int, int> ints = new Dictionary<int, int>();
-			public readonly Dictionary<int, float> floats = new Dictionary<int, float>();
 			public readonly Dictionary<(int layer, int state), Visit> visits = new Dictionary<(int, int), Visit>();
-			public int lastChange = int.MinValue;
 		}
 		Runtime R => runtimes.GetValue(this, _ => new Runtime());
 
@@ -34,7 +29,6 @@ namespace UnityEngine {
 		// a state asked about every frame keeps its visit, so a parameter set each frame cannot hold it off.
 		void Changed() {
 			var r = R; int now = Time.frameCount;
-			r.lastChange = now;
 			var done = new List<(int, int)>();
 			foreach (var kv in r.visits) {
 				Visit v = kv.Value;
@@ -53,12 +47,6 @@ namespace UnityEngine {
 			}
 			return now == v.entered;
 		}
-		internal float NormalizedTime(int layer) {
-			int now = Time.frameCount, latest = int.MinValue; Visit last = null;
-			foreach (var kv in R.visits) { if (kv.Key.layer == layer && kv.Value.asked >= latest) { latest = kv.Value.asked; last = kv.Value; } }
-			if (last == null) { return now > R.lastChange ? 1f : 0f; }
-			return last.entered != int.MinValue && now > last.entered ? 1f : 0f;
-		}
 
 		public void SetBool(string name, bool value) { SetBool(StringToHash(name), value); }
 		public void SetBool(int id, bool value) { R.bools[id] = value; Changed(); }
@@ -66,16 +54,10 @@ namespace UnityEngine {
 		public bool GetBool(int id) => R.bools.TryGetValue(id, out var v) && v;
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
 		public void SetTrigger(int id) { R.bools[id] = true; Changed(); }
-		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-		public void ResetTrigger(int id) { R.bools[id] = false; Changed(); }
 		public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-		public void SetInteger(int id, int value) { R.ints[id] = value; Changed(); }
-		public int GetInteger(string name) => GetInteger(StringToHash(name));
-		public int GetInteger(int id) => R.ints.TryGetValue(id, out var v) ? v : 0;
+		public void SetInteger(int id, int value) { Changed(); }
 		public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
-		public void SetFloat(int id, float value) { R.floats[id] = value; Changed(); }
-		public float GetFloat(string name) => GetFloat(StringToHash(name));
-		public float GetFloat(int id) => R.floats.TryGetValue(id, out var v) ? v : 0f;
+		public void SetFloat(int id, float value) { Changed(); }
 
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { Changed(); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { Changed(); }
@@ -95,6 +77,5 @@ namespace UnityEngine {
 			int dot = name.LastIndexOf('.');
 			return animator.IsInState(layer, Animator.StringToHash(dot >= 0 ? name.Substring(dot + 1) : name));
 		}
-		public float normalizedTime => animator == null ? 0f : animator.NormalizedTime(layer);
 	}
 }
