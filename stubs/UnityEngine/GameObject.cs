@@ -34,7 +34,6 @@ namespace UnityEngine {
 		internal Transform T => (Transform)components[0];
 		public string tag { get => m_Tag; set => m_Tag = value; }
 		public int layer { get; set; }
-		public bool CompareTag(string tag) => m_Tag == tag;
 
 		public bool activeSelf => m_Active;
 		public bool activeInHierarchy => ActiveChain(true);
@@ -67,20 +66,14 @@ namespace UnityEngine {
 		}
 		public Component GetComponent(Type type) => components.FirstOrDefault(type.IsInstanceOfType);
 		public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-		public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-		public Component[] GetComponents(Type type) => components.Where(type.IsInstanceOfType).ToArray();
 
 		public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)InChildren(typeof(T), includeInactive, true).FirstOrDefault();
 		public Component GetComponentInChildren(Type type, bool includeInactive = false) => InChildren(type, includeInactive, true).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => InChildren(typeof(T), includeInactive, false).Cast<T>().ToArray();
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => InChildren(type, includeInactive, false).ToArray();
-		public T GetComponentInParent<T>(bool includeInactive = false) => (T)(object)InParent(typeof(T), includeInactive, true).FirstOrDefault();
-		public Component GetComponentInParent(Type type, bool includeInactive = false) => InParent(type, includeInactive, true).FirstOrDefault();
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => InParent(typeof(T), includeInactive, false).Cast<T>().ToArray();
-		public Component[] GetComponentsInParent(Type type, bool includeInactive = false) => InParent(type, includeInactive, false).ToArray();
 
 		// Depth first from this object, which is always searched; without includeInactive only children active in the hierarchy count
-		// (a prefab asset counts as active here, so its parts can be read). GetComponentInParent likewise.
+		// (a prefab asset counts as active here, so its parts can be read).
 		List<Component> InChildren(Type type, bool includeInactive, bool first) {
 			var found = new List<Component>();
 			Collect(this, type, includeInactive || ActiveChain(false), includeInactive, first, found);
@@ -96,30 +89,6 @@ namespace UnityEngine {
 				Collect(child.m_GameObject, type, true, includeInactive, first, found);
 				if (first && found.Count > 0) { return; }
 			}
-		}
-		List<Component> InParent(Type type, bool includeInactive, bool first) {
-			var found = new List<Component>();
-			for (Transform t = T; t != null; t = t.m_Parent) {
-				GameObject g = t.m_GameObject;
-				if (!includeInactive && g != this && !g.ActiveChain(false)) { continue; }
-				foreach (var c in g.components) {
-					if (type.IsInstanceOfType(c)) { found.Add(c); if (first) { return found; } }
-				}
-			}
-			return found;
-		}
-
-		// An active object by name, or by a path such as "Root/Child".
-		public static GameObject Find(string name) {
-			if (string.IsNullOrEmpty(name)) { return null; }
-			string[] parts = name.Trim('/').Split('/');
-			foreach (var go in Engine.AllObjects(false)) {
-				if (go.name != parts[0]) { continue; }
-				if (parts.Length == 1) { return go; }
-				Transform t = go.T.Find(string.Join("/", parts.Skip(1)));
-				if (t != null && t.m_GameObject.activeInHierarchy) { return t.m_GameObject; }
-			}
-			return null;
 		}
 	}
 }

@@ -21,17 +21,6 @@ namespace UnityEngine {
 		public Transform GetChild(int index) => m_Children[index];
 		public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
-		// A direct child by name, or a path such as "A/B".
-		public Transform Find(string n) {
-			Transform t = this;
-			foreach (string part in n.Split('/')) {
-				Transform next = null;
-				foreach (var c in t.m_Children) { if (c.m_GameObject.name == part) { next = c; break; } }
-				if (next == null) { return null; }
-				t = next;
-			}
-			return t;
-		}
 		public bool IsChildOf(Transform parent) {
 			for (Transform t = this; t != null; t = t.m_Parent) { if (t == parent) { return true; } }
 			return false;
