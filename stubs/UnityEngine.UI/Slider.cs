@@ -22,11 +22,6 @@ namespace UnityEngine.UI {
 			set { m_MinValue = value; Set(m_Value); }
 		}
 
-		public float maxValue {
-			get { return m_MaxValue; }
-			set { m_MaxValue = value; Set(m_Value); }
-		}
-
 		public float value {
 			get { return m_Value; }
 			set { Set(value); }

@@ -23,15 +23,6 @@ namespace UnityEngine {
 		public int length => list.Count;
 		public Keyframe this[int index] => list[index];
 
-		public int AddKey(float time, float value) => AddKey(new Keyframe(time, value));
-		public int AddKey(Keyframe key) {
-			if (list.Exists(k => k.time == key.time)) { return -1; }
-			int i = list.FindIndex(k => k.time > key.time);
-			if (i < 0) { i = list.Count; }
-			list.Insert(i, key);
-			return i;
-		}
-
 		public float Evaluate(float time) {
 			if (list.Count == 0) { return 0f; }
 			if (time <= list[0].time) { return list[0].value; }
@@ -47,7 +38,5 @@ namespace UnityEngine {
 			float slope = timeEnd != timeStart ? (valueEnd - valueStart) / (timeEnd - timeStart) : 0f;
 			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
 		}
-		public static AnimationCurve Constant(float timeStart, float timeEnd, float value) =>
-			new AnimationCurve(new Keyframe(timeStart, value), new Keyframe(timeEnd, value));
 	}
 }

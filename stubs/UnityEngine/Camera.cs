@@ -1,7 +1,6 @@
 // Stand-in for Unity's UnityEngine.Camera: orthographic screen/world mapping, the camera's position at the viewport's centre and 2 * orthographicSize world units high (no rotation).
 namespace UnityEngine {
 	public class Camera : Behaviour {
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public Rect rect = new Rect(0, 0, 1, 1);
 

@@ -48,8 +48,6 @@ namespace UnityEngine {
 		// Takes effect at the end of the frame (or t seconds of game time later), as in Unity.
 		public static void Destroy(Object obj) => Engine.DestroyLater(obj, 0f);
 		public static void Destroy(Object obj, float t) => Engine.DestroyLater(obj, t);
-		public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Engine.DestroyNow(obj);
 		// There is one scene and it is never unloaded.
 		public static void DontDestroyOnLoad(Object target) { }
 

@@ -6,10 +6,6 @@ namespace UnityEngine {
 		public static event UpdatedEventHandler Updated;
 
 		public static string GetString(string key, string defaultValue = "") => defaultValue;
-		public static int GetInt(string key, int defaultValue = 0) => defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0f) => defaultValue;
-		public static bool GetBool(string key, bool defaultValue = false) => defaultValue;
-		public static bool HasKey(string key) => false;
 		public static void ForceUpdate() => Engine.Defer(() => Updated?.Invoke());
 
 		internal static void Reset() { Updated = null; }
