@@ -37,12 +37,12 @@ namespace UnityEngine {
 
 		public static void Step(int frames = 1) { for (int i = 0; i < frames; i++) { Frame(); } }
 
-		// Steps until that much game time has passed (unscaled time while timeScale is 0).
+		// Steps until that much game time has passed.
 		public static void RunSeconds(float seconds) {
 			double done = 0;
 			while (done + 1e-9 < seconds) {
 				Frame();
-				done += Time.deltaTime > 0f ? Time.deltaTime : Time.unscaledDeltaTime;
+				done += Time.deltaTime;
 			}
 		}
 
