@@ -43,7 +43,6 @@ public static class GameScene {
 	// Builds the scene, opens the loading screen and runs frames until it has left.
 	public static void Start() {
 		Engine.Reset();
-		Engine.GameObjectFieldsAsChildren = true;
 		PrepareDictionary();
 		Engine.LoadScene(() => {
 			foreach (Type[] components in roots) {

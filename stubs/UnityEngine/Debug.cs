@@ -1,5 +1,5 @@
-// Stand-in for Unity's UnityEngine.Debug: messages go to Engine.LogOutput (standard output) and Application.logMessageReceived;
-// errors are also kept in Engine.Errors. This is not a debug build.
+// Stand-in for Unity's UnityEngine.Debug: messages go to Engine.LogOutput (standard output) and Application.logMessageReceived.
+// This is not a debug build.
 using System;
 using System.Linq;
 
@@ -27,7 +27,6 @@ namespace UnityEngine {
 			lock (gate) {
 				string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : type == LogType.Exception ? "Exception: " : "Error: ";
 				Engine.LogOutput?.WriteLine(prefix + text + (trace.Length > 0 ? Environment.NewLine + trace : ""));
-				if (type != LogType.Log && type != LogType.Warning) { lock (Engine.Errors) { Engine.Errors.Add(text); } }
 			}
 			Application.RaiseLog(text, trace, type);
 		}

@@ -13,12 +13,8 @@ namespace UnityEngine {
 	public static class Engine {
 		// Exceptions thrown by messages and coroutines (logged and swallowed, as Unity does); tests assert it stays empty.
 		public static readonly List<Exception> Exceptions = new List<Exception>();
-		// Every Debug.LogError, LogException and failed Assert message.
-		public static readonly List<string> Errors = new List<string>();
 		// Where Debug writes; null silences it.
 		public static TextWriter LogOutput { get; set; } = Console.Out;
-		// Scene filling: when set, a null GameObject field of a game component gets an empty child object named after the field.
-		public static bool GameObjectFieldsAsChildren { get; set; }
 
 		internal enum Wait { None, NextFrame, Seconds, EndOfFrame, Coroutine }
 		const int PhaseStart = 1, PhaseUpdate = 2, PhaseCoroutines = 3, PhaseLate = 4, PhaseEndOfFrame = 5, PhaseIdle = 6;
@@ -65,10 +61,6 @@ namespace UnityEngine {
 		// Runs an action at the start of the next frame, on the loop's thread (safe to call from any thread).
 		public static void Defer(Action action) { lock (deferred) { deferred.Add(action); } }
 
-		// A prefab or a ScriptableObject asset from Settings/Assets/<name>.json (each loaded once).
-		public static GameObject LoadPrefab(string name) => SceneFill.LoadPrefab(name);
-		public static T LoadAsset<T>(string name) where T : ScriptableObject => (T)SceneFill.LoadAsset(name, typeof(T));
-
 		// Destroys every object (with OnDisable/OnDestroy) and resets time, input, caches and the lists above.
 		public static void Reset() {
 			phase = PhaseIdle;
@@ -83,7 +75,6 @@ namespace UnityEngine {
 			DetachStaticHandlers();
 			SceneFill.Reset(); Resources.Reset(); PlayerPrefs.Reset(); RemoteSettings.Reset(); Input.Reset(); Screen.Reset(); Time.Reset();
 			lock (Exceptions) { Exceptions.Clear(); }
-			lock (Errors) { Errors.Clear(); }
 		}
 
 		// Static events of this assembly forget handlers of the objects just destroyed, as a new process would not have them.

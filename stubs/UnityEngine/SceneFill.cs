@@ -10,8 +10,8 @@
 // 2. Then each field still null (unless the values gave it as null): a component of a game type gets its own object's or the nearest ancestor's one, else the scene's one if the type is a
 //    singleton or a SaveableBehaviour, else (for any component type) a new child object named after the field (inactive for UIScreen
 //    types); art gets a blank placeholder; strings become ""; arrays, lists and [Serializable] classes become empty or new;
-//    ScriptableObject fields stay null, and so do GameObject fields unless Engine.GameObjectFieldsAsChildren is set (then each gets
-//    an empty active child named after the field). Only game types (global or MivoNor namespaces) get component fields filled.
+//    ScriptableObject fields stay null; a GameObject field gets an empty active child named after the field. Only game types
+//    (global or MivoNor namespaces) get component and GameObject fields filled.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -99,7 +99,7 @@ namespace UnityEngine {
 			if (ft == typeof(AnimationCurve)) { return new AnimationCurve(); }
 			if (typeof(Component).IsAssignableFrom(ft)) { return makeComponents && at != null ? ComponentFor(ft, name, at, depth) : null; }
 			if (ft == typeof(GameObject)) {
-				return Engine.GameObjectFieldsAsChildren && makeComponents && at != null ? NewChild(name, at.m_GameObject, depth, true, at.m_GameObject.T is RectTransform) : null;
+				return makeComponents && at != null ? NewChild(name, at.m_GameObject, depth, true, at.m_GameObject.T is RectTransform) : null;
 			}
 			if (typeof(ScriptableObject).IsAssignableFrom(ft)) { return null; }
 			if (typeof(Object).IsAssignableFrom(ft)) { return CreateArt(ft, name); }
