@@ -1,11 +1,10 @@
 // Stand-in for Unity's scene and asset loading: fills a new component's serialized fields as a scene file would, by one plain rule.
 // 1. Values: Settings/<Type>.json (for the type and each base), then any inline values, populate the fields by name (Newtonsoft.Json).
-//    Curves are [[time, value], ...]; colours "#RRGGBB[AA]" or [r, g, b, a]; vectors [x, y(, z)]; a ScriptableObject is an inline
+//    Curves are [[time, value], ...]; colours "#RRGGBB[AA]"; vectors [x, y(, z)]; a ScriptableObject is an inline
 //    object or the name of Settings/Assets/<name>.json (loaded once); a GameObject (or a component on one) given as an object
 //    {"name", "components": ["Type" or {"type": "Type", field values}], "children": [...], "active"} is a child of the component's
-//    object, or a prefab if it says "prefab": true or sits in an asset; a string names the prefab file Settings/Assets/<name>.json
-//    (or Settings/Prefabs/<name>.json), and "." the component's own object; for a component field without "components" the other
-//    keys are that component's values.
+//    object, or a prefab if it sits in an asset; a string names the prefab file Settings/Assets/<name>.json, and "." the component's
+//    own object; for a component field without "components" the other keys are that component's values.
 //    Art is a blank placeholder named by the string.
 // 2. Then each field still null (unless the values gave it as null): a component of a game type gets its own object's or the nearest ancestor's one, else the scene's one if the type is a
 //    singleton or a SaveableBehaviour, else (for any component type) a new child object named after the field (inactive for UIScreen
@@ -26,7 +25,7 @@ using Newtonsoft.Json.Serialization;
 namespace UnityEngine {
 	internal static class SceneFill {
 		const int MaxDepth = 6, MaxNesting = 8;
-		static readonly string[] Reserved = { "$type", "name", "active", "child", "prefab", "components", "children", "position", "scale", "rect" };
+		static readonly string[] Reserved = { "$type", "name", "active", "components", "children" };
 		static readonly Dictionary<string, JObject> typeJson = new Dictionary<string, JObject>();
 		static readonly Dictionary<string, ScriptableObject> assetCache = new Dictionary<string, ScriptableObject>();
 		static readonly Dictionary<string, GameObject> prefabCache = new Dictionary<string, GameObject>();
@@ -264,7 +263,7 @@ namespace UnityEngine {
 
 		internal static GameObject LoadPrefab(string name) {
 			if (prefabCache.TryGetValue(name, out var cached) && cached != null) { return cached; }
-			JObject o = ReadJson(SettingsPath("Assets", name + ".json")) ?? ReadJson(SettingsPath("Prefabs", name + ".json"));
+			JObject o = ReadJson(SettingsPath("Assets", name + ".json"));
 			if (o == null) { Debug.LogError("Settings: no prefab file Settings/Assets/" + name + ".json"); return null; }
 			return BuildObject(o, null, name, null, name);
 		}
@@ -291,14 +290,12 @@ namespace UnityEngine {
 				}
 				var go = new GameObject(o.Value<string>("name") ?? defaultName ?? "GameObject", parent == null);
 				if (cacheAs != null) { prefabCache[cacheAs] = go; }
-				if (parent is RectTransform || o.Value<bool?>("rect") == true || parts.Any(p => IsUiType(p.type))) { Engine.MakeRect(go); }
+				if (parent is RectTransform || parts.Any(p => IsUiType(p.type))) { Engine.MakeRect(go); }
 				go.m_Active = o.Value<bool?>("active") ?? !(parent != null && expected != null && IsScreen(expected));
 				if (parent != null) {
 					Engine.Reparent(go.T, parent, false);
 					depthOf[go] = DepthOf(parent.m_GameObject) + 1;
 				}
-				if (o["position"] != null) { go.T.m_LocalPosition = o["position"].ToObject<Vector3>(Serializer); }
-				if (o["scale"] != null) { go.T.m_LocalScale = o["scale"].ToObject<Vector3>(Serializer); }
 				foreach (var (type, values) in parts) { Engine.AddComponent(go, type, values); }
 				if (o["children"] is JArray children) {
 					foreach (var ch in children.OfType<JObject>()) { BuildObject(ch, go.T, "Child", null); }
@@ -385,12 +382,8 @@ namespace UnityEngine {
 				JToken tok = JToken.Load(reader);
 				if (tok.Type == JTokenType.Null) { return null; }
 				var keys = new List<Keyframe>();
-				foreach (var k in (JArray)(tok is JObject o ? o["keys"] : tok)) {
-					if (k is JArray a) {
-						keys.Add(a.Count >= 4 ? new Keyframe((float)a[0], (float)a[1], (float)a[2], (float)a[3]) : new Keyframe((float)a[0], (float)a[1]));
-					} else {
-						keys.Add(new Keyframe(k.Value<float>("time"), k.Value<float>("value"), k.Value<float?>("inTangent") ?? 0f, k.Value<float?>("outTangent") ?? 0f));
-					}
+				foreach (JArray a in (JArray)tok) {
+					keys.Add(new Keyframe((float)a[0], (float)a[1]));
 				}
 				return new AnimationCurve(keys.ToArray());
 			}
@@ -405,12 +398,6 @@ namespace UnityEngine {
 					float Byte(int i) => i + 2 <= hex.Length ? Convert.ToInt32(hex.Substring(i, 2), 16) / 255f : 1f;
 					return new Color(Byte(0), Byte(2), Byte(4), Byte(6));
 				}
-				if (tok is JArray a) {
-					float[] v = a.Select(x => (float)x).ToArray();
-					float scale = v.Any(x => x > 1f) ? 255f : 1f;
-					return new Color(v[0] / scale, v[1] / scale, v[2] / scale, v.Length > 3 ? v[3] / scale : 1f);
-				}
-				if (tok is JObject o) { return new Color(o.Value<float>("r"), o.Value<float>("g"), o.Value<float>("b"), o.Value<float?>("a") ?? 1f); }
 				return existing ?? default(Color);
 			}
 		}
@@ -421,7 +408,6 @@ namespace UnityEngine {
 				JToken tok = JToken.Load(reader);
 				float x, y, z;
 				if (tok is JArray a) { x = a.Count > 0 ? (float)a[0] : 0f; y = a.Count > 1 ? (float)a[1] : 0f; z = a.Count > 2 ? (float)a[2] : 0f; }
-				else if (tok is JObject o) { x = o.Value<float?>("x") ?? 0f; y = o.Value<float?>("y") ?? 0f; z = o.Value<float?>("z") ?? 0f; }
 				else { return existing; }
 				return t == typeof(Vector2) ? (object)new Vector2(x, y) : new Vector3(x, y, z);
 			}
@@ -445,8 +431,7 @@ namespace UnityEngine {
 					if (str == "." && owner != null) { go = owner.m_GameObject; }
 					else if (str != null) { go = LoadPrefab(str); }
 					else if (o != null) {
-						bool child = owner != null && (o.Value<bool?>("child") ?? !(o.Value<bool?>("prefab") ?? false));
-						go = child ? BuildObject(o, owner.m_GameObject.T, leaf, t) : BuildObject(o, null, leaf, t);
+						go = owner != null ? BuildObject(o, owner.m_GameObject.T, leaf, t) : BuildObject(o, null, leaf, t);
 					}
 					if (go == null || t == typeof(GameObject)) { return go; }
 					return go.GetComponent(t) ?? go.GetComponentInChildren(t, true);
