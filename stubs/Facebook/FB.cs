@@ -9,7 +9,7 @@ namespace Facebook.Unity {
 	public delegate void InitDelegate();
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET }
 
 	public static class FB {
 		private const string SESSION_FILE = "facebook_session.json";
@@ -17,7 +17,6 @@ namespace Facebook.Unity {
 
 		private class Session {
 			public string UserId;
-			public string Name;
 		}
 
 		public static bool IsInitialized { get; private set; }
@@ -49,12 +48,10 @@ namespace Facebook.Unity {
 				Dictionary<string, string> users = ReadJson<Dictionary<string, string>>(USERS_FILE) ?? new Dictionary<string, string>();
 				users[userId] = name;
 				WriteJson(USERS_FILE, users);
-				WriteJson(SESSION_FILE, new Session { UserId = userId, Name = name });
+				WriteJson(SESSION_FILE, new Session { UserId = userId });
 				AccessToken.CurrentAccessToken = new AccessToken(userId);
 				result.AccessToken = AccessToken.CurrentAccessToken;
-				result.ResultDictionary = new Dictionary<string, object> { { "user_id", userId }, { "access_token", result.AccessToken.TokenString } };
 			}
-			result.RawResult = result.ResultDictionary != null ? JsonConvert.SerializeObject(result.ResultDictionary) : null;
 			if (callback != null) {
 				callback(result);
 			}
@@ -68,25 +65,23 @@ namespace Facebook.Unity {
 			}
 		}
 
-		// Graph reads of a user's fields, "<id or me>?fields=id,name"; the users known are those who signed in on this device.
+		// Graph reads of a user's fields, "<id>?fields=id,name"; the users known are those who signed in on this device.
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback) {
 			FacebookResult result = new FacebookResult();
 			string path = (query ?? string.Empty).Split('?')[0].Trim('/');
 			if (!IsLoggedIn) {
 				result.Error = "An active access token must be used to query information about the current user.";
-			} else if (method != HttpMethod.GET || path.Length == 0 || path.Contains("/")) {
+			} else if (path.Length == 0 || path.Contains("/")) {
 				result.Error = "Unsupported request: " + method + " " + query;
 			} else {
-				string userId = path == "me" ? AccessToken.CurrentAccessToken.UserId : path;
 				Dictionary<string, string> users = ReadJson<Dictionary<string, string>>(USERS_FILE);
 				string name;
-				if (users != null && users.TryGetValue(userId, out name)) {
-					result.ResultDictionary = new Dictionary<string, object> { { "id", userId }, { "name", name } };
+				if (users != null && users.TryGetValue(path, out name)) {
+					result.ResultDictionary = new Dictionary<string, object> { { "id", path }, { "name", name } };
 				} else {
-					result.Error = "Unsupported get request. Object with ID '" + userId + "' does not exist.";
+					result.Error = "Unsupported get request. Object with ID '" + path + "' does not exist.";
 				}
 			}
-			result.RawResult = result.ResultDictionary != null ? JsonConvert.SerializeObject(result.ResultDictionary) : null;
 			if (callback != null) {
 				callback(result);
 			}

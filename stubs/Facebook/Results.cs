@@ -5,7 +5,6 @@ namespace Facebook.Unity {
 	public interface IResult {
 		string Error { get; }
 		bool Cancelled { get; }
-		string RawResult { get; }
 		IDictionary<string, object> ResultDictionary { get; }
 	}
 
@@ -19,7 +18,6 @@ namespace Facebook.Unity {
 	internal class FacebookResult : ILoginResult, IGraphResult {
 		public string Error { get; set; }
 		public bool Cancelled { get; set; }
-		public string RawResult { get; set; }
 		public IDictionary<string, object> ResultDictionary { get; set; }
 		public AccessToken AccessToken { get; set; }
 	}
