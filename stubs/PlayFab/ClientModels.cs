@@ -6,10 +6,6 @@ namespace PlayFab.ClientModels {
 
 	public enum UserDataPermission { Private, Public }
 
-	public class PlayFabResultCommon {
-		public object CustomData;
-	}
-
 	public class GetPlayerCombinedInfoRequestParams {
 		public bool GetUserAccountInfo;
 	}
@@ -33,7 +29,7 @@ namespace PlayFab.ClientModels {
 		public UserAccountInfo AccountInfo;
 	}
 
-	public class LoginResult : PlayFabResultCommon {
+	public class LoginResult {
 		public string PlayFabId;
 		public bool NewlyCreated;
 		public GetPlayerCombinedInfoResultPayload InfoResultPayload;
@@ -66,7 +62,7 @@ namespace PlayFab.ClientModels {
 		public string StatisticName;
 	}
 
-	public class GetFriendLeaderboardResult : PlayFabResultCommon {
+	public class GetFriendLeaderboardResult {
 		public List<PlayerLeaderboardEntry> Leaderboard;
 	}
 
@@ -76,7 +72,7 @@ namespace PlayFab.ClientModels {
 		public string StatisticName;
 	}
 
-	public class GetLeaderboardResult : PlayFabResultCommon {
+	public class GetLeaderboardResult {
 		public List<PlayerLeaderboardEntry> Leaderboard;
 	}
 
@@ -86,7 +82,7 @@ namespace PlayFab.ClientModels {
 		public string StatisticName;
 	}
 
-	public class GetLeaderboardAroundPlayerResult : PlayFabResultCommon {
+	public class GetLeaderboardAroundPlayerResult {
 		public List<PlayerLeaderboardEntry> Leaderboard;
 	}
 
@@ -99,7 +95,7 @@ namespace PlayFab.ClientModels {
 		public List<string> StatisticNames;
 	}
 
-	public class GetPlayerStatisticsResult : PlayFabResultCommon {
+	public class GetPlayerStatisticsResult {
 		public List<StatisticValue> Statistics;
 	}
 
@@ -112,7 +108,7 @@ namespace PlayFab.ClientModels {
 		public List<StatisticUpdate> Statistics;
 	}
 
-	public class UpdatePlayerStatisticsResult : PlayFabResultCommon {
+	public class UpdatePlayerStatisticsResult {
 	}
 
 	public class UpdateUserDataRequest {
@@ -120,13 +116,12 @@ namespace PlayFab.ClientModels {
 		public UserDataPermission? Permission;
 	}
 
-	public class UpdateUserDataResult : PlayFabResultCommon {
+	public class UpdateUserDataResult {
 		public uint DataVersion;
 	}
 
 	public class UserDataRecord {
 		public string Value;
-		public UserDataPermission? Permission;
 	}
 
 	public class GetUserDataRequest {
@@ -134,7 +129,7 @@ namespace PlayFab.ClientModels {
 		public List<string> Keys;
 	}
 
-	public class GetUserDataResult : PlayFabResultCommon {
+	public class GetUserDataResult {
 		public Dictionary<string, UserDataRecord> Data;
 	}
 }

@@ -15,7 +15,6 @@ namespace PlayFab {
 
 	public class PlayFabError {
 		public string ErrorMessage;
-		public object CustomData;
 
 		public string GenerateErrorReport() {
 			return "PlayFab error: " + ErrorMessage;
@@ -69,8 +68,8 @@ namespace PlayFab {
 
 		// Runs one call against the store: work gets the store and the logged-in player (null for a call that needs none)
 		// and gives the result, or throws Failure for the error callback. A call that writes saves the store.
-		static void Call<TResult>(bool needsLogin, bool writes, object customData, Action<TResult> onSuccess, Action<PlayFabError> onError,
-				Func<Store, StoredPlayer, TResult> work) where TResult : PlayFabResultCommon {
+		static void Call<TResult>(bool needsLogin, bool writes, Action<TResult> onSuccess, Action<PlayFabError> onError,
+				Func<Store, StoredPlayer, TResult> work) {
 			TResult result;
 			try {
 				Store store = Load();
@@ -83,15 +82,14 @@ namespace PlayFab {
 				if (writes) Write(store);
 			}
 			catch (Failure f) {
-				onError?.Invoke(new PlayFabError { ErrorMessage = f.Message, CustomData = customData });
+				onError?.Invoke(new PlayFabError { ErrorMessage = f.Message });
 				return;
 			}
-			result.CustomData = customData;
 			onSuccess?.Invoke(result);
 		}
 
-		public static void LoginWithFacebook(LoginWithFacebookRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null) {
-			Call(false, true, customData, resultCallback, errorCallback, (store, _) => {
+		public static void LoginWithFacebook(LoginWithFacebookRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback) {
+			Call(false, true, resultCallback, errorCallback, (store, _) => {
 				// The Facebook stand-in's token ("fb-local-token:<user id>") names its user: the part after the first ':' is the
 				// Facebook id (a token without ':' is the id itself).
 				string token = request.AccessToken ?? string.Empty, facebookId = token.Substring(token.IndexOf(':') + 1);
@@ -125,16 +123,16 @@ namespace PlayFab {
 			return id;
 		}
 
-		public static void GetPlayerStatistics(GetPlayerStatisticsRequest request, Action<GetPlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null) {
-			Call(true, false, customData, resultCallback, errorCallback, (store, me) => new GetPlayerStatisticsResult {
+		public static void GetPlayerStatistics(GetPlayerStatisticsRequest request, Action<GetPlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback) {
+			Call(true, false, resultCallback, errorCallback, (store, me) => new GetPlayerStatisticsResult {
 				Statistics = me.Statistics
 					.Where(s => request.StatisticNames == null || request.StatisticNames.Count == 0 || request.StatisticNames.Contains(s.Key))
 					.Select(s => new StatisticValue { StatisticName = s.Key, Value = s.Value }).ToList()
 			});
 		}
 
-		public static void UpdatePlayerStatistics(UpdatePlayerStatisticsRequest request, Action<UpdatePlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null) {
-			Call(true, true, customData, resultCallback, errorCallback, (store, me) => {
+		public static void UpdatePlayerStatistics(UpdatePlayerStatisticsRequest request, Action<UpdatePlayerStatisticsResult> resultCallback, Action<PlayFabError> errorCallback) {
+			Call(true, true, resultCallback, errorCallback, (store, me) => {
 				if (request.Statistics == null || request.Statistics.Count == 0) throw new Failure("No statistics to update");
 				foreach (StatisticUpdate update in request.Statistics) {
 					if (string.IsNullOrEmpty(update.StatisticName)) throw new Failure("Statistic name missing");
@@ -144,28 +142,26 @@ namespace PlayFab {
 			});
 		}
 
-		public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null) {
-			Call(true, true, customData, resultCallback, errorCallback, (store, me) => {
+		public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback, Action<PlayFabError> errorCallback) {
+			Call(true, true, resultCallback, errorCallback, (store, me) => {
 				if (request.Data == null || request.Data.Count == 0) throw new Failure("No data to update");
 				foreach (var pair in request.Data) {
-					// A null value removes the key.
-					if (pair.Value == null) me.Data.Remove(pair.Key);
-					else me.Data[pair.Key] = new StoredRecord { Value = pair.Value, Permission = request.Permission ?? UserDataPermission.Private };
+					me.Data[pair.Key] = new StoredRecord { Value = pair.Value, Permission = request.Permission ?? UserDataPermission.Private };
 				}
 				me.DataVersion++;
 				return new UpdateUserDataResult { DataVersion = me.DataVersion };
 			});
 		}
 
-		public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null) {
-			Call(true, false, customData, resultCallback, errorCallback, (store, me) => {
+		public static void GetUserData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback) {
+			Call(true, false, resultCallback, errorCallback, (store, me) => {
 				StoredPlayer player = request.PlayFabId == null ? me : store.Players.Find(p => p.PlayFabId == request.PlayFabId);
 				if (player == null) throw new Failure("Player not found: " + request.PlayFabId);
 				// Another player's data shows only its public keys.
 				return new GetUserDataResult {
 					Data = player.Data
 						.Where(d => (player == me || d.Value.Permission == UserDataPermission.Public) && (request.Keys == null || request.Keys.Contains(d.Key)))
-						.ToDictionary(d => d.Key, d => new UserDataRecord { Value = d.Value.Value, Permission = d.Value.Permission })
+						.ToDictionary(d => d.Key, d => new UserDataRecord { Value = d.Value.Value })
 				};
 			});
 		}
@@ -189,20 +185,21 @@ namespace PlayFab {
 		}
 
 		// Friends are every stored player (the caller included, as PlayFab's friend leaderboard has him).
+		// The game passes a customData here (PlayfabManager); nothing reads it back, so it is not kept.
 		public static void GetFriendLeaderboard(GetFriendLeaderboardRequest request, Action<GetFriendLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null) {
-			Call(true, false, customData, resultCallback, errorCallback, (store, me) => new GetFriendLeaderboardResult {
+			Call(true, false, resultCallback, errorCallback, (store, me) => new GetFriendLeaderboardResult {
 				Leaderboard = Ranked(store.Players, request.StatisticName, request.ProfileConstraints).Take(MaxResults(request.MaxResultsCount)).ToList()
 			});
 		}
 
-		public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null) {
-			Call(true, false, customData, resultCallback, errorCallback, (store, me) => new GetLeaderboardResult {
+		public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback) {
+			Call(true, false, resultCallback, errorCallback, (store, me) => new GetLeaderboardResult {
 				Leaderboard = Ranked(store.Players, request.StatisticName, request.ProfileConstraints).Take(MaxResults(request.MaxResultsCount)).ToList()
 			});
 		}
 
-		public static void GetLeaderboardAroundPlayer(GetLeaderboardAroundPlayerRequest request, Action<GetLeaderboardAroundPlayerResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null) {
-			Call(true, false, customData, resultCallback, errorCallback, (store, me) => {
+		public static void GetLeaderboardAroundPlayer(GetLeaderboardAroundPlayerRequest request, Action<GetLeaderboardAroundPlayerResult> resultCallback, Action<PlayFabError> errorCallback) {
+			Call(true, false, resultCallback, errorCallback, (store, me) => {
 				var ranked = Ranked(store.Players, request.StatisticName, request.ProfileConstraints);
 				int max = MaxResults(request.MaxResultsCount), index = Math.Max(0, ranked.FindIndex(e => e.PlayFabId == me.PlayFabId));
 				int start = Math.Max(0, Math.Min(index - max / 2, ranked.Count - max));
