@@ -41,10 +41,6 @@ namespace Mono.Data.Sqlite {
 			lock (Gate) Inner.Open();
 		}
 
-		public void Close() {
-			lock (Gate) Inner.Close();
-		}
-
 		public SqliteTransaction BeginTransaction() {
 			Monitor.Enter(Gate);
 			try {
@@ -78,15 +74,11 @@ namespace Mono.Data.Sqlite {
 			End(t => t.Commit());
 		}
 
-		public void Rollback() {
-			End(t => t.Rollback());
-		}
-
 		public void Dispose() {
 			End(t => t.Dispose());
 		}
 
-		// The first of Commit, Rollback or Dispose ends the transaction and frees the connection for other threads.
+		// The first of Commit or Dispose ends the transaction and frees the connection for other threads.
 		void End(Action<Ms.SqliteTransaction> action) {
 			if (Inner == null) return;
 			var t = Inner;
