@@ -133,30 +133,21 @@ public class TKLongPressRecognizer : TKAbstractGestureRecognizer {
 	}
 }
 
-// Recognised at each move of the finger once it is minimumDistance screen pixels from where it began: endPoint is the
-// finger's screen point, deltaTranslation the move since the last one. Completes when a finger that panned lifts.
+// Recognised at each move of the finger: endPoint is the finger's screen point. Completes when a finger that panned lifts.
 public class TKPanRecognizer : TKAbstractGestureRecognizer {
 	public event Action<TKPanRecognizer> gestureRecognizedEvent;
 	public event Action<TKPanRecognizer> gestureCompleteEvent;
-	public float minimumDistance;
-	public Vector2 startPoint, endPoint, deltaTranslation;
+	public Vector2 endPoint;
 	bool panning;
 
-	public TKPanRecognizer(float minimumDistance = 0f) {
-		this.minimumDistance = minimumDistance;
-	}
-
 	protected override void TouchBegan(Touch touch) {
-		startPoint = endPoint = touch.position;
-		deltaTranslation = Vector2.zero;
+		endPoint = touch.position;
 		panning = false;
 	}
 
 	protected override void TouchMoved(Touch touch) {
 		if (touch.position == endPoint) return;
-		if (!panning && Vector2.Distance(touch.position, startPoint) < minimumDistance) return;
 		panning = true;
-		deltaTranslation = touch.position - endPoint;
 		endPoint = touch.position;
 		gestureRecognizedEvent?.Invoke(this);
 	}
