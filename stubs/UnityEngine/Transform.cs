@@ -21,17 +21,6 @@ namespace UnityEngine {
 		public Transform GetChild(int index) => m_Children[index];
 		public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
-		// A direct child by name, or a path such as "A/B".
-		public Transform Find(string n) {
-			Transform t = this;
-			foreach (string part in n.Split('/')) {
-				Transform next = null;
-				foreach (var c in t.m_Children) { if (c.m_GameObject.name == part) { next = c; break; } }
-				if (next == null) { return null; }
-				t = next;
-			}
-			return t;
-		}
 		public bool IsChildOf(Transform parent) {
 			for (Transform t = this; t != null; t = t.m_Parent) { if (t == parent) { return true; } }
 			return false;
@@ -59,7 +48,6 @@ namespace UnityEngine {
 			get => m_Parent == null ? m_LocalRotation : m_Parent.rotation * m_LocalRotation;
 			set => m_LocalRotation = m_Parent == null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
 		}
-		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => m_Parent == null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 
 		public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
