@@ -218,6 +218,23 @@ public class WordsAndSettingsTests {
 		}
 	}
 
+	// Issue 12, item 8: level 45's active-power tutorial (Hoodini's hammer) is complete once the level is over, and saved.
+	[Fact]
+	public void TheActivePowerTutorialIsCompleteAtItsLevelsEndAndSaved() {
+		using (var game = new GameRun()) {
+			CharacterManager.Instance.SetSpecificCharacter(CharacterManager.Instance.Characters.First(c => c.CharacterName == "Hoodini"));
+			game.Run("call LevelManager.StartLevel 45", "wait 3", "call TutorialModal.Close", "wait 2", "call InGameScreen.UseCharacterPower", "drag 2,1");
+			UIManager.Instance.PowerUpHelper.ConfirmSwapButton.onClick.Invoke();
+			game.Run("wait 8", "call TutorialModal.Close", "wait 2");
+			Assert.Equal(TutorialActivePower.Step4, TutorialManager.Instance.ActivePowerStep);
+			game.PlayLevel();
+			Assert.Contains("modal LevelOverModal", game.Show());
+			Assert.Equal(TutorialActivePower.Complete, TutorialManager.Instance.ActivePowerStep);
+			game.Restart();
+			Assert.Equal(TutorialActivePower.Complete, TutorialManager.Instance.ActivePowerStep);
+		}
+	}
+
 	[Fact]
 	public void LanguageLoadsFromTheDictionaryFileSwitchesAndLocalizesTexts() {
 		using (var game = new GameRun()) {

@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Animator: keeps parameters, plays no clips; a state asked about is entered on a later frame and left the frame after, and a parameter set or Play re-arms it.
+// Stand-in for Unity's UnityEngine.Animator: keeps parameters, plays no clips; a state asked about is entered on a later frame and left the frame after, and a parameter set or Play re-arms it
+// and starts a transition lasting 0.25 s, so code waiting while the animator is in transition (a screen opening or closing) waits that long.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -80,7 +81,9 @@ namespace UnityEngine {
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { Changed(); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { Changed(); }
 
-		public bool IsInTransition(int layerIndex) => false;
+		// 15 frames, 0.25 s: Unity's default transition duration. The same on every layer.
+		const int TransitionFrames = 15;
+		public bool IsInTransition(int layerIndex) => Time.frameCount < R.lastChange + TransitionFrames;
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(this, layerIndex);
 	}
 
