@@ -1,4 +1,5 @@
-// Stand-in for Unity's UnityEngine.Animator: keeps bool and trigger parameters, plays no clips; a state asked about is entered on a later frame and left the frame after, and a parameter set or Play re-arms it.
+// Stand-in for Unity's UnityEngine.Animator: keeps bool and trigger parameters, plays no clips; a state asked about is entered on a later frame and left the frame after, and a parameter set or Play re-arms it
+// and starts a transition lasting 0.25 s, so code waiting while the animator is in transition (a screen opening or closing) waits that long.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -11,6 +12,7 @@ namespace UnityEngine {
 		class Runtime {
 			public readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
 			public readonly Dictionary<(int layer, int state), Visit> visits = new Dictionary<(int, int), Visit>();
+			public int lastChange = int.MinValue;
 		}
 		Runtime R => runtimes.GetValue(this, _ => new Runtime());
 
@@ -29,6 +31,7 @@ namespace UnityEngine {
 		// a state asked about every frame keeps its visit, so a parameter set each frame cannot hold it off.
 		void Changed() {
 			var r = R; int now = Time.frameCount;
+			r.lastChange = now;
 			var done = new List<(int, int)>();
 			foreach (var kv in r.visits) {
 				Visit v = kv.Value;
@@ -62,7 +65,9 @@ namespace UnityEngine {
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) { Changed(); }
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { Changed(); }
 
-		public bool IsInTransition(int layerIndex) => false;
+		// 15 frames, 0.25 s: Unity's default transition duration. The same on every layer.
+		const int TransitionFrames = 15;
+		public bool IsInTransition(int layerIndex) => Time.frameCount < R.lastChange + TransitionFrames;
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo(this, layerIndex);
 	}
 
