@@ -223,9 +223,8 @@ public class WordsAndSettingsTests {
 	public void TheActivePowerTutorialIsCompleteAtItsLevelsEndAndSaved() {
 		using (var game = new GameRun()) {
 			CharacterManager.Instance.SetSpecificCharacter(CharacterManager.Instance.Characters.First(c => c.CharacterName == "Hoodini"));
-			game.Run("call LevelManager.StartLevel 45", "wait 3", "call TutorialModal.Close", "wait 2", "call InGameScreen.UseCharacterPower", "drag 2,1");
-			UIManager.Instance.PowerUpHelper.ConfirmSwapButton.onClick.Invoke();
-			game.Run("wait 8", "call TutorialModal.Close", "wait 2");
+			LevelManager.Instance.StartLevel(45);
+			game.Run("wait 3", "call TutorialModal.Close", "wait 2", "call InGameScreen.UseCharacterPower", "drag 2,1", "press confirmSwapButton", "wait 8", "call TutorialModal.Close", "wait 2");
 			Assert.Equal(TutorialActivePower.Step4, TutorialManager.Instance.ActivePowerStep);
 			game.PlayLevel();
 			Assert.Contains("modal LevelOverModal", game.Show());
