@@ -4,8 +4,8 @@
 //    object or the name of Settings/Assets/<name>.json (loaded once); a GameObject (or a component on one) given as an object
 //    {"name", "components": ["Type" or {"type": "Type", field values}], "children": [...], "active"} is a child of the component's
 //    object, or a prefab if it says "prefab": true or sits in an asset; a string names the prefab file Settings/Assets/<name>.json
-//    (or Settings/Prefabs/<name>.json), and "." the component's own object; for a component field without "components" the other
-//    keys are that component's values.
+//    (or Settings/Prefabs/<name>.json), "." the component's own object and "./A/B" an object under it that earlier values made;
+//    for a component field without "components" the other keys are that component's values.
 //    Art is a blank placeholder named by the string.
 // 2. Then each field still null (unless the values gave it as null): a component of a game type gets its own object's or the nearest ancestor's one, else the scene's one if the type is a
 //    singleton or a SaveableBehaviour, else (for any component type) a new child object named after the field (inactive for UIScreen
@@ -443,6 +443,7 @@ namespace UnityEngine {
 				} else if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t)) {
 					GameObject go = null;
 					if (str == "." && owner != null) { go = owner.m_GameObject; }
+					else if (str != null && str.StartsWith("./") && owner != null) { go = owner.m_GameObject.T.Find(str.Substring(2))?.m_GameObject; }
 					else if (str != null) { go = LoadPrefab(str); }
 					else if (o != null) {
 						bool child = owner != null && (o.Value<bool?>("child") ?? !(o.Value<bool?>("prefab") ?? false));
