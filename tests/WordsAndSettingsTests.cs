@@ -141,6 +141,7 @@ public class WordsAndSettingsTests {
 
 			Topic animals = LevelManager.Instance.Topics[0];
 			Assert.Contains("owl", animals.CompletedTopicWords);
+			Assert.Contains("topicNumberText: ANIMALS\n  topicCompletionText: " + animals.CompletedTopicWords.Count + "/" + animals.AllTopicWords.Count, game.Show());
 			UIManager.Instance.TopicWordsModal.OpenForTopic(animals);
 			game.Run("wait 1");
 			string shown = game.Show();
