@@ -19,6 +19,17 @@ namespace UnityEngine {
 		public Transform root { get { Transform t = this; while (t.m_Parent != null) { t = t.m_Parent; } return t; } }
 		public int childCount => m_Children.Count;
 		public Transform GetChild(int index) => m_Children[index];
+		// A descendant by its path of names, "A/B"; null if there is none (the scene data names objects this way).
+		public Transform Find(string n) {
+			Transform t = this;
+			foreach (string part in n.Split('/')) {
+				Transform next = null;
+				foreach (var c in t.m_Children) { if (c.m_GameObject.name == part) { next = c; break; } }
+				if (next == null) { return null; }
+				t = next;
+			}
+			return t;
+		}
 		public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
 		public bool IsChildOf(Transform parent) {
