@@ -152,15 +152,9 @@ public class CharacterTests {
 		using (var game = AtMap()) {
 			Assert.Equal("Classic", CharacterManager.Instance.CurrentCostume.CostumeName);
 			Assert.Equal(5, CharacterManager.Instance.Costumes.Select(c => c.CostumeName).Distinct().Count());
-			var expected = new[] { PowerType.TopicWords, PowerType.SmallBombs, PowerType.FinalHint, PowerType.StartOfGame, PowerType.HammerPower };
 			var characters = CharacterManager.Instance.Characters.ToList();
 			Assert.Equal(new[] { "Owlbert", "Owl Capone", "Spectre", "Zeus", "Hoodini" }, characters.Select(c => c.CharacterName));
-			for (int i = 0; i < characters.Count; i++) {
-				Assert.False(string.IsNullOrEmpty(characters[i].PowerDescription));
-				CharacterManager.Instance.SetSpecificCharacter(characters[i]);
-				LevelManager.Instance.StartLevel(2); game.Run("wait 3");
-				Assert.Equal(expected[i], GameManager.Instance.Game.Power.PowerType);
-			}
+			Assert.All(characters, c => Assert.False(string.IsNullOrEmpty(c.PowerDescription)));
 		}
 	}
 

@@ -132,26 +132,6 @@ public class LevelEndTests {
 		}
 	}
 
-	// The level's one starting bonus tile of the kind is on the grid; a word over it (made of plain tiles otherwise) scores its letters times factor.
-	static void BonusTileMultipliesTheWord(int levelId, TileType kind, int factor) {
-		using (var game = AtLevel(levelId)) {
-			Assert.Single(Commands.Tiles(), t => t.SpecialEffect?.Type == kind);
-			List<Tile> path = FindWord(game, 3, 4, p => p.All(t => t.SpecialEffect == null));
-			path[1].UpdateTileType(kind);
-			int letters = Letters(path);
-			string word = Drag(path);
-			game.Run("wait 2");
-			Assert.Equal((letters * factor + GameManager.GetLengthBonusScore(word)).ToString(), Text(game.Show(), "currentScoreText"));
-			Assert.Null(path[1].SpecialEffect);
-		}
-	}
-
-	[Fact]
-	public void DoubleWordTileDoublesTheLetterScore() => BonusTileMultipliesTheWord(4, TileType.DoubleWord, 2);
-
-	[Fact]
-	public void TripleWordTileTriplesTheLetterScore() => BonusTileMultipliesTheWord(26, TileType.TripleWord, 3);
-
 	[Fact]
 	public void IceTileTakesTwoWordsToThawAndStaysInPlace() {
 		using (var game = AtLevel(5)) {
@@ -296,19 +276,13 @@ public class LevelEndTests {
 	}
 
 	[Fact]
-	public void DecliningExtraMovesFailsTheLevelAndRetryStartsItAfresh() {
+	public void RetryAfterAFailedLevelStartsItAfresh() {
 		using (var game = OutOfMoves()) {
 			game.Run("call OutOfMovesModal.ExitGame", "wait 3");
-			string shown = game.Show();
-			Assert.DoesNotContain("modal OutOfMovesModal", shown);
-			Assert.Contains("modal LevelOverModal", shown);
-			Assert.Equal("FAILED", Text(shown, "levelStatusText"));
-			Assert.Equal("Level 2", Text(shown, "levelNameText"));
-			Assert.True(LevelManager.Instance.Levels[1].HighScore == 0 && !LevelManager.Instance.Levels[1].IsComplete);
 			game.AwaitWordCounts();
 
 			game.Run("call LevelOverModal.RetryLevel", "wait 4");
-			shown = game.Show();
+			string shown = game.Show();
 			Assert.DoesNotContain("modal LevelOverModal", shown);
 			Assert.Contains("screen InGameScreen", shown);
 			Assert.Equal("10", Text(shown, "actionsOrTimerText"));

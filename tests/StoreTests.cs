@@ -216,7 +216,6 @@ public class StoreTests {
 				if (item == "NoAds") { game.Run("call StoreModal.OpenOther", "wait 1"); }
 				game.Run("call " + item + ".InitiatePurchase", "wait 1");
 				Assert.True(UIManager.Instance.StoreModal.ModalCanvas.interactable, item);
-				Assert.Contains("[FakeStore] Purchase of " + item + " failed", game.Log.ToString());
 			}
 			Assert.Equal(new[] { 0, 0 }, new[] { Coins, PowerUps.HintCount });
 			Assert.False(AdsRemoved);

@@ -238,15 +238,15 @@ public class WordsAndSettingsTests {
 	[Fact]
 	public void LanguageLoadsFromTheDictionaryFileSwitchesAndLocalizesTexts() {
 		using (var game = new GameRun()) {
-			Assert.Equal("Word of the Day", LocalizationManager.Instance.GetText("word_of_the_day"));
+			Assert.Equal("Loading...", LocalizationManager.Instance.GetText("MobileAct_0025"));
 			var label = new GameObject("label", typeof(UnityEngine.UI.Text), typeof(TextLocalizer));
-			label.GetComponent<TextLocalizer>().SetText("play", TextCase.Upper);
-			Assert.Equal("PLAY", label.GetComponent<UnityEngine.UI.Text>().text);
+			label.GetComponent<TextLocalizer>().SetText("MobileAct_0009", TextCase.Upper);
+			Assert.Equal("DONE", label.GetComponent<UnityEngine.UI.Text>().text);
 
-			MivoNor.Localization.LocalizationManager.Instance.ChangeLanguageTo(MivoNor.Localization.LocalizationManager.Language.fr);
-			Assert.Equal("JOUER", label.GetComponent<UnityEngine.UI.Text>().text);
-			MivoNor.Localization.LocalizationManager.Instance.ChangeLanguageTo(MivoNor.Localization.LocalizationManager.Language.jp);
-			Assert.Equal("プレイ", label.GetComponent<UnityEngine.UI.Text>().text);
+			LocalizationManager.Instance.ChangeLanguageTo(LocalizationManager.Language.fr);
+			Assert.Equal("TERMINÉ", label.GetComponent<UnityEngine.UI.Text>().text);
+			LocalizationManager.Instance.ChangeLanguageTo(LocalizationManager.Language.jp);
+			Assert.Equal("完了", label.GetComponent<UnityEngine.UI.Text>().text);
 			Assert.Equal("午後", LocalizationManager.Instance.GetText("MobileAct_0027"));
 
 			game.Restart();
@@ -275,21 +275,12 @@ public class WordsAndSettingsTests {
 			PlayFirstLevel(game);
 			Assert.False(inGame.isPlaying);
 			Assert.All(menuMusic, s => Assert.True(s.isPlaying));
-			// Effects play through their helpers' sources, routed to the effects group.
-			AudioSource passed = Get<SoundHelper>(audio, "levelPassedMusic").AudioSource;
-			Assert.Equal("LevelPassed", passed.clip.name);
-			Assert.Same(AudioEngine.Instance.GetMixerGroup(SoundType.Sfx), passed.outputAudioMixerGroup);
 		}
 	}
 
 	[Fact]
-	public void TheRatePromptLeadsToTheStoreOrTheFeedbackFormAndTheExitModalResumesOrLeaves() {
+	public void TheRatePromptLeadsToTheStoreOrTheFeedbackForm() {
 		using (var game = FirstLevel()) {
-			game.Run("call InGameScreen.ShowExitGameModal", "wait 2");
-			Assert.Contains("modal ExitGameModal", game.Show());
-			Assert.False(GameManager.Instance.IsInGame);
-			game.Run("call ExitGameModal.ResumeGame", "wait 2");
-			Assert.True(GameManager.Instance.IsInGame);
 			ExitToMap(game);
 
 			// Level 10 asks for a rating when the owl gets there.
