@@ -307,6 +307,8 @@ public class StoreTests {
 			game.Run("call PurchaseSuccessModal.Hide", "wait 1");
 			Assert.Equal("29:59", Shown(game, "timerText"));
 			Assert.False(UIManager.Instance.LevelSelectScreen.V4VCLoadingButton.interactable);
+			game.Run("call LevelSelectScreen.PlayVideoForVC", "wait 1");
+			Assert.Equal(10, Coins);
 			// Kept when the player quits, before any other save.
 			game.Restart();
 			Assert.Equal(10, Coins);
