@@ -99,7 +99,7 @@ public static class Commands {
 		int dot = target.LastIndexOf('.');
 		string name = target.Substring(0, dot), methodName = target.Substring(dot + 1);
 		MonoBehaviour component = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(true)
-			.Where(c => c.GetType().Name == name || c.name == name || c.name == name.Replace('_', ' '))
+			.Where(c => c.GetType().Name == name || Named(c, name))
 			.OrderByDescending(c => c.GetType().Name == name).ThenByDescending(c => c.gameObject.activeInHierarchy)
 			.ThenByDescending(c => c.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Any(m => m.Name == methodName || m.Name == "get_" + methodName))
 			.FirstOrDefault();
@@ -136,11 +136,14 @@ public static class Commands {
 		return buttons.Any(b => b != null && !Tappable(b)) ? "has its button hidden or not interactable" : null;
 	}
 
+	// A typed name: the object's name, with _ for each space.
+	static bool Named(UnityEngine.Object o, string name) => o.name == name || o.name == name.Replace('_', ' ');
+
 	static bool Tappable(Button button) => button.gameObject.activeInHierarchy && button.IsInteractable();
 
 	// Taps the Button on the named object (_ for a space): its onClick, when it is shown and interactable.
 	public static void Press(string name) {
-		Button button = UnityEngine.Object.FindObjectsOfType<Button>(true).Where(b => b.name == name || b.name == name.Replace('_', ' '))
+		Button button = UnityEngine.Object.FindObjectsOfType<Button>(true).Where(b => Named(b, name))
 			.OrderByDescending(b => b.gameObject.activeInHierarchy).FirstOrDefault();
 		if (button == null) { Output.WriteLine("no button " + name); return; }
 		if (!Tappable(button)) { Output.WriteLine("refused: " + name + " is hidden or not interactable"); return; }
@@ -153,9 +156,7 @@ public static class Commands {
 			tap();
 		} catch (Exception e) {
 			// A button's handler that throws is kept and logged, as the engine does with its messages, and the game goes on.
-			Exception thrown = e is TargetInvocationException ? e.InnerException : e;
-			lock (Engine.Exceptions) { Engine.Exceptions.Add(thrown); }
-			Debug.LogException(thrown);
+			Engine.Report(e is TargetInvocationException ? e.InnerException : e);
 		}
 		Engine.Step();
 	}

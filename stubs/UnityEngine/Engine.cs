@@ -176,7 +176,8 @@ namespace UnityEngine {
 			try { return mi.Invoke(target, BindingFlags.DoNotWrapExceptions, null, null, null); }
 			catch (Exception e) { Report(e); return null; }
 		}
-		internal static void Report(Exception e) {
+		// Keeps and logs an exception that a message, a coroutine or a tap's handler threw; the game goes on.
+		public static void Report(Exception e) {
 			lock (Exceptions) { Exceptions.Add(e); }
 			Debug.LogException(e);
 		}

@@ -19,7 +19,9 @@ namespace UnityEngine {
 		public Transform root { get { Transform t = this; while (t.m_Parent != null) { t = t.m_Parent; } return t; } }
 		public int childCount => m_Children.Count;
 		public Transform GetChild(int index) => m_Children[index];
-		// A descendant by its path of names, "A/B"; null if there is none (the scene data names objects this way).
+		public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
+
+		// A direct child by name, or a path such as "A/B".
 		public Transform Find(string n) {
 			Transform t = this;
 			foreach (string part in n.Split('/')) {
@@ -30,8 +32,6 @@ namespace UnityEngine {
 			}
 			return t;
 		}
-		public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
-
 		public bool IsChildOf(Transform parent) {
 			for (Transform t = this; t != null; t = t.m_Parent) { if (t == parent) { return true; } }
 			return false;
