@@ -79,6 +79,6 @@ public class PointOfSaleWidget : MonoBehaviour
 
     public void LinkToCoinStore()
     {
-        UIManager.Instance.StoreModal.Init();
+        UIManager.Instance.StoreModal.Init(false);
     }
 }

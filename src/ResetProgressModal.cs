@@ -60,6 +60,9 @@ public class ResetProgressModal : UIModal
 
                 MonoSingleton<UIManager>.Instance.AchievementsModal.InitAchievements();
 
+                // Pushes the cleared save to the cloud while still logged in.
+                MonoSingleton<SaveManager>.Instance.Save();
+
                 // Logs out after a reset and sends the player to the login screen.
                 if (MonoSingleton<PlayfabManager>.Instance.IsLoggedIn)
                     MonoSingleton<PlayfabManager>.Instance.Logout();

@@ -189,6 +189,10 @@ public class OnlineTests {
 			string login = game.Show();
 			Assert.Contains("screen LoginScreen", login);
 			Assert.DoesNotContain("modal ", login);
+			// The cleared save went up before the logout: the next login offers no old progress.
+			Assert.False(ReachedLevel2(CloudSave(game, 0)));
+			LoginAs(game, "Ann Lee");
+			Assert.DoesNotContain("SaveConflictModal", game.Show());
 		}
 	}
 

@@ -353,6 +353,9 @@ public class StoreTests {
 			game.Run("call BundleStoreItem.InitiatePurchase", "wait 1");
 			Assert.Equal(new[] { 200, 2 }, new[] { Coins, PowerUps.HintCount });
 			Assert.Equal("You received Level Helper Pack!", Shown(game, "subtitleText"));
+			// The offer's link opens the store on the coin packs.
+			game.Run("call PurchaseSuccessModal.Hide", "call PointOfSaleWidget.LinkToCoinStore", "wait 1");
+			Assert.NotNull(UIManager.Instance.StoreModal.GetComponentInChildren<CoinStoreItem>());
 		}
 	}
 }
