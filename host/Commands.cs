@@ -43,9 +43,14 @@ public static class Commands {
 		foreach (MonoBehaviour screen in open.Where(s => s != null)) {
 			Output.WriteLine((screen is UIModal ? "modal " : screen is TutorialModal ? "tutorial " : "screen ") + screen.GetType().Name);
 			if (screen is LevelSelectScreen) {
-				// The map: each topic's levels, a locked one marked as such.
+				// The map: each topic's levels, a locked one marked as such, and +N for the friends' pictures on a level's button.
+				var buttons = screen.GetComponentsInChildren<LevelButton>();
+				string Friends(Level level) {
+					int friends = buttons.Where(b => b.LevelID == level.LevelNumber).Sum(b => b.GetComponentsInChildren<FriendProgressItem>().Length);
+					return friends > 0 ? "+" + friends : "";
+				}
 				foreach (var topic in LevelManager.Instance.Levels.GroupBy(l => l.Topic.TopicName)) {
-					Output.WriteLine("  topic " + topic.Key + ": " + string.Join(" ", topic.Select(l => l.LevelNumber + (l.IsLocked ? "-locked" : ""))));
+					Output.WriteLine("  topic " + topic.Key + ": " + string.Join(" ", topic.Select(l => l.LevelNumber + (l.IsLocked ? "-locked" : "") + Friends(l))));
 				}
 			}
 			foreach (TMP_Text text in screen.GetComponentsInChildren<TMP_Text>().Where(t => !string.IsNullOrEmpty(t.text) && !(screen is LevelSelectScreen && t.name == "levelNumberText"))) {

@@ -4,7 +4,7 @@ using Facebook.Unity;
 using UnityEngine;
 
 /// <summary>
-/// Facebook sign-in and the names of Facebook users. The session is kept by the SDK across runs.
+/// Facebook sign-in and the names and pictures of Facebook users. The session is kept by the SDK across runs.
 /// </summary>
 public class FacebookManager : MivoNor.Utils.MonoSingleton<FacebookManager>
 {
@@ -57,7 +57,7 @@ public class FacebookManager : MivoNor.Utils.MonoSingleton<FacebookManager>
     }
 
     /// <summary>
-    /// The callback always comes: with the user's name, or a stand-in name if Facebook cannot tell it. No pictures are fetched.
+    /// The callback always comes: with the user's name and picture, or a stand-in name and no picture if Facebook cannot tell them.
     /// </summary>
     public void GetFBDetails(string id, Action<string, Sprite> onComplete)
     {
@@ -71,7 +71,12 @@ public class FacebookManager : MivoNor.Utils.MonoSingleton<FacebookManager>
             object value;
             if (result.Error == null && result.ResultDictionary != null && result.ResultDictionary.TryGetValue("name", out value) && value != null)
             {
-                onComplete(value.ToString(), null);
+                string name = value.ToString();
+                FB.API(id + "/picture?type=square", HttpMethod.GET, picture =>
+                {
+                    Texture2D texture = picture.Error == null ? picture.Texture : null;
+                    onComplete(name, texture != null ? Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f)) : null);
+                });
             }
             else
             {

@@ -70,6 +70,8 @@ public class OnlineTests {
 			game.Restart();
 			GameRun.DisableTutorials();
 			LoginAs(game, "Bob Stone");
+			// Ann's picture stands on the button of her level.
+			Assert.Contains("topic Animals: 1 2+1 3-locked ", game.Show());
 			game.Run("call LevelSelectScreen.OpenLeaderboards", "wait 8");
 			string boards = game.Show();
 			Assert.Contains("medallionLabel: #1\n  nameLabel: Ann / Lee\n  scoreLabel: 2\n  medallionLabel: #2\n  nameLabel: Bob / Stone\n  scoreLabel: 1", boards);

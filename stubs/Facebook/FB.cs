@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK for Unity (Facebook.Unity.FB): signs in as the local user named by the FB_USER setting, keeps the session in the data folder, answers Graph name queries from the users who signed in here; no network.
+// Stand-in for the Facebook SDK for Unity (Facebook.Unity.FB): signs in as the local user named by the FB_USER setting, keeps the session in the data folder, answers Graph name and picture queries from the users who signed in here (a picture is a blank placeholder); no network.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -65,10 +65,14 @@ namespace Facebook.Unity {
 			}
 		}
 
-		// Graph reads of a user's fields, "<id>?fields=id,name"; the users known are those who signed in on this device.
+		// Graph reads of a user's fields, "<id>?fields=id,name", or picture, "<id>/picture"; the users known are those who signed in on this device.
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback) {
 			FacebookResult result = new FacebookResult();
 			string path = (query ?? string.Empty).Split('?')[0].Trim('/');
+			bool picture = path.EndsWith("/picture");
+			if (picture) {
+				path = path.Substring(0, path.Length - "/picture".Length);
+			}
 			if (!IsLoggedIn) {
 				result.Error = "An active access token must be used to query information about the current user.";
 			} else if (path.Length == 0 || path.Contains("/")) {
@@ -77,7 +81,12 @@ namespace Facebook.Unity {
 				Dictionary<string, string> users = ReadJson<Dictionary<string, string>>(USERS_FILE);
 				string name;
 				if (users != null && users.TryGetValue(path, out name)) {
-					result.ResultDictionary = new Dictionary<string, object> { { "id", path }, { "name", name } };
+					if (picture) {
+						// A blank placeholder of Facebook's square picture, 50 by 50.
+						result.Texture = new Texture2D { name = path + "/picture", width = 50, height = 50 };
+					} else {
+						result.ResultDictionary = new Dictionary<string, object> { { "id", path }, { "name", name } };
+					}
 				} else {
 					result.Error = "Unsupported get request. Object with ID '" + path + "' does not exist.";
 				}

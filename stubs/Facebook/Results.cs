@@ -1,5 +1,6 @@
 // Stand-in for the Facebook SDK's result types (Facebook.Unity.IResult, ILoginResult, IGraphResult).
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace Facebook.Unity {
 	public interface IResult {
@@ -13,6 +14,7 @@ namespace Facebook.Unity {
 	}
 
 	public interface IGraphResult : IResult {
+		Texture2D Texture { get; }
 	}
 
 	internal class FacebookResult : ILoginResult, IGraphResult {
@@ -20,5 +22,6 @@ namespace Facebook.Unity {
 		public bool Cancelled { get; set; }
 		public IDictionary<string, object> ResultDictionary { get; set; }
 		public AccessToken AccessToken { get; set; }
+		public Texture2D Texture { get; set; }
 	}
 }

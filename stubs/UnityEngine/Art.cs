@@ -9,6 +9,8 @@ namespace UnityEngine {
 	public class Sprite : Object {
 		public Rect rect;
 		public Vector2 pivot;
+
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { name = texture.name, rect = rect, pivot = pivot };
 	}
 
 	public class Material : Object {
