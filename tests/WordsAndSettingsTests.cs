@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using MivoNor.Audio;
@@ -67,6 +68,11 @@ public class WordsAndSettingsTests {
 			Assert.Contains("targetWord: STORM", shown);
 			Assert.Contains("1. <indent=8%>Bad weather with strong wind and rain.</indent>", shown);
 			Assert.False(GameManager.Instance.IsInGame);
+			// Sharing captures the screen to a file and hands it to the share sheet.
+			game.Run("call QuickDefineModal.ShareDefinition");
+			string screenshot = Path.Combine(game.DataDir, "share.png");
+			Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(screenshot).Take(4));
+			Assert.Contains("Share screenshot: " + screenshot, game.Log.ToString());
 			game.Run("call QuickDefineModal.ResumeGame");
 			Assert.True(GameManager.Instance.IsInGame);
 
