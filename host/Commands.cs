@@ -96,6 +96,7 @@ public static class Commands {
 		["ResetProgressModal.ResetProgress"] = "resetButton",
 		["WardrobeModal.ToggleDescription"] = "expandButton",
 		["InfiniteLevelButton.PlayLevel"] = "infiniteLevelButton",
+		["FreeCoinsList.GoToLogin"] = "connectFacebookButton",
 	};
 
 	// Calls a public method of a shown component, found by its type or object name (_ for a space), only as a tap on its button

@@ -138,6 +138,9 @@ public class CharacterTests {
 			game.Run("press " + cells["Scarf"].name.Replace(' ', '_'));
 			Assert.Equal("Scarf", CharacterManager.Instance.CurrentCostume.CostumeName);
 			Assert.NotEmpty(Object.FindObjectOfType<WardrobeModal>().GetComponentsInChildren<Character>().Single().Neckwear.Cast<Transform>());
+			// Reopened, the wardrobe hides the tooltip with its label.
+			game.Run("call WardrobeModal.CloseSelf", "wait 2", "call LevelSelectScreen.OpenWardrobe", "wait 2");
+			Assert.DoesNotContain("tooltipLabel", game.Show());
 			game.Run("call WardrobeModal.CloseSelf", "wait 2");
 
 			PassLevel2(game);
@@ -168,6 +171,10 @@ public class CharacterTests {
 			Assert.Contains("characterNameLabel: ???", shown);
 			Assert.Contains("powerUpDescription: Pass level 14 to unlock this character.", shown);
 			Assert.Equal("Owlbert", CharacterManager.Instance.SavedCharacter.CharacterName);
+			// The costume grid takes no tap while a locked owl is shown.
+			string crown = Object.FindObjectsOfType<CostumeListItem>().First(c => Field<CostumeData>(c, "costumeItem").CostumeName == "Crown").name.Replace(' ', '_');
+			game.Run("press " + crown);
+			Assert.Contains("refused: " + crown + " is hidden or not interactable", game.Log.ToString());
 			game.Run("call WardrobeModal.ChangeCharacter False", "wait 1");
 			Assert.Contains("characterNameLabel: Owlbert", game.Show());
 			game.Run("call WardrobeModal.CloseSelf", "wait 2");

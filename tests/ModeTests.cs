@@ -160,7 +160,7 @@ public class ModeTests {
 			StartLevel(game, 27);
 			Assert.NotNull(Spell(game, Any, Shortest));
 			for (int i = 0; i < 130 && !UIManager.Instance.TimesUpModal.gameObject.activeInHierarchy; i++) { game.Run("wait 1"); }
-			Assert.True(UIManager.Instance.TimesUpModal.gameObject.activeInHierarchy);
+			Assert.Contains("modal TimesUpModal", game.Show());
 			Assert.Equal("0:00", Text("actionsOrTimerText"));
 			Assert.Contains("levelStatusText: FAILED", AwaitEnd(game));
 		}

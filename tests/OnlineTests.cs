@@ -55,6 +55,9 @@ public class OnlineTests {
 			Assert.True(PlayfabManager.Instance.IsLoggedIn);
 			Assert.Equal((string)Player(game, 0)["PlayFabId"], PlayfabManager.Instance.CurrentUser.playfabID);
 			Assert.Throws<ArgumentOutOfRangeException>(() => Player(game, 1));
+			// The store's login link is for guests only.
+			game.Run("call LevelSelectScreen.OpenCoinStore", "wait 1", "call FreeCoinsList.GoToLogin");
+			Assert.Contains("refused: FreeCoinsList.GoToLogin has its button hidden or not interactable", game.Log.ToString());
 		}
 	}
 
@@ -75,13 +78,18 @@ public class OnlineTests {
 			game.Run("call LevelSelectScreen.OpenLeaderboards", "wait 8");
 			string boards = game.Show();
 			Assert.Contains("medallionLabel: #1\n  nameLabel: Ann / Lee\n  scoreLabel: 2\n  medallionLabel: #2\n  nameLabel: Bob / Stone\n  scoreLabel: 1", boards);
-			string bestWord = GameManager.Instance.HighestScoringWord + " / (" + GameManager.Instance.HighestWordScore + ")";
-			Assert.Contains("nameLabel: Ann / Lee\n  scoreLabel: " + bestWord, boards);
-			Assert.Contains("nameLabel: Ann / Lee\n  scoreLabel: " + DictionaryManager.Instance.GetTotalWordsSpelled(), boards);
 			Assert.DoesNotContain("Loading scores", boards);
+			// Each tab shows its own board only.
+			string bestWord = GameManager.Instance.HighestScoringWord + " / (" + GameManager.Instance.HighestWordScore + ")";
+			game.Run("call LeaderboardsModal.OpenBestWord");
+			Assert.Contains("nameLabel: Ann / Lee\n  scoreLabel: " + bestWord, game.Show());
+			game.Run("call LeaderboardsModal.OpenTotalWords");
+			boards = game.Show();
+			Assert.Contains("nameLabel: Ann / Lee\n  scoreLabel: " + DictionaryManager.Instance.GetTotalWordsSpelled(), boards);
+			Assert.DoesNotContain(bestWord, boards);
 			// Each row holds the player's owl.
 			var rows = UnityEngine.Object.FindObjectsOfType<LeaderboardListItem>();
-			Assert.Equal(6, rows.Length);
+			Assert.Equal(2, rows.Length);
 			Assert.All(rows, row => Assert.NotEmpty(row.GetComponentsInChildren<Character>(true)));
 
 			game.Run("call LeaderboardsModal.CloseLeaderboard", "wait 1"); UIManager.Instance.LevelDetailsModal.Init(1); game.Run("wait 4");

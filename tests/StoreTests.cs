@@ -221,6 +221,9 @@ public class StoreTests {
 			Assert.False(AdsRemoved);
 			Assert.Equal(1, LevelManager.Instance.HighestUnlockedLevel.LevelNumber);
 			Assert.DoesNotContain("PurchaseSuccessModal", game.Show());
+			// A guest goes from the coin packs to the login screen.
+			game.Run("call StoreModal.OpenCoins", "wait 1", "call FreeCoinsList.GoToLogin", "wait 2");
+			Assert.Contains("screen LoginScreen", game.Show());
 		}
 	}
 
