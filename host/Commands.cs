@@ -78,7 +78,9 @@ public static class Commands {
 		if (tray.Length > 0) { Output.WriteLine("  tray: " + string.Join(" ", tray.Select(l => l.LetterChar + ":" + l.State))); }
 	}
 
-	// The Button that calls a handler, where it is not on the handler's own object: the scene's wiring of a component's button fields.
+	// The Button that calls a handler, where it is not on the handler's own object: the scene's wiring of a component's button fields
+	// (a Button, or a LoadingButton's or PowerUpButton's, a CustomSlider, or a GameObject that is tapped while shown). A handler whose
+	// argument picks the button is named with it.
 	static readonly Dictionary<string, string> buttonFields = new Dictionary<string, string> {
 		["LevelButton.InitLevelDetails"] = "levelButton",
 		["LevelSelectScreen.PlayVideoForVC"] = "V4VCButton",
@@ -97,6 +99,22 @@ public static class Commands {
 		["WardrobeModal.ToggleDescription"] = "expandButton",
 		["InfiniteLevelButton.PlayLevel"] = "infiniteLevelButton",
 		["FreeCoinsList.GoToLogin"] = "connectFacebookButton",
+		["InGameScreen.ShowTopicWordsModal"] = "topicWordsButton",
+		["InGameScreen.OpenDefinitionModal"] = "dictionaryButton",
+		["QuickDefineModal.GoToDictionaryWebsite"] = "dictionaryButton",
+		["QuickDefineModal.ShareDefinition"] = "shareButton",
+		["PowerUpHelper.Hint"] = "hintButton",
+		["PowerUpHelper.Shuffle"] = "shuffleButton",
+		["PowerUpHelper.ShowSwapOptions"] = "swapButton",
+		["WardrobeModal.ChangeCharacter True"] = "forwardArrow",
+		["WardrobeModal.ChangeCharacter False"] = "backwardArrow",
+		["LoginScreen.LoginWithFB"] = "content",
+		["LoginScreen.GoToLevelSelect"] = "content",
+		["LevelSelectScreen.OpenGameCompleteModal"] = "GameCompleteEgg",
+		["SettingsModal.ToggleSfx"] = "sfxSlider",
+		["SettingsModal.ToggleMusic"] = "musicSlider",
+		["SettingsModal.ToggleHapticFeedback"] = "hapticSlider",
+		["SettingsModal.ToggleBatterySaver"] = "batterySaveSlider",
 	};
 
 	// Calls a public method of a shown component, found by its type or object name (_ for a space), only as a tap on its button
@@ -104,20 +122,21 @@ public static class Commands {
 	public static void Call(string target, string[] args) {
 		int dot = target.LastIndexOf('.');
 		string name = target.Substring(0, dot), methodName = target.Substring(dot + 1);
-		MonoBehaviour component = UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(true)
-			.Where(c => c.GetType().Name == name || Named(c, name))
+		int nth = Nth(ref name);
+		MonoBehaviour component = Picked(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(true)
+			.Where(c => c.GetType().Name == name || Named(c, name)), nth)
 			.OrderByDescending(c => c.GetType().Name == name).ThenByDescending(c => c.gameObject.activeInHierarchy)
 			.ThenByDescending(c => c.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).Any(m => m.Name == methodName || m.Name == "get_" + methodName))
 			.FirstOrDefault();
-		if (component == null) { Output.WriteLine("no object " + name); return; }
+		if (component == null) { Output.WriteLine("no object " + target.Substring(0, dot)); return; }
 		MethodInfo method = component.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
 			.FirstOrDefault(m => (m.Name == methodName || m.Name == "get_" + methodName) && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length
 				// A typed argument is a number, a word or a name of an enum value: an overload taking an object is passed over.
 				&& m.GetParameters().Take(args.Length).All(p => p.ParameterType.IsPrimitive || p.ParameterType.IsEnum || p.ParameterType == typeof(string)));
 		if (method == null) { Output.WriteLine("no method " + target); return; }
-		string refusal = Refusal(component, method);
-		if (refusal != null) { Output.WriteLine("refused: " + target + " " + refusal); return; }
 		object[] values = method.GetParameters().Select((p, i) => i < args.Length ? Parse(args[i], p.ParameterType) : p.DefaultValue).ToArray();
+		string refusal = Refusal(component, method, values);
+		if (refusal != null) { Output.WriteLine("refused: " + target + " " + refusal); return; }
 		Invoke(() => {
 			object result = method.Invoke(component, values);
 			if (method.ReturnType != typeof(void)) { Output.WriteLine(result); }
@@ -125,33 +144,63 @@ public static class Commands {
 	}
 
 	// Why a tap could not call this, or null.
-	static string Refusal(MonoBehaviour component, MethodInfo method) {
+	static string Refusal(MonoBehaviour component, MethodInfo method, object[] values) {
 		bool getter = method.IsSpecialName && method.Name.StartsWith("get_");
 		if (!method.IsPublic) { return "is not public"; }
 		if (!component.gameObject.activeInHierarchy) { return "is not shown"; }
 		// The UI: what sits under the UI root, and the tutorial boxes that the tutorial manager spawns.
 		if (!getter && !(component is TutorialModal) && !component.transform.IsChildOf(UIManager.Instance.transform)) { return "is not on the UI (of a manager, only a property is read)"; }
 		if (method.Name == "FinalizePurchase") { return "comes only after a payment or a coin check"; }
-		var buttons = new List<Button> { component.GetComponent<Button>() };
+		// A property is read, not tapped.
+		if (getter) { return null; }
+		var buttons = new List<object> { component.GetComponent<Button>() };
 		for (Type type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType) {
-			if (buttonFields.TryGetValue(type.Name + "." + method.Name, out string field)) {
-				object value = type.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(component);
-				buttons.Add(value is LoadingButton loading ? loading.Button : (Button)value);
+			foreach (string handler in new[] { type.Name + "." + method.Name, type.Name + "." + method.Name + " " + string.Join(" ", values) }) {
+				if (buttonFields.TryGetValue(handler, out string field)) {
+					buttons.Add(type.GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).GetValue(component));
+				}
 			}
 		}
-		return buttons.Any(b => b != null && !Tappable(b)) ? "has its button hidden or not interactable" : null;
+		return buttons.Any(b => !Tappable(b)) ? "has its button hidden or not interactable" : null;
 	}
 
 	// A typed name: the object's name, with _ for each space.
 	static bool Named(UnityEngine.Object o, string name) => o.name == name || o.name == name.Replace('_', ' ');
 
-	static bool Tappable(Button button) => button.gameObject.activeInHierarchy && button.IsInteractable();
+	// Whether a button of the table is shown and interactable; none (null) leaves the tap to the other rules.
+	static bool Tappable(object button) {
+		switch (button) {
+			case LoadingButton loading: return Tappable(loading.Button);
+			case PowerUpButton powerUp: return Tappable(powerUp.Button);
+			case Button tap: return tap.gameObject.activeInHierarchy && tap.IsInteractable();
+			case CustomSlider slider: return slider.gameObject.activeInHierarchy && slider.interactable;
+			case GameObject shown: return shown.activeInHierarchy;
+			default: return true;
+		}
+	}
 
-	// Taps the Button on the named object (_ for a space): its onClick, when it is shown and interactable.
+	// A typed name may end in #N, for the Nth shown object of that name or type (from 1); 0 without.
+	static int Nth(ref string name) {
+		int hash = name.LastIndexOf('#');
+		if (hash < 0) { return 0; }
+		int nth = int.Parse(name.Substring(hash + 1), CultureInfo.InvariantCulture);
+		name = name.Substring(0, hash);
+		return nth;
+	}
+
+	// The components found on the Nth shown object among them, or all of them for 0.
+	static IEnumerable<T> Picked<T>(IEnumerable<T> found, int nth) where T : Component {
+		if (nth == 0) { return found; }
+		GameObject picked = found.Where(c => c.gameObject.activeInHierarchy).Select(c => c.gameObject).Distinct().ElementAtOrDefault(nth - 1);
+		return found.Where(c => c.gameObject == picked);
+	}
+
+	// Taps the Button on the named object (_ for a space, #N for the Nth shown): its onClick, when it is shown and interactable.
 	public static void Press(string name) {
-		Button button = UnityEngine.Object.FindObjectsOfType<Button>(true).Where(b => Named(b, name))
+		int nth = Nth(ref name);
+		Button button = Picked(UnityEngine.Object.FindObjectsOfType<Button>(true).Where(b => Named(b, name)), nth)
 			.OrderByDescending(b => b.gameObject.activeInHierarchy).FirstOrDefault();
-		if (button == null) { Output.WriteLine("no button " + name); return; }
+		if (button == null) { Output.WriteLine("no button " + name + (nth > 0 ? "#" + nth : "")); return; }
 		if (!Tappable(button)) { Output.WriteLine("refused: " + name + " is hidden or not interactable"); return; }
 		Invoke(button.onClick.Invoke);
 	}

@@ -10,7 +10,7 @@ public class CharacterTests {
 	static GameRun AtMap() {
 		var game = new GameRun();
 		GameRun.DisableTutorials();
-		game.Run("call LoginScreen.GoToLevelSelect", "wait 5");
+		game.Run("call LoginScreen.SkipTutorial", "call LoginScreen.GoToLevelSelect", "wait 5");
 		return game;
 	}
 

@@ -16,7 +16,7 @@ public class LevelEndTests {
 
 	static void ToMap(GameRun game) {
 		GameRun.DisableTutorials();
-		game.Run("call LoginScreen.GoToLevelSelect", "wait 5");
+		game.Run("call LoginScreen.SkipTutorial", "call LoginScreen.GoToLevelSelect", "wait 5");
 	}
 
 	static Tile At(int column, int row) => Commands.Tiles().First(t => t.Column == column && t.Row == row);

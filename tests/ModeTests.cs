@@ -9,7 +9,7 @@ public class ModeTests {
 	// Tutorials off (TutorialManager's own setting), then the level, still locked, started through LevelManager as the level details modal does.
 	static string StartLevel(GameRun game, int id) {
 		GameRun.DisableTutorials();
-		game.Run("call LoginScreen.GoToLevelSelect", "wait 3");
+		game.Run("call LoginScreen.SkipTutorial", "call LoginScreen.GoToLevelSelect", "wait 3");
 		// A fixed grid each run (the play below wins and loses on almost any, but not on every one).
 		UnityEngine.Random.InitState(1);
 		LevelManager.Instance.StartLevel(id); game.Run("wait 1");

@@ -14,7 +14,7 @@ public class OnlineTests {
 
 	static void LoginAs(GameRun game, string user) {
 		Environment.SetEnvironmentVariable("FB_USER", user);
-		game.Run("call LoginScreen.LoginWithFB", "wait 3");
+		game.Run("call LoginScreen.SkipTutorial", "call LoginScreen.LoginWithFB", "wait 3");
 	}
 
 	// Passes level 1 from the map, then opens and closes the settings, whose closing saves: the save made on leaving the

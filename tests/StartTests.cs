@@ -5,7 +5,7 @@ public class StartTests {
 	public void NewPlayerGoesFromLoginToFirstLevelAndFromTheMapToEachLevelAndASecondStartKeepsProgress() {
 		using (var game = new GameRun()) {
 			Assert.Contains("screen LoginScreen", game.Show());
-			game.Run("call LoginScreen.GoToLevelSelect", "wait 8");
+			game.Run("call LoginScreen.SkipTutorial", "call LoginScreen.GoToLevelSelect", "wait 8");
 			string level = game.Show();
 			Assert.Contains("screen InGameScreen", level);
 			Assert.Contains("levelNumText: ~ 1 ~", level);
@@ -43,7 +43,7 @@ public class StartTests {
 	public void TypedLinesDoOnlyWhatATapCanAndABadLineIsReportedAndSkipped() {
 		using (var game = new GameRun()) {
 			GameRun.DisableTutorials();
-			game.Run("call LoginScreen.GoToLevelSelect", "wait 5", "call LevelSelectScreen.OpenCoinStore", "wait 1",
+			game.Run("call LoginScreen.SkipTutorial", "call LoginScreen.GoToLevelSelect", "wait 5", "call LevelSelectScreen.OpenCoinStore", "wait 1",
 				"call LevelSelectScreen.UpdateButtons", "call LoginScreen.GoToLevelSelect", "call GameManager.AddCoins 500", "call LevelManager.StartLevel 30",
 				"call Coins3000.FinalizePurchase", "call GameManager.Coins", "drag 0,0 1,0 EAC", "wait x",
 				"call StoreModal.ReturnToPreviousScreen", "wait 1", "call Level30.InitLevelDetails");
@@ -60,6 +60,11 @@ public class StartTests {
 			Assert.Equal(0, GameManager.Instance.Coins);
 			Assert.Contains("screen LevelSelectScreen", game.Show());
 			Assert.DoesNotContain("modal", game.Show());
+
+			// A hidden GameObject that is tapped is refused; #N names the Nth shown object of a name, here the topic list's second row.
+			game.Run("call LevelSelectScreen.OpenGameCompleteModal", "call TopicButton.ShowTopicWords", "wait 1", "call TopicWordListItem(Clone)#2.SeeDefinition", "wait 1");
+			Assert.Contains("refused: LevelSelectScreen.OpenGameCompleteModal has its button hidden or not interactable", game.Log.ToString());
+			Assert.Contains("targetWord: APE", game.Show());
 		}
 	}
 }

@@ -32,7 +32,7 @@ public class WordsAndSettingsTests {
 	// A new player's first level with its first tutorial box closed.
 	static GameRun FirstLevel() {
 		var game = new GameRun();
-		game.Run("call LoginScreen.GoToLevelSelect", "wait 8", "call TutorialModal.Close", "wait 2");
+		game.Run("call LoginScreen.SkipTutorial", "call LoginScreen.GoToLevelSelect", "wait 8", "call TutorialModal.Close", "wait 2");
 		return game;
 	}
 
@@ -172,7 +172,9 @@ public class WordsAndSettingsTests {
 			foreach (string group in new[] { "Sfx_Group_Volume", "Music_Group_Volume", "Ambience_Group_Volume" }) {
 				Assert.True(mixer.GetFloat(group, out float volume) && volume == -80f);
 			}
-			Assert.False(HapticManager.Instance.IsEnabled);
+			// The haptics switch is locked on a platform without haptics.
+			Assert.Contains("refused: SettingsModal.ToggleHapticFeedback has its button hidden or not interactable", game.Log.ToString());
+			Assert.True(HapticManager.Instance.IsEnabled);
 			Assert.Equal(30, Application.targetFrameRate);
 
 			game.Run("call SettingsModal.GoToRateUs", "call SettingsModal.GoToFacebook");
@@ -269,7 +271,7 @@ public class WordsAndSettingsTests {
 			AudioMixer musicMixer = Get<AudioMixer>(audio, "musicMixer");
 			Assert.All(menuMusic, s => Assert.True(s.isPlaying));
 
-			game.Run("call LoginScreen.GoToLevelSelect", "wait 8");
+			game.Run("call LoginScreen.SkipTutorial", "call LoginScreen.GoToLevelSelect", "wait 8");
 			Assert.All(menuMusic, s => Assert.False(s.isPlaying));
 			Assert.True(inGame.isPlaying);
 			game.Run("call TutorialModal.Close", "wait 2"); UIManager.Instance.QuickDefineModal.DefineWord("owls"); game.Run("wait 1");
