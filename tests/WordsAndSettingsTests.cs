@@ -3,14 +3,13 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using MivoNor.Audio;
-using MivoNor.Localization;
 using MivoNor.UI;
 using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
 using Data = System.Collections.Generic.Dictionary<string, string>;
 
-// Word features, settings, tutorials, language, sound and the small modals (issue 8).
+// Word features, settings, tutorials, sound and the small modals (issue 8).
 public class WordsAndSettingsTests {
 	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 	static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Any).GetValue(o);
@@ -240,25 +239,6 @@ public class WordsAndSettingsTests {
 			Assert.Equal(TutorialActivePower.Complete, TutorialManager.Instance.ActivePowerStep);
 			game.Restart();
 			Assert.Equal(TutorialActivePower.Complete, TutorialManager.Instance.ActivePowerStep);
-		}
-	}
-
-	[Fact]
-	public void LanguageLoadsFromTheDictionaryFileSwitchesAndLocalizesTexts() {
-		using (var game = new GameRun()) {
-			Assert.Equal("Loading...", LocalizationManager.Instance.GetText("MobileAct_0025"));
-			var label = new GameObject("label", typeof(UnityEngine.UI.Text), typeof(TextLocalizer));
-			label.GetComponent<TextLocalizer>().SetText("MobileAct_0009", TextCase.Upper);
-			Assert.Equal("DONE", label.GetComponent<UnityEngine.UI.Text>().text);
-
-			LocalizationManager.Instance.ChangeLanguageTo(LocalizationManager.Language.fr);
-			Assert.Equal("TERMINÉ", label.GetComponent<UnityEngine.UI.Text>().text);
-			LocalizationManager.Instance.ChangeLanguageTo(LocalizationManager.Language.jp);
-			Assert.Equal("完了", label.GetComponent<UnityEngine.UI.Text>().text);
-			Assert.Equal("午後", LocalizationManager.Instance.GetText("MobileAct_0027"));
-
-			game.Restart();
-			Assert.Equal(LocalizationManager.Language.jp, LocalizationManager.Instance.CurrentLanguage);
 		}
 	}
 

@@ -20,6 +20,11 @@ namespace UnityEngine.UI {
 			set { m_OnEndEdit = value; }
 		}
 
+		// The edit ends: onEndEdit gets the text.
+		public void DeactivateInputField() {
+			m_OnEndEdit.Invoke(m_Text);
+		}
+
 		// Unity moves the caret and text here; nothing is laid out headless.
 		protected virtual void LateUpdate() { }
 	}

@@ -14,7 +14,12 @@ namespace UnityEngine {
 		}
 
 		public Rect pixelRect => new Rect(rect.x * Screen.width, rect.y * Screen.height, rect.width * Screen.width, rect.height * Screen.height);
-		public float aspect => pixelRect.height > 0f ? pixelRect.width / pixelRect.height : 1f;
+		float? m_Aspect;
+		// The viewport's width over its height, unless it is set, as in Unity.
+		public float aspect {
+			get => m_Aspect ?? (pixelRect.height > 0f ? pixelRect.width / pixelRect.height : 1f);
+			set => m_Aspect = value;
+		}
 
 		public Vector3 ScreenToWorldPoint(Vector3 position) {
 			Rect px = pixelRect; Vector3 c = transform.position;

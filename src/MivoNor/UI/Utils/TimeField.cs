@@ -63,8 +63,8 @@ namespace MivoNor.UI.Utils {
         }
 
 		/// <summary>
-		/// The AM and PM strings map to 0 and 1, and unparsable text maps to 0. The clamp includes
-		/// max, so a Minute text of 75 becomes 60 and -5 becomes 0.
+		/// The AM and PM strings map to 0 and 1, and unparsable text maps to 0. The clamp keeps the
+		/// range that Wrap cycles through, so a Minute text of 75 becomes 59 and -5 becomes 0.
 		/// </summary>
 		private void Validate() {
 			int num = -1;
@@ -83,16 +83,16 @@ namespace MivoNor.UI.Utils {
 			int min = 0;
 
 			if (type == Type.MilitaryHour) {
-				max = 24;
+				max = 23;
 			} 
 			else if(type == Type.Hour) {
 				max = 12;
 			} 
 			else if(type == Type.Minute) {
-				max = 60;
+				max = 59;
 			} 
 			else if(type == Type.AmPm) {
-				max = 2;
+				max = 1;
 			}
 
 			num = Mathf.Clamp (num, min, max);
