@@ -197,10 +197,11 @@ public static class Commands {
 
 	// Taps the Button on the named object (_ for a space, #N for the Nth shown): its onClick, when it is shown and interactable.
 	public static void Press(string name) {
+		string typed = name;
 		int nth = Nth(ref name);
 		Button button = Picked(UnityEngine.Object.FindObjectsOfType<Button>(true).Where(b => Named(b, name)), nth)
 			.OrderByDescending(b => b.gameObject.activeInHierarchy).FirstOrDefault();
-		if (button == null) { Output.WriteLine("no button " + name + (nth > 0 ? "#" + nth : "")); return; }
+		if (button == null) { Output.WriteLine("no button " + typed); return; }
 		if (!Tappable(button)) { Output.WriteLine("refused: " + name + " is hidden or not interactable"); return; }
 		Invoke(button.onClick.Invoke);
 	}
