@@ -36,6 +36,13 @@ public class StartTests {
 			game.Restart();
 			game.Run("call LoginScreen.GoToLevelSelect", "wait 5");
 			Assert.Contains("screen LevelSelectScreen", game.Show());
+
+			// Opened again while its close still runs, a modal stays open and calls back.
+			game.Run("call LevelSelectScreen.OpenSettings", "wait 2", "call SettingsModal.CloseSelf");
+			bool opened = false;
+			UIManager.Instance.SettingsModal.Open(() => opened = true);
+			game.Run("wait 2");
+			Assert.True(opened && UIManager.Instance.SettingsModal.gameObject.activeSelf && UIManager.Instance.SettingsModal.HasFinishedOpening);
 		}
 	}
 

@@ -115,8 +115,8 @@ namespace MivoNor.UI {
 		}
 
 		/// <summary>
-		/// Open only starts the open animation when the object becomes active, so a screen that is
-		/// still closing is switched off first to open afresh. A close that began while the open
+		/// A screen that is still closing is switched off first to open afresh, so its close ends
+		/// without its callback or OnHide. A close that began while the open
 		/// animation ran leaves State at Open, but IsOpen is off then.
 		/// </summary>
 		static void Show(UIScreen screen) {

@@ -86,12 +86,13 @@ namespace MivoNor.UI {
 
 		/// <summary>
 		/// Moves this screen to the end of its siblings so it draws on top. The open animation
-		/// starts in OnEnable, so calling this on an already active screen only re-raises
-		/// OnShowing.
+		/// starts in OnEnable, or here on a screen still closing (already active, with IsOpen off),
+		/// so calling this on an open screen only re-raises OnShowing.
 		/// </summary>
 		public void Open(System.Action callback = null) {
 			this.openCallback = callback;
 			this.transform.SetAsLastSibling();
+			if(this.gameObject.activeInHierarchy && !_animator.GetBool(openParamId)) { StartCoroutine(CR_Open(callback)); }
 			this.gameObject.SetActive(true);
 			if(OnShowing != null) { OnShowing(); }
         }
@@ -144,10 +145,10 @@ namespace MivoNor.UI {
 					isClosing = _animator.GetCurrentAnimatorStateInfo(0).IsName(CLOSING_STATE_NAME);
 				}
 				// If IsOpen is set again during the close, the loop ends early and the object
-				// stays active. The callback and OnHide still fire.
+				// stays active, opening. The callback and OnHide still fire.
 				wantsToClose = !_animator.GetBool(openParamId);
 			}
-			state = AnimState.Closed;
+			if(wantsToClose) { state = AnimState.Closed; }
 
 			if(callback != null) { callback(); }
             if (OnHide != null) OnHide();
