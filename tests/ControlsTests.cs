@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using MivoNor.Localization;
+using MivoNor.UI.Utils;
 using UnityEngine;
 using Xunit;
 
@@ -80,6 +81,15 @@ public sealed class ControlsTests : IDisposable {
 			"CanvasGroupFader: FadeOut done: alpha 0, interactable False, OnFadeOut 1, OnFadeIn 0",
 			"CanvasGroupFader: FadeIn halfway: alpha 0.5, interactable True, OnFadeOut 1, OnFadeIn 0",
 			"CanvasGroupFader: FadeIn done: alpha 1, interactable True, OnFadeOut 1, OnFadeIn 1"), shown.ToString());
+
+		// Switched off halfway, a fade ends at its target and tells its end.
+		CanvasGroupFader fader = UnityEngine.Object.FindObjectOfType<CanvasGroupFader>();
+		int fadedOut = 0;
+		fader.OnFadeOut += () => fadedOut++;
+		fader.FadeOut();
+		Engine.RunSeconds(fader.fadeDuration / 2);
+		fader.gameObject.SetActive(false);
+		Assert.Equal((0f, 1), (fader.GetComponent<CanvasGroup>().alpha, fadedOut));
 	}
 
 	[Fact]

@@ -30,6 +30,18 @@ namespace MivoNor.UI.Utils {
         }
 
         protected void OnDisable() {
+            // The disable stops a running fade, so it ends here at its target, with its event.
+            if (isFading) {
+                isFading = false;
+                var fadingOut = canvasGroup.alpha > lastTargetAlpha;
+                canvasGroup.alpha = lastTargetAlpha;
+                if (fadingOut) {
+                    if (OnFadeOut != null) { OnFadeOut(); }
+                }
+                else {
+                    if (OnFadeIn != null) { OnFadeIn(); }
+                }
+            }
             FadeTo(lastTargetAlpha, 0);
         }
 
@@ -62,6 +74,7 @@ namespace MivoNor.UI.Utils {
             // A new target stops the running fade. The next fade starts from the current alpha.
             if (isFading) {
                 StopAllCoroutines();
+                isFading = false;
             }
 
             if (duration != 0) {
