@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using MivoNor.Localization;
 using MivoNor.UI.Utils;
 using UnityEngine;
@@ -72,6 +73,12 @@ public sealed class ControlsTests : IDisposable {
 			"PanelFlow: GoToPanel(Panel3): index 2, shown Panel3 (alpha 1), OnPanelChanged 4",
 			"PanelFlow: GoBackToPanel(Panel1): index 0, shown Panel1 (alpha 1), OnPanelChanged 5",
 			"PanelFlow: GoToPreviousPanel with no history: index 0, shown Panel1 (alpha 1), OnPanelChanged 5"), shown.ToString());
+
+		// Opened at its second panel, it shows that one alone.
+		PanelFlow flow = new GameObject("PanelFlow").AddComponent<PanelFlow>();
+		flow.openAtStart = flow.transform.Find("Panel2").GetComponent<CanvasGroup>();
+		Engine.Step();
+		Assert.Equal(new[] { "Panel2" }, flow.GetComponentsInChildren<CanvasGroup>().Select(p => p.name));
 	}
 
 	[Fact]

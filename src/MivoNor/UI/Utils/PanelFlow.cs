@@ -38,9 +38,8 @@ namespace MivoNor.UI.Utils {
 
         protected virtual void Start() {
             if (openAtStart != null) {
-                // Starts at 1, so panels[0] keeps its scene state while the others are hidden
-                // before openAtStart is shown.
-                for (int i = 1; i < panels.Length; ++i) {
+                // Every panel is hidden before openAtStart is shown.
+                for (int i = 0; i < panels.Length; ++i) {
                     panels[i].gameObject.SetActive(false);
                 }
                 GoToPanel(openAtStart);
