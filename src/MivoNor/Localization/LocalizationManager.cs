@@ -48,8 +48,8 @@ namespace MivoNor.Localization
         }
 
         /// <summary>
-        /// A new CultureInfo is built on every call. en and fr map to region cultures; other
-        /// languages pass the enum name as the culture name.
+        /// A new CultureInfo is built on every call. en, fr and jp map to region cultures (jp is no
+        /// culture name); other languages pass the enum name as the culture name.
         /// </summary>
         public CultureInfo CurrentCulture
         {
@@ -61,6 +61,8 @@ namespace MivoNor.Localization
                         return new CultureInfo("en-AU");
                     case Language.fr:
                         return new CultureInfo("fr-FR");
+                    case Language.jp:
+                        return new CultureInfo("ja-JP");
                     default:
                         return new CultureInfo(currentLanguage.ToString());
                 }
