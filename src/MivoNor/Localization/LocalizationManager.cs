@@ -195,7 +195,9 @@ namespace MivoNor.Localization
 
         public static string MultiArrayToCsvString(string [,] inArray)
         {
-            // Cells are joined with commas and rows with newlines, with no trailing newline.
+            // Cells are joined with commas and rows with newlines, with no trailing newline. A cell is
+            // written as CsvStringToMultiArray reads it: a newline as \n, and a cell holding a comma or
+            // a quote in quotes, its quotes doubled.
             string output = string.Empty;
             int width = inArray.GetLength(0);
             int height = inArray.GetLength(1);
@@ -204,7 +206,9 @@ namespace MivoNor.Localization
             {
                 for (int iCol = 0; iCol < height; ++iCol)
                 {
-                    output += inArray[iRow, iCol];
+                    var cell = (inArray[iRow, iCol] ?? string.Empty).Replace("\n", "\\n");
+                    if (cell.IndexOfAny(new[] { COL_SEPARATOR, '"' }) >= 0) { cell = "\"" + cell.Replace("\"", "\"\"") + "\""; }
+                    output += cell;
                     if (iCol == height - 1) 
                     {
                         if(iRow == width - 1)

@@ -124,6 +124,7 @@ namespace MivoNor.UI.Utils {
 		public void SetValue(int toValue) {
 			CurrentNumber = Wrap(toValue);
 			text = CurrentNumber.ToString ("D2");
+			Validate ();
 		}
 	}
 }
