@@ -217,8 +217,8 @@ public class GridManager : MonoSingleton<GridManager>
                 if (tile.Column == col)
                     shuffledCol.Add(tile);
 
-                // fire tile explode on shuffle
-                if (tile.SpecialEffect != null && tile.SpecialEffect.Type == TileType.Fire)
+                // fire tile explode on shuffle, once: on the first column's pass
+                if (col == 0 && tile.SpecialEffect != null && tile.SpecialEffect.Type == TileType.Fire)
                 {
                     tile.SpecialEffect.Apply();
                 }
@@ -286,8 +286,8 @@ public class GridManager : MonoSingleton<GridManager>
                 if (tile.Column == col)
                     shuffledCol.Add(tile);
 
-                // fire tile explode on shuffle
-                if (tile.SpecialEffect != null && tile.SpecialEffect.Type == TileType.Fire)
+                // fire tile explode on shuffle, once: on the first column's pass
+                if (col == 0 && tile.SpecialEffect != null && tile.SpecialEffect.Type == TileType.Fire)
                 {
                     tile.SpecialEffect.Apply();
                 }
