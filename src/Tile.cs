@@ -297,7 +297,7 @@ public class Tile : MonoBehaviour
         if (this.row == -1 && settlePath.Count == 0)
         {
             int newRow = -1;
-            while (GridManager.Instance.GetTiles(this.column, newRow).Count > 1)
+            while (GridManager.Instance.GetTiles(this.column, newRow).Any(t => t != this))
             {
                 newRow--;
             }
@@ -334,15 +334,14 @@ public class Tile : MonoBehaviour
                 settlePath.Add(new Vector2(this.column, row));
             }
 
-            // Tries to slide diagonally right, then left. The left check uses > 0, so column 0 is
-            // never a target.
+            // Tries to slide diagonally right, then left.
             if (column + 1 < GridManager.Instance.GridTileCount && row + 1 < GridManager.Instance.GridTileCount && GridManager.Instance.IsSlotFree(column + 1, row + 1))
             {
                 column++;
                 row++;
                 didSettle = true;
             }
-            else if (column - 1 > 0 && row + 1 < GridManager.Instance.GridTileCount && GridManager.Instance.IsSlotFree(column - 1, row + 1))
+            else if (column - 1 >= 0 && row + 1 < GridManager.Instance.GridTileCount && GridManager.Instance.IsSlotFree(column - 1, row + 1))
             {
                 column--;
                 row++;
@@ -360,7 +359,7 @@ public class Tile : MonoBehaviour
                     column++;
                     didSettle = true;
                 }
-                else if (column - 1 > 0 && GridManager.Instance.IsSlotFree(column - 1, this.row) && !settlePath.Contains(new Vector2(column - 1, row)))
+                else if (column - 1 >= 0 && GridManager.Instance.IsSlotFree(column - 1, this.row) && !settlePath.Contains(new Vector2(column - 1, row)))
                 {
                     column--;
                     didSettle = true;
