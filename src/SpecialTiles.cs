@@ -66,14 +66,14 @@ public class ScoreBonusTile : SpecialTile {
     tileScoreMultiplier = 2;
   }
   /// <summary>
-  /// Apply always sets the animator multiplier to 2, whatever value is passed here.
+  /// Apply shows the passed multiplier on the animator, the value the tile scores with.
   /// </summary>
   public ScoreBonusTile(Tile _tile, Animator _tileAnimator, int _tileScoreMultiplier) : base(_tile, _tileAnimator) {
     tileScoreMultiplier = _tileScoreMultiplier;
   }
 
   public override void Apply() {
-    tileAnimator.SetInteger(INT_MULTIPLIER_HASH, 2);
+    tileAnimator.SetInteger(INT_MULTIPLIER_HASH, tileScoreMultiplier);
     base.Apply();
   }
 
