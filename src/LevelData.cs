@@ -164,7 +164,7 @@ public class LevelData : ScriptableObject
 				{
 					// Blank lines, including a trailing newline, are skipped so they do not become
 					// empty rows.
-					if ( string.IsNullOrEmpty(line) )	continue;
+					if ( string.IsNullOrEmpty(line.TrimEnd('\r')) )	continue;
 
 					string cleanLine = line.ToUpper();
 					cleanLine  = cleanLine.Replace("\r", string.Empty).Replace("\n", string.Empty);
