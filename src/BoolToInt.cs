@@ -10,6 +10,12 @@ public class BoolToInt : JsonConverter
 
     public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
     {
+        // A true/false literal is read as it is; a null keeps the field's value.
+        if (reader.TokenType == JsonToken.Boolean || reader.TokenType == JsonToken.Null)
+        {
+            return reader.Value ?? existingValue;
+        }
+
         while (reader.TokenType != JsonToken.Integer)
         {
             reader.Read();

@@ -188,10 +188,15 @@ public class LevelEndTests {
 			Assert.Contains("screen LevelSelectScreen", map);
 			Assert.Contains("topic Animals: 1 2 3-locked", map);
 			game.AwaitWordCounts();
+			// A save holding a flag as a true/false literal keeps the fields after it.
+			Engine.Quit(); Engine.Reset();
+			string save = System.IO.Path.Combine(game.DataDir, "save.json");
+			System.IO.File.WriteAllText(save, System.IO.File.ReadAllText(save).Replace("\\\"IC\\\":1", "\\\"IC\\\":true"));
 			game.Restart();
 			ToMap(game);
 			Assert.Contains("topic Animals: 1 2 3-locked", game.Show());
 			Assert.Equal(3, LevelManager.Instance.Levels[0].StarsAchieved);
+			Assert.Equal(score + bonus, LevelManager.Instance.Levels[0].HighScore);
 		}
 	}
 
