@@ -179,8 +179,9 @@ public class CharacterManager : SaveableSingleton<CharacterManager>
     /// <param name="characterIndex">The index of the character you want to find</param>
     public GameObject FindSpecificCharacterGO(int characterIndex)
     {
-        // Only the upper bound is checked, so a negative index will throw.
-        return characterIndex < characters.Count ? characters[characterIndex].gameObject : null;
+        // A negative index, the -1 saved for a default character outside the list, gives the
+        // default character; an index past the end gives null.
+        return characterIndex < 0 ? defaultCharacter : characterIndex < characters.Count ? characters[characterIndex].gameObject : null;
     }
     
     public GameObject FindSpecificCharacterGO(Character character)
@@ -369,9 +370,9 @@ public class CharacterManager : SaveableSingleton<CharacterManager>
             {
                 int savedCharIndex = Convert.ToInt32(data["SCh"]);
 
-                // Indexes past the end fall back to the default character. Negative indexes are
-                // not caught.
-                savedCharacterGO = savedCharIndex < characterPrefabs.Count ? characterPrefabs[savedCharIndex] : defaultCharacter;
+                // Indexes past the end, and the -1 saved for a default character outside the list,
+                // fall back to the default character.
+                savedCharacterGO = savedCharIndex >= 0 && savedCharIndex < characterPrefabs.Count ? characterPrefabs[savedCharIndex] : defaultCharacter;
             }
             else
             {
@@ -386,9 +387,9 @@ public class CharacterManager : SaveableSingleton<CharacterManager>
         {
             int savedCostumeIndex = Convert.ToInt32(data["CCo"]);
 
-            // Indexes past the end fall back to the first costume. CR_CheckUnlockedCostumes later
-            // replaces any costume that is not unlocked.
-            currentCostume = savedCostumeIndex < costumes.Count ? costumes[savedCostumeIndex] : costumes[0];
+            // Indexes past the end, and the -1 saved for a costume outside the list, fall back to the
+            // first costume. CR_CheckUnlockedCostumes later replaces any costume that is not unlocked.
+            currentCostume = savedCostumeIndex >= 0 && savedCostumeIndex < costumes.Count ? costumes[savedCostumeIndex] : costumes[0];
         }
         else
         {

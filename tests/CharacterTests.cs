@@ -215,13 +215,17 @@ public class CharacterTests {
 	public void ASavedCostumeThatIsNotUnlockedFallsBackToAnUnlockedOne() {
 		using (var game = AtMap()) {
 			PassLevel2(game);
+			// Quitting saves: the save is changed once the game is gone. The -1 saved for a default owl outside the list loads it.
+			Engine.Quit(); Engine.Reset();
 			string path = System.IO.Path.Combine(game.DataDir, "save.json");
 			var save = Newtonsoft.Json.Linq.JObject.Parse(System.IO.File.ReadAllText(path));
 			var character = save.Properties().Select(p => p.Value).OfType<Newtonsoft.Json.Linq.JObject>().First(o => o["CCo"] != null);
 			character["CCo"] = "4";
+			character["SCh"] = "-1";
 			System.IO.File.WriteAllText(path, save.ToString());
 			Restart(game);
 			Assert.Equal("Classic", CharacterManager.Instance.CurrentCostume.CostumeName);
+			Assert.Equal("Owlbert", CharacterManager.Instance.SavedCharacter.CharacterName);
 		}
 	}
 }

@@ -69,6 +69,10 @@ public class OnlineTests {
 			PassLevel1(game);
 			LogoutInSettings(game);
 			game.Run("call SettingsModal.CloseSelf", "wait 1");
+			// Ann's owl is stored as -1, as for a default owl outside the character list: her rows show the default owl.
+			var store = JObject.Parse(File.ReadAllText(Path.Combine(game.DataDir, "playfab.json")));
+			store["Players"][0]["Data"]["character"]["Value"] = "-1";
+			File.WriteAllText(Path.Combine(game.DataDir, "playfab.json"), store.ToString());
 
 			game.Restart();
 			GameRun.DisableTutorials();
