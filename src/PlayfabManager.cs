@@ -230,7 +230,13 @@ public class PlayfabManager : MonoSingleton<PlayfabManager>
                     onComplete(leaderboard);
                 }));
             },
-            GetLeaderboardError,
+            (error) =>
+            {
+                GetLeaderboardError(error);
+
+                // An empty board ends the caller's wait for scores.
+                onComplete(new Leaderboard(leaderboardID));
+            },
             onComplete);
     }
 
@@ -778,7 +784,7 @@ public class PlayfabManager : MonoSingleton<PlayfabManager>
         overwrite = true;
 
         // Check if server progress is further than local, prompt to overwrite
-        DateTime localDataTimestamp = SaveManager.Instance.MetaData.SaveTime;
+        DateTime localDataTimestamp = SaveManager.Instance.MetaData != null ? SaveManager.Instance.MetaData.SaveTime : DateTime.MinValue;
 
         // Without a cloud save the local data stays and login completes with no prompt.
         if (result.Data.ContainsKey("SaveData"))
