@@ -136,7 +136,9 @@ public class PlayfabManager : MonoSingleton<PlayfabManager>
         }
 
         // Subscribed only after login succeeds so saves are not pushed without a PlayFab session.
-        // Logout removes it again, so a login holds one subscription.
+        // Logout removes it again; removing it first drops one left by a login whose data fetch
+        // failed, so a login holds one subscription.
+        SaveManager.OnSave -= SaveUserData;
         SaveManager.OnSave += SaveUserData;
 
         // The login callback is not raised here; CR_LoadUserData finishes the login by calling
@@ -222,7 +224,7 @@ public class PlayfabManager : MonoSingleton<PlayfabManager>
             request,
             (successResult) =>
             {
-                Leaderboard leaderboard = GetLeaderboard(successResult.Leaderboard);
+                Leaderboard leaderboard = GetLeaderboard(successResult.Leaderboard, leaderboardID);
 
                 // Wait for ID to load
                 StartCoroutine(CR_WaitForLoad(() => leaderboard.entries.All(e => e.user.HasLoaded), () =>
@@ -260,7 +262,7 @@ public class PlayfabManager : MonoSingleton<PlayfabManager>
 
         PlayFabClientAPI.GetLeaderboard(request, (successResult) =>
         {
-            Leaderboard combinedLeaderboard = GetLeaderboard(successResult.Leaderboard);
+            Leaderboard combinedLeaderboard = GetLeaderboard(successResult.Leaderboard, leaderboardID);
 
             // Get leaderboard around player
             GetLeaderboardAroundPlayerRequest localRequest = new GetLeaderboardAroundPlayerRequest()
@@ -274,7 +276,7 @@ public class PlayfabManager : MonoSingleton<PlayfabManager>
                 localRequest,
                 (localSuccessResult) =>
                 {
-                    Leaderboard leaderboard = GetLeaderboard(localSuccessResult.Leaderboard);
+                    Leaderboard leaderboard = GetLeaderboard(localSuccessResult.Leaderboard, leaderboardID);
 
                     // Primary leaderboard already loaded data for entries
                     combinedLeaderboard.entries.AddRange(leaderboard.entries);
@@ -288,12 +290,11 @@ public class PlayfabManager : MonoSingleton<PlayfabManager>
     /// Get manager leaderboard from a playfab leaderboard
     /// </summary>
     /// <param name="playfabLeaderboard"></param>
+    /// <param name="leaderboardID">The statistic the leaderboard came from</param>
     /// <returns></returns>
-    private Leaderboard GetLeaderboard(List<PlayerLeaderboardEntry> playfabLeaderboard)
+    private Leaderboard GetLeaderboard(List<PlayerLeaderboardEntry> playfabLeaderboard, string leaderboardID)
     {
-        // Every converted leaderboard carries the level progress name, whichever statistic it came
-        // from.
-        Leaderboard result = new Leaderboard(LEVEL_PROGRESS_STAT_NAME);
+        Leaderboard result = new Leaderboard(leaderboardID);
 
         for (int i = 0; i < playfabLeaderboard.Count; i++)
         {
@@ -549,6 +550,12 @@ public class PlayfabManager : MonoSingleton<PlayfabManager>
             request,
             (successCallback) =>
             {
+                // With no statistics there is nothing to reset.
+                if (successCallback.Statistics.Count == 0)
+                {
+                    onComplete(true, "Leaderboards Reset");
+                }
+
                 for (int i = 0; i < successCallback.Statistics.Count; i++)
                 {
                     // Leaderboards must be greater than 0, level progress must be at least 1
@@ -568,7 +575,6 @@ public class PlayfabManager : MonoSingleton<PlayfabManager>
                         }
 
                         // onComplete fires only once every per-statistic call has reported back.
-                        // With no statistics the loop never runs, so onComplete is never called.
                         if (callsReturned == successCallback.Statistics.Count)
                         {
                             if (totalSuccess)
