@@ -666,16 +666,6 @@ public class PowerUpManager : SaveableBehaviour
         
         if (!isShowingHint)
         {
-            if (string.IsNullOrEmpty(targetWord) && !isPower)
-            {
-                // Update local hintCount
-                hintCount--;
-                hintButton.UpdateCount(hintCount);
-                hintsUsed++;
-
-                SaveableSingleton<AchievementManager>.Instance.UpdateAchievementProgressByID("UH", hintsUsed);
-            }
-
             int wordScore = 0;
             string wordKey = string.Empty;
 
@@ -697,6 +687,20 @@ public class PowerUpManager : SaveableBehaviour
             }
             else
                 wordKey = targetWord.ToUpper();
+
+            // No word on the board scores above zero: nothing is shown and no hint is spent.
+            if (!allWords.ContainsKey(wordKey))
+                return;
+
+            if (string.IsNullOrEmpty(targetWord) && !isPower)
+            {
+                // Update local hintCount
+                hintCount--;
+                hintButton.UpdateCount(hintCount);
+                hintsUsed++;
+
+                SaveableSingleton<AchievementManager>.Instance.UpdateAchievementProgressByID("UH", hintsUsed);
+            }
 
             // currentHint holds the same list object that is stored in allWords. StopHint clears
             // that list in place.

@@ -53,6 +53,12 @@ public class StoreTests {
 			GameManager.Instance.PowerUpManager.StopHint(); game.Run("call PowerUpHelper.Hint");
 			Assert.Contains("modal StoreModal", game.Show());
 		}
+		// A grid without words shows no hint and spends none.
+		using (var game = StartLevel(2)) {
+			Letters("", 'Q');
+			GameManager.Instance.PowerUpManager.BuyPowerUp(PowerUpType.Hint, 1); game.Run("call PowerUpHelper.Hint");
+			Assert.Equal(1, PowerUps.HintCount);
+		}
 	}
 
 	[Fact]
