@@ -160,8 +160,9 @@ public class WordManager : SaveableSingleton<WordManager> {
                 chanceOfSeedChar = .65f;
             } else {
                 List<string> availableWords = new List<string>(SaveableSingleton<GameManager>.Instance.CurrentLevel.Topic.AllTopicWords);
-                if (availableWords.Count != 0) {
-                    // The word of the day joins the pool only when the topic has words.
+                if (availableWords.Count != 0 && wordOfTheDay != NoWordOfTheDay) {
+                    // The word of the day joins the pool only when the topic has words and the
+                    // month's list gave a word for today.
                     availableWords.Add(wordOfTheDay);
                 }
 

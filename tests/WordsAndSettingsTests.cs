@@ -126,6 +126,13 @@ public class WordsAndSettingsTests {
 			Assert.Equal(coins + 10, GameManager.Instance.Coins);
 			Assert.Contains("targetWord: " + word.ToUpper(), game.Show());
 		}
+		// A month's list shorter than today leaves no word of the day: its placeholder is never laid on the grid.
+		using (var game = new GameRun()) {
+			Set(WordManager.Instance, "wordOfTheDay", WordManager.NoWordOfTheDay);
+			UnityEngine.Random.InitState(13);
+			LevelManager.Instance.StartLevel(2); game.Run("wait 8");
+			Assert.DoesNotContain(GridManager.Instance.AllTiles, t => t.LetterChar == '-');
+		}
 	}
 
 	[Fact]
