@@ -26,6 +26,7 @@ public class DictionaryManager : MonoSingleton<DictionaryManager>
     #pragma warning restore 0414, 0649
 
     private SqliteConnection            connection;                     // Connection to database
+    private readonly object             connectionLock = new object();  // Held by each use of the connection, which the word-count thread shares
     private Pluralizer                  pluralizer;                     // Used for finding stems and base forms of words
     private EnglishPorter2Stemmer       stemmer;                        // Used for finding stems and base forms of words
     private long                        totalWords;                     // Size of the dictionary
@@ -143,6 +144,7 @@ public class DictionaryManager : MonoSingleton<DictionaryManager>
         string whereClause = "where id IN (" + string.Join(",", ids.Select(id => id.ToString()).ToArray()) + ");";
         string selectCommand = "SELECT id, word FROM words " + whereClause;
 
+        lock (this.connectionLock)
         using (var command = new SqliteCommand(selectCommand, this.connection))
         {
             using (var reader = command.ExecuteReader())
@@ -170,6 +172,7 @@ public class DictionaryManager : MonoSingleton<DictionaryManager>
 
 		string selectCommand = "SELECT id FROM words where word = @word;";
 
+		lock (this.connectionLock)
 		using (var command = new SqliteCommand(selectCommand, this.connection))
         {
             // Lower-cased here for an exact match, while GetDefinition matches with COLLATE NOCASE
@@ -201,6 +204,7 @@ public class DictionaryManager : MonoSingleton<DictionaryManager>
 
 		string selectCommand = "SELECT w.word, d.type, d.definition FROM words w JOIN definitions d ON d.wordid = w.id WHERE word = @word COLLATE NOCASE;";
         
+        lock (this.connectionLock)
         using (var command = new SqliteCommand(selectCommand, this.connection))
         {
             command.Parameters.AddWithValue("@word", word);
@@ -294,7 +298,8 @@ public class DictionaryManager : MonoSingleton<DictionaryManager>
     /// <summary>
     /// Add word counts to the database, updating the counter and storing used words.
     /// Note that the way the database is set up, it does not support concurrent
-    /// connections. This is why the system uses a single shared SqliteConnection.
+    /// connections. This is why the system uses a single shared SqliteConnection,
+    /// which each query and the worker's transaction hold connectionLock to use.
     /// This operation is done in a different thread to prevent freezing on the UI.
     /// However, opening its own connection to the database would fail, due to the 
     /// issue with concurrent connections.
@@ -334,6 +339,7 @@ public class DictionaryManager : MonoSingleton<DictionaryManager>
         // One transaction for the whole batch means a single commit instead of one per word. If
         // any update throws, Commit is skipped and disposing the transaction rolls back every
         // count in the batch.
+        lock (this.connectionLock)
         using (var trans = this.connection.BeginTransaction())
         {
             using (var cmd = this.connection.CreateCommand())
@@ -364,6 +370,7 @@ public class DictionaryManager : MonoSingleton<DictionaryManager>
         long total = 0; 
 
         string countCommand = "SELECT sum(count) from words;";
+        lock (this.connectionLock)
         using (var command = new SqliteCommand(countCommand, this.connection))
         {
             using (var reader = command.ExecuteReader())
@@ -389,6 +396,7 @@ public class DictionaryManager : MonoSingleton<DictionaryManager>
         long total = 0; 
 
         string countCommand = "SELECT count(*) from words where count != 0;";
+        lock (this.connectionLock)
         using (var command = new SqliteCommand(countCommand, this.connection))
         {
             using (var reader = command.ExecuteReader())
@@ -411,6 +419,7 @@ public class DictionaryManager : MonoSingleton<DictionaryManager>
         string updateStatement = "UPDATE words SET count = 0;";
         // Unlike the other queries, this has no null-connection guard; the caller must wait until
         // IsReady is true, as CR_FirstLoad does.
+        lock (this.connectionLock)
         using (var cmd = new SqliteCommand(updateStatement, this.connection))
         {
             cmd.ExecuteNonQuery();
@@ -427,6 +436,7 @@ public class DictionaryManager : MonoSingleton<DictionaryManager>
         if (this.connection == null) return 0;
 
         string countCommand = "SELECT count(*) from words;";
+        lock (this.connectionLock)
         using (var command = new SqliteCommand(countCommand, this.connection))
         {
             using (var reader = command.ExecuteReader())
