@@ -461,7 +461,7 @@ public class DictionaryManager : MonoSingleton<DictionaryManager>
 
         string dbPath = string.Empty;
 
-        if (Application.platform == RuntimePlatform.WindowsEditor)
+        if (Application.platform == RuntimePlatform.WindowsEditor || Application.platform == RuntimePlatform.OSXEditor || Application.platform == RuntimePlatform.LinuxEditor)
         {
             // The editor reads the bundled file in place, so count updates there go to the project
             // asset itself.
@@ -496,10 +496,16 @@ public class DictionaryManager : MonoSingleton<DictionaryManager>
 
                     System.IO.File.Copy(loadDb, filepath);
                 }
-                else if (Application.platform == RuntimePlatform.WindowsPlayer)
+                else if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.LinuxPlayer)
                 {
                     string loadDb = Application.dataPath + "/StreamingAssets/" + this.dictionaryFileName; 
                     
+                    System.IO.File.Copy(loadDb, filepath);
+                }
+                else if (Application.platform == RuntimePlatform.OSXPlayer)
+                {
+                    string loadDb = Application.dataPath + "/Resources/Data/StreamingAssets/" + this.dictionaryFileName;
+
                     System.IO.File.Copy(loadDb, filepath);
                 }
 
