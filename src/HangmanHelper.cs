@@ -21,7 +21,7 @@ public class HangmanHelper : MonoBehaviour {
 
     private List<TopicWordLetter> allLetters;
     private string targetWord;
-    private string previousWord;
+    private string previousWord = string.Empty;
 
     public string CurrentWord {
         get { return targetWord; }
