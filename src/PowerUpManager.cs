@@ -159,6 +159,11 @@ public class PowerUpManager : SaveableBehaviour
             Debug.Log(idleHintActivateTime - currentIdleTimer);
         }
     }
+
+    protected void OnDestroy()
+    {
+        RemoteSettings.Updated -= RemoteSettings_Updated;
+    }
     #endregion
 
     private void RemoteSettings_Updated()

@@ -66,6 +66,10 @@ public class WordManager : SaveableSingleton<WordManager> {
         SetWordOfTheDay();
     }
 
+    protected void OnDestroy() {
+        UnityEngine.RemoteSettings.Updated -= RemoteSettings_Updated;
+    }
+
     /// <summary>
     /// A remote "dailyWords_MM" comma list overrides the bundled line for that month. Entry day-1
     /// is used; if the list is shorter, the previous word stays.
@@ -200,10 +204,11 @@ public class WordManager : SaveableSingleton<WordManager> {
             seedWordLetters.RemoveAt(0);
             currentSeedTrail.Add(tile);
             return targetChar;
-        } else if (currentLetterCount >= modalLetterCount * 2) {
-            // Removes the first matching letter, not necessarily the head, so the remaining seed
-            // sequence can shift.
+        } else if (seedWordLetters.Count > 0 && currentLetterCount >= modalLetterCount * 2) {
+            // The capped head letter is skipped, in seedWord too, so that seedWord[i] stays the
+            // letter of the trail's tile i for IsTrailConnected.
             seedWordLetters.Remove(targetChar);
+            seedWord = seedWord.Remove(currentSeedTrail.Count, 1);
         }
 
         failCount++;
@@ -373,7 +378,8 @@ public class WordManager : SaveableSingleton<WordManager> {
     /// </summary>
     public static void ShuffleList<T>(List<T> array) {
         for (int i = array.Count, j = 0; j < i; j++) {
-            int k = j + (int)(UnityEngine.Random.value * (i - j));
+            // Random.value can return 1.0 exactly, which would give k = Count.
+            int k = Mathf.Min(j + (int)(UnityEngine.Random.value * (i - j)), i - 1);
             T temp = array[k];
             array[k] = array[j];
             array[j] = temp;
