@@ -263,6 +263,7 @@ public class LevelSelectScreen : MivoNor.UI.UIScreen {
 					CharacterManager.Instance.UnlockCostume(newUnlockedCostume, false);
 					UIManager.Instance.CostumeUnlockedModal.Load(newUnlockedCostume, delegate {
 						UIManager.Instance.GameCompleteModal.OpenSelf(true);
+						hasUnlockedNewCostume = false;
 						shouldShowGameCompleteModal = false;
 						forceGameComplete = false;
 					});

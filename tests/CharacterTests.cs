@@ -192,6 +192,9 @@ public class CharacterTests {
 			Skip(game, 1);
 			Assert.Contains("costumeNameLabel: Crown", game.Show());
 			Assert.Contains("Crown", Unlocked());
+			// Closed, the Crown's notice no longer holds back the collect-achievements prompt.
+			game.Run("call CostumeUnlockedModal.CloseSelf", "wait 2");
+			Assert.False(Field<bool>(UIManager.Instance.LevelSelectScreen, "hasUnlockedNewCostume"));
 		}
 	}
 
