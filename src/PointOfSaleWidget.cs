@@ -32,7 +32,8 @@ public class PointOfSaleWidget : MonoBehaviour
 
     protected void Start()
     {
-        // The total must be built before Load runs, since Load rolls against it.
+        // The total must be built before Load rolls against it; Load builds it itself when Start
+        // has not run yet.
         totalWeighting = chanceNotShown;
         for (int i = 0; i < posItems.Count; i++)
         {
@@ -48,6 +49,12 @@ public class PointOfSaleWidget : MonoBehaviour
         foreach (Transform t in storeItemContainer)
         {
             Destroy(t.gameObject);
+        }
+
+        // Start has not run yet when Load comes first on a widget that was never active.
+        if (totalWeighting == 0)
+        {
+            Start();
         }
 
         float rand = UnityEngine.Random.Range(0f, totalWeighting);

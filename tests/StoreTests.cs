@@ -337,12 +337,15 @@ public class StoreTests {
 	public void AFailedLevelMayOfferABundleThatOnlyAPaidPurchaseGives() {
 		using (var game = StartLevel(2)) {
 			RunOutOfMoves(game);
+			// This seed's first draw falls in the share where no offer shows, from the first failure on.
+			UnityEngine.Random.InitState(2);
 			game.Run("call OutOfMovesModal.ExitGame", "wait 5");
 			game.AwaitWordCounts();
 			Assert.Contains("levelStatusText: FAILED", game.Show());
 			// The offer shows on half of the failures.
 			// Drawn again until an offer has been shown twice: the replaced one no longer hears the store.
 			var offer = Object.FindObjectOfType<PointOfSaleWidget>(true);
+			Assert.False(offer.gameObject.activeInHierarchy);
 			for (int i = 0, shown = 0; i < 60 && shown < 2; i++) {
 				offer.Load();
 				game.Run("wait 0.1");
