@@ -151,6 +151,9 @@ public class PurchaseSuccessModal : UIModal
     /// </summary>
     public void InitFreeRemoveAdsSuccess(int amount, string title, GameObject icon)
     {
+        reloadLevelSelectScreen = false;
+        isDailyReward = false;
+
         // Remove old icon
         foreach (Transform child in purchaseIconContainer)
             Destroy(child.gameObject);

@@ -264,6 +264,11 @@ public class StoreTests {
 			FakeStore.CompleteNextPurchase("SkipLevel");
 			game.Run("call SkipLevel.InitiatePurchase", "wait 1", "call PurchaseSuccessModal.Hide", "wait 3");
 			Assert.Contains("topic Animals: 1 2 3-locked", game.Show());
+			// In a level, a bundle bought with ads already removed closes its notice and the level goes on.
+			LevelManager.Instance.StartLevel(2); game.Run("wait 3", "call PowerUpHelper.Hint", "wait 1", "call StoreModal.OpenCoins", "wait 1");
+			FakeStore.CompleteNextPurchase("StarterBundle");
+			game.Run("call StarterBundle.InitiatePurchase", "wait 1", "call PurchaseSuccessModal.Hide", "wait 3");
+			Assert.Contains("screen InGameScreen", game.Show());
 			game.Restart();
 			Assert.True(AdsRemoved);
 			Assert.Equal(2, LevelManager.Instance.HighestUnlockedLevel.LevelNumber);
