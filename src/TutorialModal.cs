@@ -27,6 +27,7 @@ public class TutorialModal : MonoBehaviour
     [SerializeField] private List<GameObject> pages;
 
     int index;
+    private Coroutine restartTalkingRoutine;
     /// <summary>
     /// Shows only the first page, then starts the opening animation.
     /// </summary>
@@ -71,12 +72,16 @@ public class TutorialModal : MonoBehaviour
 
     private IEnumerator CR_RestartTalking()
     {
+        // Without an animator or a character, the page turns with no talking, as CR_Init opens it.
+        if (modalAnimator != null && characterOccurance != null)
+        {
             characterOccurance.CurrentCharacter.Animator.SetBool("BoolIsTalking", true);
             characterOccurance.CurrentCharacter.Animator.SetBool("BoolIsLecturing", shouldLecture);
             yield return new WaitForSeconds(owlbertTalkingTime);
 
             characterOccurance.CurrentCharacter.Animator.SetBool("BoolIsTalking", false);
             characterOccurance.CurrentCharacter.Animator.SetBool("BoolIsLecturing", false);
+        }
     }
 
     /// <summary>
@@ -89,8 +94,10 @@ public class TutorialModal : MonoBehaviour
         {
             pages[index].SetActive(false);
             index++;
-            // The mascot talks again for each new page.
-            StartCoroutine(CR_RestartTalking());
+            // The mascot talks again for each new page; the previous page's talk is stopped so its
+            // timer does not end this one early.
+            if (restartTalkingRoutine != null) { StopCoroutine(restartTalkingRoutine); }
+            restartTalkingRoutine = StartCoroutine(CR_RestartTalking());
             pages[index].SetActive(true);
         }
         else

@@ -206,6 +206,12 @@ public class WordsAndSettingsTests {
 			Assert.Contains("tutorial TutorialModal", game.Show());
 			Assert.False(GameManager.Instance.IsInGame);
 			Assert.Equal(TutorialScoreAttack.Step1, TutorialManager.Instance.ScoreAttackStep);
+			// A box of two pages without a character, as Init and Close allow, turns its page, then closes.
+			var box = UnityEngine.Object.FindObjectOfType<TutorialModal>();
+			Set(box, "characterOccurance", null); Set(box, "hasMultiplePages", true); Set(box, "pages", new System.Collections.Generic.List<GameObject> { new GameObject("page1"), new GameObject("page2") });
+			box.Init(); game.Run("call TutorialModal.Close", "wait 2");
+			Assert.True(Get<System.Collections.Generic.List<GameObject>>(box, "pages")[1].activeSelf);
+			Assert.Empty(Engine.Exceptions);
 			game.Run("call TutorialModal.Close", "wait 2");
 			Assert.True(GameManager.Instance.IsInGame);
 			Assert.Equal(TutorialScoreAttack.Complete, TutorialManager.Instance.ScoreAttackStep);
