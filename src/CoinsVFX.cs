@@ -28,13 +28,13 @@ public class CoinsVFX : MonoBehaviour
 
     public void Activate(GameObject parent)
     {
-        // Passing false keeps local values, which are then reset to zero.
+        // Passing false keeps local values, which are then reset: no offset and no rotation.
         transform.SetParent(parent.transform, false);
         transform.localPosition = Vector3.zero;
-        transform.localRotation = default(Quaternion);
-        gameObject.layer = gameObject.layer;
+        transform.localRotation = Quaternion.identity;
+        gameObject.layer = parent.layer;
 
-        // The array includes this object and inactive children, so everything takes this object's
+        // The array includes this object and inactive children, so everything takes the parent's
         // layer.
         Transform[] trans = transform.GetComponentsInChildren<Transform>(true);
         for (int i = 0; i < trans.Length; i++)
@@ -70,7 +70,7 @@ public class CoinsVFX : MonoBehaviour
     {
         // A coroutine cannot start on an inactive object, so the object is released at once
         // instead.
-        if (gameObject.activeSelf)
+        if (gameObject.activeInHierarchy)
         {
             StartCoroutine(CR_Refresh());
         }

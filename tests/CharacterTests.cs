@@ -64,6 +64,11 @@ public class CharacterTests {
 			game.Run("wait 3");
 			Assert.Equal(coins + 10, GameManager.Instance.Coins);
 			Assert.Empty(Object.FindObjectsOfType<CoinsVFX>());
+			// An effect placed under another object takes that object's layer.
+			var vfx = Object.Instantiate(Field<GameObject>(fledgling, "collectCoinVFX")).GetComponent<CoinsVFX>();
+			vfx.Activate(new GameObject("effectParent") { layer = 5 });
+			Assert.Equal(5, vfx.gameObject.layer);
+			Object.Destroy(vfx.gameObject);
 			Assert.DoesNotContain("modal CollectAchievementsModal", game.Show());
 			Assert.Equal("Flyer", Ach("LP").Data.AchievementName);
 
