@@ -69,8 +69,11 @@ public class DailyRewardScreen : UIScreen
 
     private void OnDisable()
     {
-        // Removes the spawned mascot so the next open does not stack a second one; this expects a
-        // child to exist.
-        Destroy(characterOccurance.transform.GetChild(0).gameObject);
+        // Removes the spawned mascot, if one has appeared yet, so the next open does not stack a
+        // second one.
+        if (characterOccurance.transform.childCount > 0)
+        {
+            Destroy(characterOccurance.transform.GetChild(0).gameObject);
+        }
     }
 }

@@ -1254,7 +1254,7 @@ public class InGameScreen : UIScreen
 
         // Only timed referees are chunked, and only when the bonus is above 5. One firework then
         // carries up to 5 units. A bonus of 23 becomes value 4.6: four fireworks of 5 units, then
-        // a last one of (int)(5 * 0.6) = 3, for 23 in all.
+        // a last one of 5 * 0.6 rounded, 3, for 23 in all.
         if (value > 5 && shouldChunk)
         {
             value /= 5;
@@ -1279,16 +1279,15 @@ public class InGameScreen : UIScreen
 
             // Each unit adds GetBonusAmount at a running index i, so one firework's bonus is the
             // sum of the consecutive amounts it covers. With a fractional value the loop runs
-            // ceil(chunkModifier * value) times.
-            for (int j = 0; j < chunkModifier * Math.Min(value, 1); j++)
+            // chunkModifier * value times, rounded to the nearest whole unit against float error.
+            for (int j = 0; j < Mathf.RoundToInt(chunkModifier * Math.Min(value, 1)); j++)
             {
                 bonus += referee.GetBonusAmount(i);
                 i++;
             }
 
-            // The remaining counter is cut by the same number of units this firework took,
-            // truncated to int.
-            referee.ReduceRemainingUI((int)(chunkModifier * Math.Min(value, 1)));
+            // The remaining counter is cut by the same number of units this firework took.
+            referee.ReduceRemainingUI(Mathf.RoundToInt(chunkModifier * Math.Min(value, 1)));
 
             wordScore.Init(startPos, target, bonus,
                 bonusReturn =>
