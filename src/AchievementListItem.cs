@@ -230,6 +230,8 @@ public class AchievementListItem : MonoBehaviour
             collectSound.Play();
         }
         
+        // The event is given the tier collected here, not the next one LoadAchievement moves to.
+        Achievement collected = achievement;
         // State is updated immediately while the coin effect plays on, so the list redraws without
         // waiting for the animation.
         achievement.Collected = true;
@@ -243,7 +245,7 @@ public class AchievementListItem : MonoBehaviour
 
         if (OnAchievementCollected != null)
         {
-            OnAchievementCollected(achievement, this);
+            OnAchievementCollected(collected, this);
         }
     }
 
@@ -257,6 +259,8 @@ public class AchievementListItem : MonoBehaviour
             collectSound.Play();
         }
 
+        // The event is given the tier collected here, not the next one LoadAchievement moves to.
+        Achievement collected = achievement;
         achievement.Collected = true;
         if (!achievement.IsFinalTier)
         {
@@ -271,7 +275,7 @@ public class AchievementListItem : MonoBehaviour
 
         if (OnAchievementCollected != null)
         {
-            OnAchievementCollected(achievement, this);
+            OnAchievementCollected(collected, this);
         }
     }
     #endregion

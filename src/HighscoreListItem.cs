@@ -24,6 +24,8 @@ public class HighscoreListItem : MonoBehaviour
     #endregion
 
     #region Members
+    // Counts the Init calls, so a mascot reply for an earlier player can be told apart.
+    private int lastInit;
     #endregion
 
     #region Accessors
@@ -41,8 +43,13 @@ public class HighscoreListItem : MonoBehaviour
             Destroy(child.gameObject);
         }
         // The mascot arrives asynchronously. The first value returned is the character, the second
-        // the costume index.
+        // the costume index. A reply that comes after the row went to another player is dropped.
+        int init = ++lastInit;
         MonoSingleton<PlayfabManager>.Instance.GetUserCharacterData(playfabId, (List<int> returnData) => {
+            if (init != lastInit)
+            {
+                return;
+            }
             int characterID = returnData[0];
             int costumeID = returnData[1];
 

@@ -26,6 +26,8 @@ public class LevelLeaderboardsWidget : MonoBehaviour
     #endregion
 
     #region Members
+    // Counts the requests, so a reply that is not for the latest one can be told apart.
+    private int lastRequest;
     #endregion
 
     #region Accessors
@@ -55,7 +57,13 @@ public class LevelLeaderboardsWidget : MonoBehaviour
             loadingText.transform.parent.gameObject.SetActive(true);
             highscoresContainer.gameObject.SetActive(false);
             loadingText.text = "Loading scores...";
+            int request = ++lastRequest;
             MonoSingleton<PlayfabManager>.Instance.GetFriendsLeaderboard(levelId, (Leaderboard leaderboard) => {
+                // A late reply for an earlier request, such as another level's, adds no rows.
+                if (request != lastRequest)
+                {
+                    return;
+                }
 
                 if (leaderboard.entries.Count > 0)
                 {

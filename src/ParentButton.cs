@@ -39,6 +39,10 @@ public class ParentButton : Button {
                         break;
                 }
 
+                // Fades still running from an earlier state are stopped, so they don't fight
+                // over the same colors.
+                StopAllCoroutines();
+
                 foreach (Image im in childImages) {
                     // Skips this object's own image, any object named Highlight and inactive
                     // images.

@@ -67,7 +67,7 @@ public class ResetProgressModal : UIModal
                 if (MonoSingleton<PlayfabManager>.Instance.IsLoggedIn)
                     MonoSingleton<PlayfabManager>.Instance.Logout();
 
-                CloseSelf();
+                Hide();
                 MonoSingleton<UIManager>.Instance.SettingsModal.CloseSelf();
 
                 MonoSingleton<UIManager>.Instance.LoginScreen.OpenSelf();

@@ -97,6 +97,10 @@ public class ScrollToItem : MonoBehaviour
             newHeading.y = Mathf.Clamp01(newHeading.y);
         }
 
+        // A scroll still running from an earlier call is stopped, so only the new one moves the
+        // content.
+        StopScroll();
+
         if (snap)
             _scrollRect.normalizedPosition = newHeading;
         else

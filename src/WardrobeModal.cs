@@ -102,6 +102,7 @@ public class WardrobeModal : UIModal
     private void OnDisable()
     {
         TouchKitManager.OnLongPress -= OnPress;
+        costumeScroll.onValueChanged.RemoveListener(HideTooltip);
         // Saves the character choice to the server each time the modal closes.
         PlayfabManager.Instance.SetUserCharacterData();
     }
@@ -221,7 +222,8 @@ public class WardrobeModal : UIModal
             CharacterManager.Instance.CurrentCostume.ApplyCostumeToCharacter(newCharacter.gameObject);
         }
 
-        costumeCanvasGroup.interactable = !isLocked;
+        // As in ToggleDescription, the grid stays shut while the description is expanded.
+        costumeCanvasGroup.interactable = !isLocked && !isExpanded;
     }
 
     private void LoadCostumeStates()
