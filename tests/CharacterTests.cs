@@ -64,6 +64,11 @@ public class CharacterTests {
 			game.Run("wait 3");
 			Assert.Equal(coins + 10, GameManager.Instance.Coins);
 			Assert.Empty(Object.FindObjectsOfType<CoinsVFX>());
+			// An effect placed under another object takes that object's layer.
+			var vfx = Object.Instantiate(Field<GameObject>(fledgling, "collectCoinVFX")).GetComponent<CoinsVFX>();
+			vfx.Activate(new GameObject("effectParent") { layer = 5 });
+			Assert.Equal(5, vfx.gameObject.layer);
+			Object.Destroy(vfx.gameObject);
 			Assert.DoesNotContain("modal CollectAchievementsModal", game.Show());
 			Assert.Equal("Flyer", Ach("LP").Data.AchievementName);
 
@@ -192,6 +197,9 @@ public class CharacterTests {
 			Skip(game, 1);
 			Assert.Contains("costumeNameLabel: Crown", game.Show());
 			Assert.Contains("Crown", Unlocked());
+			// Closed, the Crown's notice no longer holds back the collect-achievements prompt.
+			game.Run("call CostumeUnlockedModal.CloseSelf", "wait 2");
+			Assert.False(Field<bool>(UIManager.Instance.LevelSelectScreen, "hasUnlockedNewCostume"));
 		}
 	}
 

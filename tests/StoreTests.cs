@@ -270,6 +270,11 @@ public class StoreTests {
 			FakeStore.CompleteNextPurchase("SkipLevel");
 			game.Run("call SkipLevel.InitiatePurchase", "wait 1", "call PurchaseSuccessModal.Hide", "wait 3");
 			Assert.Contains("topic Animals: 1 2 3-locked", game.Show());
+			// In a level, a bundle bought with ads already removed closes its notice and the level goes on.
+			LevelManager.Instance.StartLevel(2); game.Run("wait 3", "call PowerUpHelper.Hint", "wait 1", "call StoreModal.OpenCoins", "wait 1");
+			FakeStore.CompleteNextPurchase("StarterBundle");
+			game.Run("call StarterBundle.InitiatePurchase", "wait 1", "call PurchaseSuccessModal.Hide", "wait 3");
+			Assert.Contains("screen InGameScreen", game.Show());
 			game.Restart();
 			Assert.True(AdsRemoved);
 			Assert.Equal(2, LevelManager.Instance.HighestUnlockedLevel.LevelNumber);
@@ -343,12 +348,15 @@ public class StoreTests {
 	public void AFailedLevelMayOfferABundleThatOnlyAPaidPurchaseGives() {
 		using (var game = StartLevel(2)) {
 			RunOutOfMoves(game);
+			// This seed's first draw falls in the share where no offer shows, from the first failure on.
+			UnityEngine.Random.InitState(2);
 			game.Run("call OutOfMovesModal.ExitGame", "wait 5");
 			game.AwaitWordCounts();
 			Assert.Contains("levelStatusText: FAILED", game.Show());
 			// The offer shows on half of the failures.
 			// Drawn again until an offer has been shown twice: the replaced one no longer hears the store.
 			var offer = Object.FindObjectOfType<PointOfSaleWidget>(true);
+			Assert.False(offer.gameObject.activeInHierarchy);
 			for (int i = 0, shown = 0; i < 60 && shown < 2; i++) {
 				offer.Load();
 				game.Run("wait 0.1");
