@@ -259,10 +259,10 @@ public class GameMode : MonoBehaviour
         if (power.PowerType == PowerType.TopicWords)
         {
             List<Topic> topics = SaveableSingleton<LevelManager>.Instance.Topics;
-            int stopValue = topics.IndexOf(SaveableSingleton<LevelManager>.Instance.HighestUnlockedLevel.Topic);
+            int lastTopicIndex = topics.IndexOf(SaveableSingleton<LevelManager>.Instance.HighestUnlockedLevel.Topic);
             // The loop is inclusive up to the highest unlocked level's topic. If that topic is not
             // in the list, IndexOf returns -1 and nothing is searched.
-            for (int i = 0; i <= stopValue; i++)
+            for (int i = 0; i <= lastTopicIndex; i++)
             {
                 // An exact topic word is checked before its base form, so the spelled form wins
                 // when both exist.
@@ -547,7 +547,7 @@ public class GameMode : MonoBehaviour
             // trailing character.
             currentWord = currentWord.Substring(0, currentWord.Length - 1);
             RemoveScoreFromTile(selectedTile);
-            Tile temp = selectedTile;
+            Tile deselectedTile = selectedTile;
             selectedTile = selectedTile.previousTile;
             if (powerUpManager.IsShowingHint && !powerUpManager.IsHintPaused)
             {
@@ -561,7 +561,7 @@ public class GameMode : MonoBehaviour
             {
                 selectedTile.DisableArrow();
             }
-            temp.previousTile = null;
+            deselectedTile.previousTile = null;
             tileSoundHelper.OnTileDeselected(currentWord.Length);
         }
     }
@@ -821,8 +821,8 @@ public class GameMode : MonoBehaviour
 
             // A true result means the tutorial expects a different word, so the word is rejected
             // even if it is valid.
-            bool ignoreTutOverrides = ShouldTutorialOverride(currentWord);
-            if (SaveableSingleton<WordManager>.Instance.IsValidWord(currentWord) && !ignoreTutOverrides)
+            bool isTutorialOverride = ShouldTutorialOverride(currentWord);
+            if (SaveableSingleton<WordManager>.Instance.IsValidWord(currentWord) && !isTutorialOverride)
             {
                 totalWordCount++;
                 wordSpelled.Add(currentWord);
@@ -876,16 +876,16 @@ public class GameMode : MonoBehaviour
                     tileSoundHelper.OnTopicWordValidated();
                 }
 
-                Tile inactiveStart = null;
+                Tile bombTile = null;
 
                 // The small bombs power replaces the default word length needed to create a bomb.
-                int bombSpawner = power.PowerType == PowerType.SmallBombs ? (power as BombPower).BombSpawnLength : bombTileSpawnLength;
+                int bombSpawnLength = power.PowerType == PowerType.SmallBombs ? (power as BombPower).BombSpawnLength : bombTileSpawnLength;
 
-                if (selectedTiles.Count >= bombSpawner)
+                if (selectedTiles.Count >= bombSpawnLength)
                 {
                     // The last tile of a long enough word becomes the bomb, or, if it is already a
                     // bomb, sets it off.
-                    inactiveStart = selectedTiles[selectedTiles.Count - 1];
+                    bombTile = selectedTiles[selectedTiles.Count - 1];
                     if (selectedTile.SpecialEffect == null ||
                         (selectedTile.SpecialEffect != null && selectedTile.SpecialEffect.Type != TileType.Bomb))
                     {
@@ -899,7 +899,7 @@ public class GameMode : MonoBehaviour
                             }
                         }
                         grid.AddBombTile(selectedTiles);
-                        inactiveStart.FireUsedEvent();
+                        bombTile.FireUsedEvent();
 
                         tileSoundHelper.OnBombCreated();
                     }
@@ -913,14 +913,14 @@ public class GameMode : MonoBehaviour
                     }
                     else
                     {
-                        inactiveStart = null;
+                        bombTile = null;
                     }
-                    inactiveStart.Select(false);
+                    bombTile.Select(false);
                 }
 
                 UIManager.Instance.InGameScreen.DisableTopicWordHint();
 
-                StartCoroutine(CR_UseTiles(inactiveStart));
+                StartCoroutine(CR_UseTiles(bombTile));
 
                 // Only a strictly longer word replaces the longest word, so the first of
                 // equal-length words is kept.
@@ -1154,8 +1154,8 @@ public class GameMode : MonoBehaviour
         {
             // The z value is the camera's distance to the z=0 plane, so the screen point maps onto
             // the tile layer.
-            Vector3 vec = Camera.main.ScreenToWorldPoint(new Vector3(pressLocation.x, pressLocation.y, -Camera.main.transform.position.z));
-            Collider2D hit = Physics2D.OverlapPoint(vec);
+            Vector3 worldPoint = Camera.main.ScreenToWorldPoint(new Vector3(pressLocation.x, pressLocation.y, -Camera.main.transform.position.z));
+            Collider2D hit = Physics2D.OverlapPoint(worldPoint);
 
             // A press only starts a word when nothing is selected yet, so an ongoing selection is
             // not restarted.
@@ -1219,8 +1219,8 @@ public class GameMode : MonoBehaviour
         )
         {
             isPanning = true;
-            Vector3 vec = Camera.main.ScreenToWorldPoint(new Vector3(pan.endPoint.x, pan.endPoint.y, -Camera.main.transform.position.z));
-            Collider2D hit = Physics2D.OverlapPoint(vec);
+            Vector3 worldPoint = Camera.main.ScreenToWorldPoint(new Vector3(pan.endPoint.x, pan.endPoint.y, -Camera.main.transform.position.z));
+            Collider2D hit = Physics2D.OverlapPoint(worldPoint);
 
             // The first tile hit by a pan starts the word, and later hits extend it through the
             // adjacency rules in AddToWord.
