@@ -431,8 +431,7 @@ public class GridManager : MonoSingleton<GridManager>
                                 if (!settledTiles.Contains(tile))
                                 {
                                     settledTiles.Add(tile);
-                                    bool cont = tile.SettleTile(j);
-                                    if (cont)
+                                    if (tile.SettleTile(j))
                                         repeat = true;
                                 }
                             }
@@ -612,18 +611,18 @@ public class GridManager : MonoSingleton<GridManager>
     //-----------------------------------------------------------------------------------
     public void AddLightningTile()
     {
-        List<Tile> allTiles = new List<Tile>();
+        List<Tile> availableTiles = new List<Tile>();
         foreach (Tile t in tiles)
         {
             if (!t.IsVanished && t.SpecialEffect == null)
-                allTiles.Add(t);
+                availableTiles.Add(t);
         }
 
-        if (allTiles.Count > 0)
+        if (availableTiles.Count > 0)
         {
             // Only tiles that are still present and have no special effect can become the
             // lightning target.
-            Tile newLightningTile = allTiles[UnityEngine.Random.Range(0, allTiles.Count)];
+            Tile newLightningTile = availableTiles[UnityEngine.Random.Range(0, availableTiles.Count)];
             StartCoroutine(CR_AddLightningTile(newLightningTile));
         }
     }
@@ -653,16 +652,16 @@ public class GridManager : MonoSingleton<GridManager>
     //-----------------------------------------------------------------------------------
     public void MoveLightningTile(Tile currentLightningTile)
     {
-        List<Tile> allTiles = new List<Tile>();
+        List<Tile> availableTiles = new List<Tile>();
         foreach (Tile t in tiles)
         {
             if (!t.IsVanished && t.SpecialEffect == null)
-                allTiles.Add(t);
+                availableTiles.Add(t);
         }
 
-        if (allTiles.Count > 0)
+        if (availableTiles.Count > 0)
         {
-            Tile newLightningTile = allTiles[UnityEngine.Random.Range(0, allTiles.Count)];
+            Tile newLightningTile = availableTiles[UnityEngine.Random.Range(0, availableTiles.Count)];
             StartCoroutine(CR_MoveLightningTile(currentLightningTile, newLightningTile));
         }
     }
@@ -807,11 +806,8 @@ public class GridManager : MonoSingleton<GridManager>
         StartCoroutine(CR_CombineBuddyTiles(eggPos, nestPos));
     }
 
-    private IEnumerator CR_CombineBuddyTiles(Vector3 tile1Pos, Vector3 tile2Pos)
+    private IEnumerator CR_CombineBuddyTiles(Vector3 tile1StartPos, Vector3 tile2StartPos)
     {
-            Vector3 tile1StartPos = tile1Pos;
-            Vector3 tile2StartPos = tile2Pos;
-
             // instantiate eggs at the start positions
             GameObject egg1GO = MonoSingleton<PoolingManager>.Instance.GetNextInactive(buddyEggPrefab);
             egg1GO.transform.SetParent(transform);
@@ -867,10 +863,10 @@ public class GridManager : MonoSingleton<GridManager>
                     || GameManager.Instance.CurrentLevel.LevelNumber > TutorialManager.Instance.TopicsWordsLevelID;
                 if (topicWordsUnlocked && UnityEngine.Random.value < GameManager.Instance.Game.TopicWordHintChance)
                 {
-                    string tw = GameManager.Instance.PowerUpManager.GetTopicWord();
-                    if (!string.IsNullOrEmpty(tw))
+                    string topicWord = GameManager.Instance.PowerUpManager.GetTopicWord();
+                    if (!string.IsNullOrEmpty(topicWord))
                     {
-                        UIManager.Instance.InGameScreen.EnableTopicWordHint(tw);
+                        UIManager.Instance.InGameScreen.EnableTopicWordHint(topicWord);
                         return;
                     }
                 }
