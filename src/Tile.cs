@@ -86,8 +86,8 @@ public class Tile : MonoBehaviour
     /// <summary>
     /// Delegate for when a tile is used
     /// </summary>
-    /// <param name="tilesUsed"></param>
-    public delegate void TileUsedDelegate (Tile tilesUsed);
+    /// <param name="usedTile"></param>
+    public delegate void TileUsedDelegate (Tile usedTile);
     
     /// <summary>
     /// Event that is called when a tile is used
@@ -480,12 +480,11 @@ public class Tile : MonoBehaviour
     /// always lasts swapDuration seconds. The final snap fixes the curve's last sample falling
     /// short of 1.
     /// </summary>
-    IEnumerator CR_MoveTile(Vector3 newPos, bool isShuffling)
+    IEnumerator CR_MoveTile(Vector3 endPos, bool isShuffling)
     {
         _animator.SetTrigger("TrigShuffle");
         
         Vector3 startPos = transform.position;
-        Vector3 endPos = newPos;
         float speed = 0.0f;
         if (isShuffling)
         {
@@ -852,8 +851,7 @@ public class Tile : MonoBehaviour
         explosion.transform.position = transform.position;
         explosion.transform.localScale = Vector3.one;
         explosion.SetActive(true);
-        List<ParticleSystem> psList = new List<ParticleSystem>();
-        psList = new List<ParticleSystem>(explosion.GetComponentsInChildren<ParticleSystem>());
+        List<ParticleSystem> psList = new List<ParticleSystem>(explosion.GetComponentsInChildren<ParticleSystem>());
 
         // Waits until every child particle system has finished before returning the pooled
         // explosion.
