@@ -66,16 +66,16 @@ public class HangmanHelper : MonoBehaviour {
             ResetLetterStates();
         } else if (previousWord.Length < _currentWord.Length) {
             //Add a letter
-            string temp = _currentWord;
+            string difference = _currentWord;
             // Strips one occurrence of each old letter from the new word. What remains is the
             // added letter: "CAT" to "CART" leaves "R".
             foreach (char ch in previousWord) {
                 Regex rx = new Regex(Regex.Escape(ch.ToString()));
-                temp = rx.Replace(temp, string.Empty, 1);
+                difference = rx.Replace(difference, string.Empty, 1);
             }
             
             // A space matches no tray letter, so an empty difference changes nothing.
-            char targetChar = temp.Length > 0 ? temp[0] : ' ';
+            char targetChar = difference.Length > 0 ? difference[0] : ' ';
             
             foreach (TopicWordLetter letter in allLetters) {
                 // Only the first free matching letter is claimed, so duplicate letters fill left
@@ -87,33 +87,33 @@ public class HangmanHelper : MonoBehaviour {
             }
         } else if (previousWord.Length > _currentWord.Length) {
             // Remove a letter
-            string temp = previousWord;
+            string difference = previousWord;
             foreach (char ch in _currentWord) {
                 Regex rx = new Regex(Regex.Escape(ch.ToString()));
-                temp = rx.Replace(temp, string.Empty, 1);
+                difference = rx.Replace(difference, string.Empty, 1);
             }
 
-            char targetChar = temp.Length > 0 ? temp[0] : ' ';
+            char targetChar = difference.Length > 0 ? difference[0] : ' ';
 
-            // count1 is tray letters of this char still marked Using; count2 is how many the
+            // usingCount is tray letters of this char still marked Using; spelledCount is how many the
             // shorter spelling still holds. A letter is released only when Using exceeds what is
             // still spelled. For a tray holding one "A", "AA" to "A" leaves one Using and one
             // spelled, so it stays.
-            int count1 = 0;
+            int usingCount = 0;
             foreach (TopicWordLetter letter in allLetters) {
                 if (letter.LetterChar == targetChar && letter.State == LetterState.Using) {
-                    count1++;
+                    usingCount++;
                 }
             }
 
-            int count2 = 0;
+            int spelledCount = 0;
             foreach (char c in _currentWord) {
                 if (c == targetChar) {
-                    count2++;
+                    spelledCount++;
                 }
             }
 
-            if (count2 < count1) {
+            if (spelledCount < usingCount) {
                 // Releases from the right, mirroring the left-to-right claim.
                 for (int i = allLetters.Count - 1; i >= 0; i--) {
                     if (allLetters[i].LetterChar == targetChar &&
