@@ -356,12 +356,12 @@ public class PowerUpManager : SaveableBehaviour
         // Random.Range with ints excludes its upper bound, so the pick comes from the shortest
         // words only. With 10 words the index is 0 to 8; with more than 51 it is 0 to 49; with one
         // word Range(0, 0) returns 0.
-        string wordTopic = words[Random.Range(0, Mathf.Min(words.Count - 1, 50))];
+        string hintWord = words[Random.Range(0, Mathf.Min(words.Count - 1, 50))];
 
         // Searching the board can take a while, so the conditions are checked again before the
         // looping hint starts.
         if (CanShowIdleHint())
-            idleHintCR = StartCoroutine(CR_ShowIdleHint(allWords[wordTopic]));
+            idleHintCR = StartCoroutine(CR_ShowIdleHint(allWords[hintWord]));
         else
             isShowingIdleHint = false;
     }
@@ -497,10 +497,8 @@ public class PowerUpManager : SaveableBehaviour
     private List<Tile> GetAdjacentTiles(Tile currentTile, List<Tile> usedTiles)
     {
         List<Tile> adjacentTiles = new List<Tile>();
-        foreach (Tile tile in allTiles)
+        foreach (Tile adjTile in allTiles)
         {
-            Tile adjTile = tile;
-
             if (adjTile == null) continue;
             if (adjTile == currentTile) continue;
             // Tiles already on the path are skipped, so a word never uses the same tile twice.
