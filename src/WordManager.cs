@@ -196,15 +196,15 @@ public class WordManager : SaveableSingleton<WordManager> {
         bool isWithinOne = currentSeedTrail.Count  == 0 || (Mathf.Abs(tile.Row - previousTile.Row) <= 1 && Mathf.Abs(tile.Column - previousTile.Column) <= 1);
         string targetChar = seedWordLetters.Count > 0 ? seedWordLetters[0].ToUpper() : string.Empty;
         int currentLetterCount = GridManager.Instance.LetterCount(targetChar);
-        int modalLetterCount = GetLetterCount(seedWord, targetChar);
+        int seedLetterCount = GetLetterCount(seedWord, targetChar);
         // Caps each seed letter on the board at twice its count in the seed word. For example, "E"
         // in "TREE" is capped at 4.
-        if (seedWordLetters.Count > 0 && (availableLetters.Contains(targetChar) || UnityEngine.Random.value <= chanceOfSeedChar) && isWithinOne && currentLetterCount < modalLetterCount * 2) {
+        if (seedWordLetters.Count > 0 && (availableLetters.Contains(targetChar) || UnityEngine.Random.value <= chanceOfSeedChar) && isWithinOne && currentLetterCount < seedLetterCount * 2) {
             failCount = 0;
             seedWordLetters.RemoveAt(0);
             currentSeedTrail.Add(tile);
             return targetChar;
-        } else if (seedWordLetters.Count > 0 && currentLetterCount >= modalLetterCount * 2) {
+        } else if (seedWordLetters.Count > 0 && currentLetterCount >= seedLetterCount * 2) {
             // The capped head letter is skipped, in seedWord too, so that seedWord[i] stays the
             // letter of the trail's tile i for IsTrailConnected.
             seedWordLetters.Remove(targetChar);
@@ -272,7 +272,7 @@ public class WordManager : SaveableSingleton<WordManager> {
                 }            
             }
             if (availableLetters.Count != 0) {
-                return availableLetters[UnityEngine.Random.Range(0, availableLetters.Count)];;
+                return availableLetters[UnityEngine.Random.Range(0, availableLetters.Count)];
             }
             return tileLetterLists[tile.TileID % tileLetterLists.Count].letters[UnityEngine.Random.Range(0, tileLetterLists[tile.TileID % tileLetterLists.Count].letters.Count)];
         }
@@ -297,7 +297,7 @@ public class WordManager : SaveableSingleton<WordManager> {
 
             // The trail counts as broken if any tile's letter has since changed from its seed
             // letter.
-            if (currentSeedTrail[i].LetterChar != Convert.ToChar(seedWord[i])) {
+            if (currentSeedTrail[i].LetterChar != seedWord[i]) {
                 return false;
             }
             
@@ -311,7 +311,7 @@ public class WordManager : SaveableSingleton<WordManager> {
     
     private int GetLetterCount(string word, string letter) {
         if (string.IsNullOrEmpty(letter)) {
-            return 0;;
+            return 0;
         }
         
         char chr = letter[0];
@@ -376,13 +376,13 @@ public class WordManager : SaveableSingleton<WordManager> {
     /// <summary>
     /// Fisher–Yates shuffle in place, with k drawn from j up to Count-1.
     /// </summary>
-    public static void ShuffleList<T>(List<T> array) {
-        for (int i = array.Count, j = 0; j < i; j++) {
+    public static void ShuffleList<T>(List<T> list) {
+        for (int i = list.Count, j = 0; j < i; j++) {
             // Random.value can return 1.0 exactly, which would give k = Count.
             int k = Mathf.Min(j + (int)(UnityEngine.Random.value * (i - j)), i - 1);
-            T temp = array[k];
-            array[k] = array[j];
-            array[j] = temp;
+            T temp = list[k];
+            list[k] = list[j];
+            list[j] = temp;
         }
     }
     
