@@ -93,9 +93,9 @@ public class DictionaryManager : MonoSingleton<DictionaryManager>
         Trie dictionary = new Trie();
         List<string> allwords = new List<string>();
 
-        string countCommand = "SELECT word FROM words;";
+        string selectCommand = "SELECT word FROM words;";
 
-        using (var command = new SqliteCommand(countCommand, this.connection))
+        using (var command = new SqliteCommand(selectCommand, this.connection))
         {
             using (var reader = command.ExecuteReader())
             {
