@@ -42,7 +42,7 @@ public class ExtraMovesPower : Power
         // The grid stays locked for the whole animation. This method does not turn it back on.
         MonoSingleton<GridManager>.Instance.IsInteractable = false;
 
-        if (!MivoNor.Utils.MonoSingleton<UIManager>.Instance.InGameScreen.IsTutorial)
+        if (!MonoSingleton<UIManager>.Instance.InGameScreen.IsTutorial)
         {
             if (SaveableSingleton<GameManager>.Instance.Game.Referee is TimedReferee)
             {

@@ -276,15 +276,15 @@ public class Level
 	{
 		switch (this.GridSize)
 		{
-			case global::GridSize.FourByFour:
+			case GridSize.FourByFour:
 				return 4;
-			case global::GridSize.FiveByFive:
+			case GridSize.FiveByFive:
 				return 5;
-			case global::GridSize.SixBySix:
+			case GridSize.SixBySix:
 				return 6;
-			case global::GridSize.SevenBySeven:
+			case GridSize.SevenBySeven:
 				return 7;
-			case global::GridSize.EightByEight:
+			case GridSize.EightByEight:
 				return 8;
 			// Unrecognised sizes fall back to 4 by 4.
 			default:
