@@ -97,18 +97,18 @@ public class PoolingManager : MonoSingleton<PoolingManager>
                 else
                 {
                     // Else, we're in manual release mode, so reclaim just this object, and only if it's marked as still being in use
-                    foreach (PrefabPoolObject obj in pool.poolObjects.ToList())
+                    foreach (PrefabPoolObject poolObj in pool.poolObjects.ToList())
                     {
                         // ToList above lets the matching entry be removed from poolObjects while
                         // this loop is still running.
-                        if (obj.gameObject == gameObject)
+                        if (poolObj.gameObject == gameObject)
                         {
                             // Unity's overloaded == treats a destroyed object as null, so a
                             // destroyed instance is dropped from the pool rather than reparented.
                             if (gameObject != null)
-                                pool.ReclaimManually(obj);
+                                pool.ReclaimManually(poolObj);
                             else
-                                pool.poolObjects.Remove(obj);
+                                pool.poolObjects.Remove(poolObj);
                         }
                     }
                 }

@@ -137,16 +137,16 @@ public class PrefabPool
     /// <summary>
     /// Force the release of the given object back to the rootObject, so it doesn't need to be set to inactive first
     /// </summary>
-    /// <param name="go"></param>
-    public void ReclaimManually(PrefabPoolObject go)
+    /// <param name="poolObj"></param>
+    public void ReclaimManually(PrefabPoolObject poolObj)
     {
         // As above, a Transform is compared with a GameObject here, so this check always holds and
         // the object is reclaimed even if it is already home.
-        if (go.gameObject.transform.parent != rootObject)
+        if (poolObj.gameObject.transform.parent != rootObject)
         {
-            go.gameObject.transform.SetParent(rootObject.transform);
-            go.gameObject.SetActive(false);
-            go.isUsing = false;
+            poolObj.gameObject.transform.SetParent(rootObject.transform);
+            poolObj.gameObject.SetActive(false);
+            poolObj.isUsing = false;
         }
     }
 }
