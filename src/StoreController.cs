@@ -9,9 +9,8 @@ public class StoreController : MonoBehaviour
         // Passing true includes inactive children, so items on hidden store pages are subscribed
         // as well.
         IAPStoreItem[] items = storeRoot.GetComponentsInChildren<IAPStoreItem>(true);
-        var list = new System.Collections.Generic.List<IAPStoreItem>(items);
 
-        foreach(IAPStoreItem item in list)
+        foreach(IAPStoreItem item in items)
         {
             item.Subscribe();
         }
