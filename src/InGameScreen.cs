@@ -181,11 +181,11 @@ public class InGameScreen : UIScreen
                 topicWordTray.gameObject.SetActive(true);
                 break;
             case LevelMode.TimeTrial:
-                float tempScore = level.Time;
+                float levelTime = level.Time;
                 // The seconds are split into minutes and a remainder: 125 gives 2 and 5, shown as
                 // 2:05.
-                minutes = Mathf.FloorToInt(tempScore / 60);
-                seconds = Mathf.FloorToInt(tempScore - minutes * 60);
+                minutes = Mathf.FloorToInt(levelTime / 60);
+                seconds = Mathf.FloorToInt(levelTime - minutes * 60);
                 actionsOrTimerText.text = string.Format("{0:0}:{1:00}", minutes, seconds);
                 goalOrHighScoreTitle.text = "Target";
                 UpdateTarget(0);
@@ -1170,8 +1170,6 @@ public class InGameScreen : UIScreen
     {
         for (int i = 0; i < stars.Count; i++)
         {
-            Transform starsRect = stars[i].transform.parent;
-
             // Each star sits along a 315-unit bar in proportion to its target over the third
             // target. Targets 100/200/400 give 78.75, 157.5 and 315. Every star but the last is
             // then pulled back 10, giving 68.75, 147.5 and 315. This needs at least three
@@ -1267,11 +1265,11 @@ public class InGameScreen : UIScreen
 
         while (value > 0)
         {
-            BonusScoreFirework wordScore = MonoSingleton<PoolingManager>.Instance.GetNextInactive(bonusScoreFireworkPrefab, true).GetComponent<BonusScoreFirework>();
-            wordScore.gameObject.transform.SetParent(bonusSpawnZone.transform);
-            wordScore.gameObject.transform.localScale = Vector3.one;
-            wordScore.gameObject.SetActive(true);
-            fireworks.Add(wordScore);
+            BonusScoreFirework firework = MonoSingleton<PoolingManager>.Instance.GetNextInactive(bonusScoreFireworkPrefab, true).GetComponent<BonusScoreFirework>();
+            firework.gameObject.transform.SetParent(bonusSpawnZone.transform);
+            firework.gameObject.transform.localScale = Vector3.one;
+            firework.gameObject.SetActive(true);
+            fireworks.Add(firework);
 
             Vector3 target = bonusSpawnZone.transform.position + new Vector3(UnityEngine.Random.Range(-bonusSpawnZone.bounds.extents.x, bonusSpawnZone.bounds.extents.x), UnityEngine.Random.Range(-bonusSpawnZone.bounds.extents.y, bonusSpawnZone.bounds.extents.y));
 
@@ -1289,7 +1287,7 @@ public class InGameScreen : UIScreen
             // The remaining counter is cut by the same number of units this firework took.
             referee.ReduceRemainingUI(Mathf.RoundToInt(chunkModifier * Math.Min(value, 1)));
 
-            wordScore.Init(startPos, target, bonus,
+            firework.Init(startPos, target, bonus,
                 bonusReturn =>
             {
                 // Each firework adds its bonus to currentScoreForBonus. CR_UpdateTotalScore sets
