@@ -204,8 +204,7 @@ public class UIManager : MonoSingleton<UIManager>
 	{
 		get
 		{
-			float height = Screen.safeArea.height;
-			return height;
+			return Screen.safeArea.height;
 		}
 	}
 	#endregion
