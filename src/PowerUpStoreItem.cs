@@ -30,12 +30,12 @@ public class PowerUpStoreItem : StoreItem
         // The n0 format adds group separators, so 1500 shows as "1,500" under the current culture.
         buttonText.text = $"<sprite name=\"Icon - Coin\"> {cost:n0}";
 
-        string title1 = $"{amount} {type.ToString()}";
+        string title = $"{amount} {type.ToString()}";
         if (amount != 1)
         {
-            title1 += "s";
+            title += "s";
         }
-        titleText.text = title1;
+        titleText.text = title;
 
         // The first OnEnable runs before Start, so this is the first refresh made with the parsed
         // cost.
