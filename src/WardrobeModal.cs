@@ -242,10 +242,10 @@ public class WardrobeModal : UIModal
         Collider2D other = Physics2D.OverlapPoint(worldTap);
         if (other != null)
         {
-            CostumeListItem items = other.GetComponent<CostumeListItem>();
+            CostumeListItem item = other.GetComponent<CostumeListItem>();
             // A long press on a costume item leaves the tooltip open; a press anywhere else hides
             // it.
-            if (items == null)
+            if (item == null)
             {
                 HideTooltip(Vector2.zero);
             }
