@@ -45,16 +45,16 @@ namespace MivoNor.Localization
             // The label is refreshed on enable because language changes made while disabled were
             // not received.
             ChangeTextLabel();
-            LocalizationManager.OnLanguageChanged += LanguageX_OnLanguageChanged;
+            LocalizationManager.OnLanguageChanged += LocalizationManager_OnLanguageChanged;
         }
 
         protected void OnDisable()
         {
             Label.color = originalColor;
-            LocalizationManager.OnLanguageChanged -= LanguageX_OnLanguageChanged;
+            LocalizationManager.OnLanguageChanged -= LocalizationManager_OnLanguageChanged;
         }
 
-        private void LanguageX_OnLanguageChanged(LocalizationManager.Language currentLang)
+        private void LocalizationManager_OnLanguageChanged(LocalizationManager.Language currentLang)
         {
             ChangeTextLabel();
         }
