@@ -199,19 +199,19 @@ namespace MivoNor.Localization
             // written as CsvStringToMultiArray reads it: a newline as \n, and a cell holding a comma or
             // a quote in quotes, its quotes doubled.
             string output = string.Empty;
-            int width = inArray.GetLength(0);
-            int height = inArray.GetLength(1);
+            int numRows = inArray.GetLength(0);
+            int numCols = inArray.GetLength(1);
 
-            for (int iRow = 0; iRow < width; ++iRow)
+            for (int iRow = 0; iRow < numRows; ++iRow)
             {
-                for (int iCol = 0; iCol < height; ++iCol)
+                for (int iCol = 0; iCol < numCols; ++iCol)
                 {
                     var cell = (inArray[iRow, iCol] ?? string.Empty).Replace("\n", "\\n");
                     if (cell.IndexOfAny(new[] { COL_SEPARATOR, '"' }) >= 0) { cell = "\"" + cell.Replace("\"", "\"\"") + "\""; }
                     output += cell;
-                    if (iCol == height - 1) 
+                    if (iCol == numCols - 1) 
                     {
-                        if(iRow == width - 1)
+                        if(iRow == numRows - 1)
                         {
                             output += string.Empty;
                         }
@@ -233,14 +233,14 @@ namespace MivoNor.Localization
         public static string[] GetRowFromMultiArray(int inRow, string[,] inMultiArray)
         {
             int width = inMultiArray.GetLength(1);
-            string[] newArray = new string[width];
+            string[] row = new string[width];
 
-            for (int iRow = 0; iRow < width; ++iRow)
+            for (int iCol = 0; iCol < width; ++iCol)
             {
-                newArray[iRow] = inMultiArray[inRow, iRow];
+                row[iCol] = inMultiArray[inRow, iCol];
             }
 
-            return newArray;
+            return row;
         } 
 
         /// <summary>
