@@ -46,20 +46,20 @@ namespace MivoNor.UI.Utils {
 		/// Mathf.Repeat always gives a non-negative result: Minute -1 becomes 59 and 60 becomes 0.
 		/// Hour cycles through 0 to 12.
 		/// </summary>
-		private int Wrap(int num) {
+		private int Wrap(int number) {
 			if (type == Type.MilitaryHour) {
-				return (int)Mathf.Repeat (num, 24);
+				return (int)Mathf.Repeat (number, 24);
 			} 
 			else if(type == Type.Hour) {
-				return (int)Mathf.Repeat (num, 13);
+				return (int)Mathf.Repeat (number, 13);
 			} 
 			else if(type == Type.Minute) {
-				return (int)Mathf.Repeat (num, 60);
+				return (int)Mathf.Repeat (number, 60);
 			} 
 			else if(type == Type.AmPm) {
-				return (int)Mathf.Repeat (num, 2);
+				return (int)Mathf.Repeat (number, 2);
 			}
-			return num;
+			return number;
         }
 
 		/// <summary>
@@ -67,16 +67,16 @@ namespace MivoNor.UI.Utils {
 		/// range that Wrap cycles through, so a Minute text of 75 becomes 59 and -5 becomes 0.
 		/// </summary>
 		private void Validate() {
-			int num = -1;
+			int number = -1;
 
             if (this.text == amString) {
-				num = 0;
+				number = 0;
 			} 
 			else if (this.text == pmString) {
-				num = 1;
+				number = 1;
 			} 
-			else if (!int.TryParse (this.text, out num)) {
-				num = 0;
+			else if (!int.TryParse (this.text, out number)) {
+				number = 0;
 			}
 				
 			int max = int.MaxValue;
@@ -95,8 +95,8 @@ namespace MivoNor.UI.Utils {
 				max = 1;
 			}
 
-			num = Mathf.Clamp (num, min, max);
-			CurrentNumber = num;
+			number = Mathf.Clamp (number, min, max);
+			CurrentNumber = number;
 
 			// Pads to two digits, so 7 shows as "07".
 			string outStr = CurrentNumber.ToString("D2");
@@ -110,11 +110,11 @@ namespace MivoNor.UI.Utils {
 		}
         
 		public void SetValue(string toValue) {
-			int num = -1;
-			int.TryParse (toValue, out num);
+			int number = -1;
+			int.TryParse (toValue, out number);
 			// Only positive values apply, so "0" or unparsable text leaves the value unchanged.
-			if (num > 0) {
-				SetValue (num);
+			if (number > 0) {
+				SetValue (number);
 			}
 		}
 
