@@ -34,10 +34,10 @@ namespace MivoNor.UI.Utils {
             float factor = desiredAspect / targetAspect;
             
             if(designSize != Vector2.zero) {
-                _myRect.sizeDelta = new Vector2(designSize.x * 1.0f / factor, designSize.y);
+                _myRect.sizeDelta = new Vector2(designSize.x / factor, designSize.y);
             }
             else {
-                _myRect.sizeDelta = new Vector2(_myRect.rect.width * 1.0f / factor, _myRect.rect.height);
+                _myRect.sizeDelta = new Vector2(_myRect.rect.width / factor, _myRect.rect.height);
             }
         }
     }
