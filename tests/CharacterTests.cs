@@ -3,7 +3,7 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: achievements, characters, costumes and the wardrobe, played through the host's scene.
+// Achievements, characters, costumes and the wardrobe, played through the host's scene.
 public class CharacterTests {
 	static T Field<T>(object o, string name) => (T)o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
 
@@ -166,8 +166,8 @@ public class CharacterTests {
 		}
 	}
 
-	// GAPS 5.2.1 (the wardrobe's arrows), 5.2.10 (the game-complete costume) and 5.3.6 (a collect modal
-	// closed by another modal kept its handler and its flag).
+	// The slips mended: the wardrobe's arrows, the game-complete costume, and a collect modal
+	// closed by another modal that kept its handler and its flag.
 	[Fact]
 	public void SlipsOnThePathAreMended() {
 		using (var game = AtMap()) {

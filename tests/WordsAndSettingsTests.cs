@@ -9,7 +9,7 @@ using UnityEngine.Audio;
 using Xunit;
 using Data = System.Collections.Generic.Dictionary<string, string>;
 
-// Word features, settings, tutorials, sound and the small modals (issue 8).
+// Word features, settings, tutorials, sound and the small modals.
 public class WordsAndSettingsTests {
 	const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance;
 	static T Get<T>(object o, string field) => (T)o.GetType().GetField(field, Any).GetValue(o);
@@ -239,7 +239,7 @@ public class WordsAndSettingsTests {
 		}
 	}
 
-	// Issue 12, item 8: level 45's active-power tutorial (Hoodini's hammer) is complete once the level is over, and saved.
+	// Level 45's active-power tutorial (Hoodini's hammer) is complete once the level is over, and saved.
 	[Fact]
 	public void TheActivePowerTutorialIsCompleteAtItsLevelsEndAndSaved() {
 		using (var game = new GameRun()) {
