@@ -23,8 +23,7 @@ namespace UnityEngine {
 				crc ^= b;
 				for (int k = 0; k < 8; k++) { crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1; }
 			}
-			int hash = (int)~crc;
-			return hash;
+			return (int)~crc;
 		}
 
 		// Any parameter set or Play starts afresh every state visit that is over or no longer asked about;
