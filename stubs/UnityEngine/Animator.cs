@@ -16,7 +16,7 @@ namespace UnityEngine {
 		}
 		Runtime R => runtimes.GetValue(this, _ => new Runtime());
 
-		// CRC-32 of the UTF-8 name, remembered so a hash can be named again.
+		// CRC-32 of the UTF-8 name.
 		public static int StringToHash(string name) {
 			uint crc = 0xFFFFFFFF;
 			foreach (byte b in Encoding.UTF8.GetBytes(name ?? "")) {
