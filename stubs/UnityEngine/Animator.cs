@@ -16,15 +16,14 @@ namespace UnityEngine {
 		}
 		Runtime R => runtimes.GetValue(this, _ => new Runtime());
 
-		// CRC-32 of the UTF-8 name, remembered so a hash can be named again.
+		// CRC-32 of the UTF-8 name.
 		public static int StringToHash(string name) {
 			uint crc = 0xFFFFFFFF;
 			foreach (byte b in Encoding.UTF8.GetBytes(name ?? "")) {
 				crc ^= b;
 				for (int k = 0; k < 8; k++) { crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1; }
 			}
-			int hash = (int)~crc;
-			return hash;
+			return (int)~crc;
 		}
 
 		// Any parameter set or Play starts afresh every state visit that is over or no longer asked about;
