@@ -237,6 +237,20 @@ public class WordsAndSettingsTests {
 			Assert.DoesNotContain("tutorial TutorialModal", shown);
 			Assert.Contains("modal PregameModal", shown);
 		}
+		// Level 15's character-power tutorial (Owl Capone's small bombs): each word it asks for is on the grid, whatever
+		// the refill draws (seed 9 once drew a grid without HEN), and more than half the target ends it.
+		using (var game = new GameRun()) {
+			UnityEngine.Random.InitState(9);
+			LevelManager.Instance.StartLevel(15); game.Run("wait 3", "call TutorialModal.Close", "wait 2");
+			var words = TutorialManager.Instance.CharacterPowerLevelWords;
+			Assert.True(game.Spell(words[0])); game.Run("wait 3", "call TutorialModal.Close", "wait 2");
+			Assert.True(game.Spell(words[1])); game.Run("wait 3");
+			Assert.True(game.Spell(words[2])); game.Run("wait 3", "call TutorialModal.Close", "wait 2");
+			Assert.True(game.Spell(words[3])); game.Run("wait 3");
+			for (int i = 0; i < 10 && TutorialManager.Instance.CurrentModal == null; i++) { Assert.True(game.SpellAny()); game.Run("wait 3"); }
+			game.Run("call TutorialModal.Close", "wait 2");
+			Assert.Equal(TutorialCharacterPowers.Complete, TutorialManager.Instance.CharacterPowerStep);
+		}
 	}
 
 	// Level 45's active-power tutorial (Hoodini's hammer) is complete once the level is over, and saved.
